@@ -1,0 +1,17 @@
+using Scanalyzer.Communication;
+
+namespace Scanalyzer.ServicePort
+{
+    public class ReadBoardSerialResponse : ServicePortResponse
+    {
+        public ReadBoardSerialResponse(ByteMessage byteMessage): base(byteMessage)
+        {
+
+        }
+
+        public string BoardSerial
+        {
+            get { return GetString(2, Size - 1); }
+        }
+    }
+}
