@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Windows.Forms;
 using System.IO;
+using Scanalyzer.TestPortCommandsNameSpace;
 
 namespace Scanalyzer
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Diagnostics;
 using System.IO;
+using Scanalyzer.TestPortCommandsNameSpace;
 using System.Reflection;
 using System.Security.Principal;
 using System.Windows.Forms;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Scanalyzer.ServicePort;
+using Scanalyzer.TestPortCommandsNameSpace;
 
 namespace Scanalyzer
 {

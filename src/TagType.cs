@@ -1,6 +1,5 @@
 using System;
 using Scanalyzer;
-using Scanalyzer.ConfigurationContainerNS;
 
 namespace Scanalyzer {
     /// <summary>

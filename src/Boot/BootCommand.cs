@@ -1,5 +1,4 @@
 using System;
-using Scanalyzer.Communication;
 
 namespace Scanalyzer.Boot
 {

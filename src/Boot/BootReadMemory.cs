@@ -16,8 +16,8 @@ namespace Scanalyzer.Boot
         }
         public UInt32 Address
         {
-            get { return GetInteger(6); }
-            set { SetInteger(6, value); CalculateAndStoreChecksum(); }
+            get { return GetInt(6); }
+            set { SetInt(6, value); CalculateAndStoreChecksum(); }
         }
     }
 }

@@ -1,4 +1,3 @@
-using Scanalyzer.Communication;
 
 namespace Scanalyzer.Boot
 {

@@ -61,7 +61,7 @@ namespace Scanalyzer.Boot
                 // For 3 blocks, the starts are at 19, 23 and 27.
                 for (byte i = 0; i < NumberOfBlocksInDevice; i++)
                 {
-                    list.Add((int)GetInteger(i * 4 + 19));
+                    list.Add((int)GetInt(i * 4 + 19));
                 }
                 return list;
             }
@@ -73,7 +73,7 @@ namespace Scanalyzer.Boot
             {
                 // The end address follows the last start. With 3 blocks it is at 19 + 12 = 31.
                 byte end = (byte)(19 + NumberOfBlocksInDevice * 4);
-                return (int)GetInteger(end);
+                return (int)GetInt(end);
             }
         }
 

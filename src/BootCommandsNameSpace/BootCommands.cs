@@ -7,12 +7,12 @@ namespace Scanalyzer.BootCommandsNameSpace
     /// Basic Boot commands class
     /// Instansiate this to do any of the Boot Commands operations 
     /// </summary>
-    public class BootCommands : Scanalyzer.packet_objects.MglMessage
+    public class BootCommands : Scanalyzer.MglMessage
     {
         /// <summary>
         /// Wraps a received message without rebuilding or rechecking its frame.
         /// </summary>
-        public BootCommands(Scanalyzer.packet_objects.ByteMessage message) : base(message) { }
+        public BootCommands(Scanalyzer.ByteMessage message) : base(message) { }
 
         /// <summary>
         /// Frame layout: byte 0 is the header 0x01, bytes 1-2 hold Size, byte 3 holds the command,
@@ -315,9 +315,9 @@ namespace Scanalyzer.BootCommandsNameSpace
     /// Base Boot Command Responses class
     /// Instansiate whenever a boot command response is to be generated based of a message
     /// </summary>
-    public class BootCMDResponses : Scanalyzer.packet_objects.MglMessage
+    public class BootCMDResponses : Scanalyzer.MglMessage
     {
-        public BootCMDResponses(Scanalyzer.packet_objects.MglMessage message) : base(message) { }
+        public BootCMDResponses(Scanalyzer.MglMessage message) : base(message) { }
 
         public byte Header
         {

@@ -2,17 +2,11 @@ using System;
 using System.Text;
 using System.Windows.Forms;
 using Scanalyzer.Base_Generics;
-using Scanalyzer.packet_objects;
 using System.IO;
 using ICSharpCode.SharpZipLib.Zip;
 using Scanalyzer.DialogBoxes;
 using Scanalyzer.Properties;
 using Scanalyzer.BootCommandsNameSpace;
-using PdfSharp;
-using PdfSharp.Pdf;
-using PdfSharp.Drawing;
-using PdfSharp.Drawing.Layout;
-using TECIT.TBarCode;
 using System.Data;
 
 namespace Scanalyzer.Scripts

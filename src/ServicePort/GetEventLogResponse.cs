@@ -1,6 +1,5 @@
-using Scanalyzer.Communication;
 
-namespace Scanalyzer.ServicePort
+namespace Scanalyzer.TestPortCommandsNameSpace
 {
     /// <summary>
     /// A record's layout depends on Size. At 13 the additional data is 2 bytes. Otherwise it is 4
@@ -33,7 +32,7 @@ namespace Scanalyzer.ServicePort
 
         public string EventData
         {
-            get { return GetInteger(5).ToString("X8"); }
+            get { return GetInt(5).ToString("X8"); }
         }
 
         public string AdditionalEventData
@@ -43,7 +42,7 @@ namespace Scanalyzer.ServicePort
                 // Offset 9 holds 4 bytes unless Size is exactly 13, when it holds 2.
                 if (13 != Size)
                 {
-                    return GetInteger(9).ToString("X");
+                    return GetInt(9).ToString("X");
                 }
                 else
                 {

@@ -1,6 +1,5 @@
-using Scanalyzer.Communication;
 
-namespace Scanalyzer.ServicePort
+namespace Scanalyzer.TestPortCommandsNameSpace
 {
     public class ReadBoardSerialResponse : ServicePortResponse
     {

@@ -1,8 +1,7 @@
 using System;
-using Scanalyzer.Communication;
 using Scanalyzer;
 
-namespace Scanalyzer.ServicePort
+namespace Scanalyzer.TestPortCommandsNameSpace
 {
     public class ReadSoftwareFeatureSetResponse : ServicePortResponse
     {

@@ -2,43 +2,43 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Scanalyzer.ServicePort
+namespace Scanalyzer.TestPortCommandsNameSpace
 {
-    public class EnterExtendedFormatMode : ServicePortCommand
+    public class EnterTestPortExtendedMode : TestPortCommands
     {
-        public EnterExtendedFormatMode()
+        public EnterTestPortExtendedMode()
             : base(new byte[] { 0, 9, 1 })
         {
         }
     }
 
-    public class ExitExtendedFormatMode : ServicePortCommand
+    public class ExitTestPortExtendedMode : TestPortCommands
     {
-        public ExitExtendedFormatMode()
+        public ExitTestPortExtendedMode()
             : base(new byte[] { 0, 9, 2 })
         {
         }
     }
 
-    public class EnterShortFormatMode : ServicePortCommand
+    public class EnterTestPortShortFormatMode : TestPortCommands
     {
-        public EnterShortFormatMode()
+        public EnterTestPortShortFormatMode()
             : base(new byte[] { 0, 9, 0 })
         {
         }
     }
 
     //Service Port Command for retrieval of the self test status
-    public class GetSelfTestStatus : ServicePortCommand
+    public class GetSelfTestStatus : TestPortCommands
     {
         public GetSelfTestStatus() : base((ushort)0x70, 0)
         {
         }
     }
 
-    public class WriteConfig : ServicePortCommand
+    public class WriteConfig : TestPortCommands
     {
-        public WriteConfig(ServicePortCommand servicePortCommand)
+        public WriteConfig(TestPortCommands servicePortCommand)
             : base((ScannerMessage)servicePortCommand)
         {
         }
@@ -73,7 +73,7 @@ namespace Scanalyzer.ServicePort
                 List<byte> configItems = new List<byte>();
                 // Reads from the value offset up to, but not including, the trailing checksum
                 // byte.
-                for (int i = 6 + ServicePortCommand.ExtraBytes; i < this.DataBytes.Length-1; ++i)
+                for (int i = 6 + TestPortCommands.ExtraBytes; i < this.DataBytes.Length-1; ++i)
                 {
                     configItems.Add(this.DataBytes[i]);
                 }
@@ -84,7 +84,7 @@ namespace Scanalyzer.ServicePort
             {
                 // CopyTo throws if the value would spill past the allotted payload, so it must fit
                 // the length given at construction.
-                value.CopyTo(this.DataBytes, 6 + ServicePortCommand.ExtraBytes);
+                value.CopyTo(this.DataBytes, 6 + TestPortCommands.ExtraBytes);
                 CalculateAndStoreChecksum();
             }
         }
@@ -92,7 +92,7 @@ namespace Scanalyzer.ServicePort
         public byte ConfigValueByte
         {
             // The fixed-size accessors use offset 6, while ConfigValue adds
-            // ServicePortCommand.ExtraBytes; the two agree only when that is zero.
+            // TestPortCommands.ExtraBytes; the two agree only when that is zero.
             get { return this.GetByte(6); }
             set 
             {
@@ -113,18 +113,18 @@ namespace Scanalyzer.ServicePort
 
         public int ConfigValueInt
         {
-            get { return (int)this.GetInteger(6); }
+            get { return (int)this.GetInt(6); }
             set 
             {
-                this.SetInteger(6, (uint)value);
+                this.SetInt(6, (uint)value);
                 CalculateAndStoreChecksum();
             }
         }
     }
 
-    public class ReadConfig : ServicePortCommand
+    public class ReadConfig : TestPortCommands
     {
-        public ReadConfig(ServicePortCommand servicePortCommand)
+        public ReadConfig(TestPortCommands servicePortCommand)
             : base((ScannerMessage)servicePortCommand)
         {
         }
@@ -146,7 +146,7 @@ namespace Scanalyzer.ServicePort
         }
     }
 
-    public class CopyCurrentToUser : ServicePortCommand
+    public class CopyCurrentToUser : TestPortCommands
     {
         public CopyCurrentToUser()
             : base((ushort)0x12, 0)
@@ -154,7 +154,7 @@ namespace Scanalyzer.ServicePort
         }
     }
 
-    public class CopyCurrentToFactory : ServicePortCommand
+    public class CopyCurrentToFactory : TestPortCommands
     {
         public CopyCurrentToFactory()
             : base((ushort)0x15, 0)
@@ -162,7 +162,7 @@ namespace Scanalyzer.ServicePort
         }
     }
 
-    public class ResetScanner : ServicePortCommand
+    public class ResetScanner : TestPortCommands
     {
         public ResetScanner()
             : base((ushort)0x1A, 0)
@@ -170,7 +170,7 @@ namespace Scanalyzer.ServicePort
         }
     }
 
-    public class GetStatus : ServicePortCommand
+    public class GetStatus : TestPortCommands
     {
         public GetStatus()
             : base((ushort)0x20, 0)
@@ -178,15 +178,15 @@ namespace Scanalyzer.ServicePort
         }
     }
 
-    public class EnterBoatloaderMode : ServicePortCommand
+    public class EnterBoatLoaderMode : TestPortCommands
     {
-        public EnterBoatloaderMode()
+        public EnterBoatLoaderMode()
             : base((ushort)0x47, 0)
         {
         }
     }
 
-    public class ReadVersionShort : ServicePortCommand
+    public class ReadVersionShort : TestPortCommands
     {
         public ReadVersionShort()
             : base((ushort)0x1B, 0)
@@ -194,7 +194,7 @@ namespace Scanalyzer.ServicePort
         }
     }
 
-    public class ReadVersion : ServicePortCommand
+    public class ReadVersion : TestPortCommands
     {
         public ReadVersion()
             : base((ushort)0x11B, 0)
@@ -202,7 +202,7 @@ namespace Scanalyzer.ServicePort
         }
     }
 
-    public class ClearConfigurationArea : ServicePortCommand
+    public class ClearConfigurationArea : TestPortCommands
     {
         public ClearConfigurationArea() :
             base((ushort)0x18, 1)
@@ -243,7 +243,7 @@ namespace Scanalyzer.ServicePort
         }
     }
 
-    public class ReadMemory : ServicePortCommand
+    public class ReadMemory : TestPortCommands
     {
         public ReadMemory(uint address, byte length)
             : base((ushort)0x132, 6)
@@ -259,11 +259,11 @@ namespace Scanalyzer.ServicePort
         {
             get
             {
-                return this.GetInteger(4);
+                return this.GetInt(4);
             }
             set
             {
-                this.SetInteger(4, value);
+                this.SetInt(4, value);
                 CalculateAndStoreChecksum();
             }
         }
@@ -294,7 +294,7 @@ namespace Scanalyzer.ServicePort
         }
     }
 
-    public class WriteMemory : ServicePortCommand
+    public class WriteMemory : TestPortCommands
     {
         /// <summary>
         /// These constructors size the payload as 4 address bytes plus the data but never write
@@ -324,11 +324,11 @@ namespace Scanalyzer.ServicePort
         {
             get
             {
-                return this.GetInteger(4);
+                return this.GetInt(4);
             }
             set
             {
-                this.SetInteger(4, value);
+                this.SetInt(4, value);
                 CalculateAndStoreChecksum();
             }
         }
@@ -363,11 +363,11 @@ namespace Scanalyzer.ServicePort
         {
             get
             {
-                return (int)this.GetInteger(8);
+                return (int)this.GetInt(8);
             }
             set
             {
-                this.SetInteger(8, (uint)value);
+                this.SetInt(8, (uint)value);
                 CalculateAndStoreChecksum();
             }
         }
@@ -393,7 +393,7 @@ namespace Scanalyzer.ServicePort
         }
     }
 
-    public class GetHWID : ServicePortCommand
+    public class GetHWID : TestPortCommands
     {
         public GetHWID()
             : base((ushort)0x240, 1)
@@ -416,7 +416,7 @@ namespace Scanalyzer.ServicePort
         }
     }
 
-    public class ReadInterfaceAndBlockInformation : ServicePortCommand
+    public class ReadInterfaceAndBlockInformation : TestPortCommands
     {
         public ReadInterfaceAndBlockInformation()
             : base((ushort)0x346, 0)
@@ -424,7 +424,7 @@ namespace Scanalyzer.ServicePort
         }
     }
 
-    public class ReadValidIFTypesAndConfigBlocks : ServicePortCommand
+    public class ReadValidIFTypesAndConfigBlocks : TestPortCommands
     {
         public ReadValidIFTypesAndConfigBlocks() :
             base((ushort)0x242, 0)
@@ -432,7 +432,7 @@ namespace Scanalyzer.ServicePort
         }
     }
 
-    public class ReadFirstConfigBlock : ServicePortCommand
+    public class ReadFirstConfigBlock : TestPortCommands
     {
         public ReadFirstConfigBlock() :
             base((ushort)0x146, 0)
@@ -440,7 +440,7 @@ namespace Scanalyzer.ServicePort
         }
     }
 
-    public class ReadSuccessiveConfigBlock : ServicePortCommand
+    public class ReadSuccessiveConfigBlock : TestPortCommands
     {
         public ReadSuccessiveConfigBlock() :
             base((ushort)0x246, 0)
@@ -448,7 +448,7 @@ namespace Scanalyzer.ServicePort
         }
     }
 
-    public class WriteConfigurationBlock : ServicePortCommand
+    public class WriteConfigurationBlock : TestPortCommands
     {
         public WriteConfigurationBlock(List<byte> record) :
             base((ushort)0x45, record.Count)
@@ -494,7 +494,7 @@ namespace Scanalyzer.ServicePort
     }
 
     #region S37 Download and Boatloader commands
-    public class MosaicS37Record : ServicePortCommand
+    public class MosaicS37Record : TestPortCommands
     {
         public MosaicS37Record(byte[] record)
             : base((ushort)0x600, record.Length + 1)
@@ -509,7 +509,7 @@ namespace Scanalyzer.ServicePort
     #endregion
 
     #region Mosaic Configuration Commands
-    public class MosaicConfigTouch : ServicePortCommand
+    public class MosaicConfigTouch : TestPortCommands
     {
         public MosaicConfigTouch() :
             base(new byte[] { 0, 8 })
@@ -520,7 +520,7 @@ namespace Scanalyzer.ServicePort
     #endregion
 
     #region Mosaic/Bodhi/Sbug Board information
-    public class ReadSerial : ServicePortCommand
+    public class ReadSerial : TestPortCommands
     {
         public ReadSerial() :
             base(new byte[] { 0x02, 0x40, 0x02 })
@@ -529,7 +529,7 @@ namespace Scanalyzer.ServicePort
         }
     }
 
-    public class ReadModel : ServicePortCommand
+    public class ReadModel : TestPortCommands
     {
         public ReadModel() :
             base(new byte[] { 0x02, 0x40, 0x04 })
@@ -538,7 +538,7 @@ namespace Scanalyzer.ServicePort
         }
     }
 
-    public class ReadBoardSerial : ServicePortCommand
+    public class ReadBoardSerial : TestPortCommands
     {
         public ReadBoardSerial() :
             base(new byte[] { 0x02, 0x40, 0x06 })
@@ -549,7 +549,7 @@ namespace Scanalyzer.ServicePort
 
     #endregion
 
-    public class GetEventLog : ServicePortCommand
+    public class GetEventLog : TestPortCommands
     {
         public GetEventLog(byte eventLog)
             : base(new byte[] { 0x00, 0x2C, eventLog })
@@ -558,7 +558,7 @@ namespace Scanalyzer.ServicePort
         }
     }
 
-    public class GetEnhancedStatsLog : ServicePortCommand
+    public class GetEnhancedStatsLog : TestPortCommands
     {
         public GetEnhancedStatsLog()
             : base(new byte[] { 0x01, 0x31, 0x00 })
@@ -571,7 +571,7 @@ namespace Scanalyzer.ServicePort
         }
     }
 
-    public class GetEnhancedEventLog : ServicePortCommand
+    public class GetEnhancedEventLog : TestPortCommands
     {
         public GetEnhancedEventLog(byte eventLog)
             : base(new byte[] { 0x02, 0x2C, eventLog })
@@ -579,7 +579,7 @@ namespace Scanalyzer.ServicePort
         }
     }
 
-    public class GetStatistics : ServicePortCommand
+    public class GetStatistics : TestPortCommands
     {
         public GetStatistics(byte stat)
             : base(new byte[] { 0x00, 0x31, stat })
@@ -587,7 +587,7 @@ namespace Scanalyzer.ServicePort
         }
     }
 
-    public class SetSoftwareFeatureSet : ServicePortCommand
+    public class SetSoftwareFeatureSet : TestPortCommands
     {
         public SetSoftwareFeatureSet(ushort featureSetMask)
             : base(new byte[] { 0x02, 0x70, 0x00, (byte)(featureSetMask >> 8 & 0xFF), (byte)(featureSetMask & 0xFF) })
@@ -595,7 +595,7 @@ namespace Scanalyzer.ServicePort
         }
     }
 
-    public class ReadSoftwareFeatureSet : ServicePortCommand
+    public class ReadSoftwareFeatureSet : TestPortCommands
     {
         public ReadSoftwareFeatureSet()
             : base(new byte[] { 0x02, 0x70, 0x01 })
@@ -603,7 +603,7 @@ namespace Scanalyzer.ServicePort
         }
     }
 
-    public class ClearFeatureSet : ServicePortCommand
+    public class ClearFeatureSet : TestPortCommands
     {
         public ClearFeatureSet(ushort featureSetMask)
             : base(new byte[] { 0x02, 0x70, 0x02, (byte)(featureSetMask >> 8 & 0xFF), (byte)(featureSetMask & 0xFF) })
@@ -611,7 +611,7 @@ namespace Scanalyzer.ServicePort
         }
     }
 
-    public class GetScannerAndScaleModeAndState : ServicePortCommand
+    public class GetScannerAndScaleModeAndState : TestPortCommands
     {
         public GetScannerAndScaleModeAndState()
             : base(new byte[] { 0x00, 0x38, 0x00 })

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 
-namespace Scanalyzer.ServicePort
+namespace Scanalyzer.TestPortCommandsNameSpace
 {
     #region Non Response Responses
     public class BEL_Message : ByteMessage
@@ -66,7 +66,7 @@ namespace Scanalyzer.ServicePort
 
         public UInt32 TagItem_uint
         {
-            get { return this.GetInteger(2); }
+            get { return this.GetInt(2); }
         }
 
         public UInt64 TagItem_uint64
@@ -177,9 +177,9 @@ namespace Scanalyzer.ServicePort
         }
     }
 
-    public class ReadValidInterfaceTypesAndConfigBlocksResponse : ServicePortResponse
+    public class ReadValidIFTypesAndConfigBlocksResponse : ServicePortResponse
     {
-        public ReadValidInterfaceTypesAndConfigBlocksResponse(ByteMessage byteMessage) :
+        public ReadValidIFTypesAndConfigBlocksResponse(ByteMessage byteMessage) :
             base(byteMessage)
         {
         }

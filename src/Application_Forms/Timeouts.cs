@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+using System.Windows.Forms;
+namespace Scanalyzer.Application_Forms
+{
+    public class Timeouts : Form
+    {
+
+    }
+}

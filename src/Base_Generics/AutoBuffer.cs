@@ -1,0 +1,7 @@
+namespace Scanalyzer.Base_Generics
+{
+    public class AutoBuffer
+    {
+        public AutoBuffer(int capacity) { }
+    }
+}

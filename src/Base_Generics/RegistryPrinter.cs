@@ -1,0 +1,7 @@
+namespace Scanalyzer.Base_Generics
+{
+    public class RegistryPrinter
+    {
+        public void PrintRegistry() { }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Scanalyzer
+{
+    public class BootloaderUpdate
+    {
+        public BootloaderUpdate(bool bootloaderRecovery) { }
+    }
+}

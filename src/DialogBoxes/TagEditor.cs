@@ -1,0 +1,8 @@
+using System.Windows.Forms;
+namespace Scanalyzer.DialogBoxes
+{
+    public class TagEditor : UserControl
+    {
+        public Button TagCancelButton = new Button();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Scanalyzer
+{
+    public static class Program
+    {
+        [System.STAThread]
+        static void Main() { }
+        public static void SendErrorReport() { }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Scanalyzer
+{
+    public class UpdateAttachedScanner
+    {
+        public UpdateAttachedScanner(bool bootloaderRecovery) { }
+    }
+}
