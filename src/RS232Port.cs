@@ -3,6 +3,7 @@ namespace Scanalyzer
 {
     public class RS232Port : IDisposable
     {
+        public RS232Port(string portName) { }
         public bool DTR { set { } }
         public bool RTS { set { } }
         public int PassBaud { set { } }

@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Scanalyzer.Tests
+{
+    /// <summary>
+    /// What the tests share: a fresh settings store that points at the sample database, and a
+    /// way to answer the modal windows (message boxes, dialogs) that the program opens.
+    /// </summary>
+    public static class TestSupport
+    {
+        public static string RepoRoot
+        {
+            get
+            {
+                string dir = Path.GetDirectoryName(typeof(TestSupport).Assembly.Location);
+                while (!File.Exists(Path.Combine(dir, "src", "Scanalyzer.csproj")))
+                {
+                    dir = Path.GetDirectoryName(dir);
+                }
+                return dir;
+            }
+        }
+
+        public static string SampleCez
+        {
+            get { return Path.Combine(Path.GetDirectoryName(typeof(MasterMDI).Assembly.Location), "Sample.CEZ"); }
+        }
+
+        /// <summary>
+        /// Clears every setting and points the database setting at the sample database.
+        /// </summary>
+        public static void ResetSettings()
+        {
+            Registry.CurrentUser.DeleteSubKeyTree(DataSaver.RootPath, false);
+            using (DataSaver d = new DataSaver("FileBase"))
+            {
+                d.SetString("CEZ", SampleCez);
+            }
+        }
+
+        /// <summary>
+        /// Runs the action while every modal window that opens is handed to answer, which returns
+        /// the text of the button to press (null closes the window). Returns "caption: text" of
+        /// each message box seen, in order.
+        /// </summary>
+        public static List<string> Answering(Func<Form, string> answer, Action action)
+        {
+            List<string> seen = new List<string>();
+            HashSet<Form> answered = new HashSet<Form>();
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                {
+                    if (!f.Modal || !f.Visible || answered.Contains(f))
+                    {
+                        continue;
+                    }
+                    answered.Add(f);
+                    FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                    if (text != null)
+                    {
+                        seen.Add(f.Text + ": " + text.GetValue(f));
+                    }
+                    string press = answer(f);
+                    Button button = AllControls(f).OfType<Button>().FirstOrDefault(b => press != null && b.Text.Replace("&", "") == press);
+                    if (button != null)
+                    {
+                        button.PerformClick();
+                    }
+                    else if (press == null)
+                    {
+                        f.Close();
+                    }
+                }
+            };
+            timer.Start();
+            try
+            {
+                action();
+                Application.DoEvents();
+            }
+            finally
+            {
+                timer.Stop();
+                timer.Dispose();
+            }
+            return seen;
+        }
+
+        public static IEnumerable<Control> AllControls(Control parent)
+        {
+            foreach (Control c in parent.Controls)
+            {
+                yield return c;
+                foreach (Control inner in AllControls(c))
+                {
+                    yield return inner;
+                }
+            }
+        }
+    }
+}
