@@ -21,7 +21,7 @@ namespace Scanalyzer.Tests
         {
             get
             {
-                string dir = Path.GetDirectoryName(typeof(TestSupport).Assembly.Location);
+                string dir = Path.GetDirectoryName(new Uri(typeof(TestSupport).Assembly.CodeBase).LocalPath);
                 while (!File.Exists(Path.Combine(dir, "src", "Scanalyzer.csproj")))
                 {
                     dir = Path.GetDirectoryName(dir);
@@ -32,7 +32,7 @@ namespace Scanalyzer.Tests
 
         public static string SampleCez
         {
-            get { return Path.Combine(Path.GetDirectoryName(typeof(MasterMDI).Assembly.Location), "Sample.CEZ"); }
+            get { return Path.Combine(Path.GetDirectoryName(new Uri(typeof(MasterMDI).Assembly.CodeBase).LocalPath), "Sample.CEZ"); }
         }
 
         /// <summary>
