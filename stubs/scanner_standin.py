@@ -1,0 +1,343 @@
+#!/usr/bin/env python3
+"""Scanner stand-in: a test aid, not part of the program.
+
+There is no scanner on a test machine, so this program takes its place. It makes a pseudo-terminal
+pair, links the program's end where SerialPort.GetPortNames() lists it (default /dev/ttyUSB9, so it
+needs root), and answers the service-port protocol (design/PROTOCOL.md section 5) from state it keeps:
+the version reply of the model in the sample database, the current interface, the configuration of
+every interface (active, user and factory copies, read and written tag by tag or in blocks), feature
+set, event logs, statistics, serial, model and board serial, and resets.
+
+What it shares with the program is read from the program's own files: the six strTPCmd action codes
+(src/ServicePort/TestPortCommands.cs), the ReadVersion layout (src/ServicePort/ReadVersionResponse.cs),
+and the interfaces, tags and defaults of the master settings XML (src/Database/<folder>/<release>.xml).
+Frames: commands 01 L OP OP payload CS (L counts the bytes after it) or 81 00 00 L16 OP OP payload CS;
+replies 02 L data CS or 82 00 00 L16 data CS; the checksum makes the byte sum of a frame zero.
+Configuration blocks (ReadFirstConfigBlock / ReadSuccessiveConfigBlock) carry the tags of the current
+interface as records [tag16][length8][value], split into parts of at most 64 bytes; a single ACK
+follows the last part.
+
+Start:  python3 stubs/scanner_standin.py [--link /dev/ttyUSB9] [--state FILE] [--silent]
+It prints "ready <link>" when the port can be opened and runs until SIGTERM or Ctrl-C, which remove the
+link. --state names a file rewritten after every change, one "key=value" per line (interface, resets,
+featureset, active.<interface>.<tag>, user..., factory...). --silent reads but never answers.
+Mono cannot open a pty without stubs/ptyshim.c: run the program with LD_PRELOAD=stubs/libptyshim.so
+(the stand-in builds that library with gcc when it is missing).
+"""
+import argparse
+import glob
+import os
+import re
+import select
+import signal
+import subprocess
+import sys
+import time
+import tty
+import xml.etree.ElementTree as ET
+
+HERE = os.path.dirname(os.path.abspath(__file__))
+SRC = os.path.join(HERE, '..', 'src')
+ACK, NAK = b'\x06', b'\x15'
+
+
+def checksum(data):
+    return (-sum(data)) & 0xFF
+
+
+def action_codes():
+    """The strTPCmd constants of TestPortCommands.cs, as {name: item number}."""
+    text = open(os.path.join(SRC, 'ServicePort', 'TestPortCommands.cs')).read()
+    return {name: int(value, 16) for name, value in re.findall(r'strTPCmd(\w+) = "([0-9A-Fa-f]{4})"', text)}
+
+
+def version_layout():
+    """Offsets into the reply frame of each ReadVersionResponse field, as {name: (kind, offset, size)}."""
+    text = open(os.path.join(SRC, 'ServicePort', 'ReadVersionResponse.cs')).read()
+    text = text[:text.index('class', text.index('class ReadVersionResponse') + 5)]
+    sizes = {'UInt16': 2, 'Byte': 1, 'Int': 4}
+    layout = {}
+    for name, kind, offset, size in re.findall(r'public\s+\w+\s+(\w+)\s*(?:\(\))?\s*\{[^;]*?\bGet(UInt16|String|Byte|Int)\((\d+)(?:,\s*(\d+))?\)', text):
+        layout[name] = (kind, int(offset), int(size) if size else sizes[kind])
+    return layout
+
+
+class Scanner:
+    def __init__(self, xml_path, type_code, reboot_s):
+        self.codes = action_codes()
+        self.layout = version_layout()
+        self.reboot_s = reboot_s
+        root = ET.parse(xml_path).getroot()
+        products = root.find('products').findall('product')
+        self.model = products[0].get('type')
+        mask = int(products[0].get('mask'), 16)
+        folder = os.path.dirname(xml_path)
+        evt = sorted(glob.glob(os.path.join(folder, '*.evt')))
+        self.version = {
+            'ScannerType': type_code, 'SoftwareVersionNumber': 0x3130,
+            'ApplicationCode': os.path.splitext(os.path.basename(evt[0]))[0] if evt else '',
+            'CometROMNumber': 'CR10000001', 'CPLDRevisionNumber': 1,
+            'R99VersionForMCF': os.path.splitext(os.path.basename(xml_path))[0],
+            'ScaleInterfaceHardware': 0, 'ScaleInterfaceSelected': 0xFF,
+            'CompileTimeStringAddress': 0x00100000, 'DoesScannerSupportExtendedMode': 0}
+        self.memory = {0x00100000: b'Jan 01 2024 12:00:00 ' + self.model.encode()}
+        # Interfaces: the values of tag 0001; one configuration block per interface that has a default.
+        names, self.defaults = {}, {}
+        for item in root.find('tagitems').findall('tagitem'):
+            tag = int(item.get('id'), 16)
+            if tag == 1:
+                names = {v.get('name'): int(v.text, 16) for v in item.findall('value')}
+        for item in root.find('tagitems').findall('tagitem'):
+            tag = int(item.get('id'), 16)
+            if not int(item.get('products'), 16) & mask or item.get('type') == 'Action':
+                continue
+            for d in item.findall('default'):
+                key = names[d.get('interface')] if d.get('interface') else None
+                self.defaults.setdefault(key, {})[tag] = bytes.fromhex(d.text)
+        self.interfaces = list(names.values())
+        self.blocks = [i for i in self.interfaces if i in self.defaults]
+        self.active = {i: self.default_block(i) for i in self.blocks}
+        self.user = {i: dict(b) for i, b in self.active.items()}
+        self.factory = {i: dict(b) for i, b in self.active.items()}
+        self.current = self.blocks[0]
+        self.extended = False
+        self.changed = False
+        self.resets = 0
+        self.featureset = 0
+        self.block_parts = []
+        self.events = [bytes([1, 2, 3]) + (0x100 + n).to_bytes(4, 'big') + (n).to_bytes(4, 'big') + (100 + n).to_bytes(2, 'big') + bytes([1]) for n in range(3)]
+        self.event_texts = ['Power up', 'Configuration changed']
+        self.stats = {n: 1000 + n for n in range(256)}
+        self.stat_texts = ['Scans per hour', 'Labels read']
+        self.serial, self.board_serial = 'SN00012345', 'BS00067890'
+
+    def default_block(self, interface):
+        block = dict(self.defaults.get(None, {}))
+        block.update(self.defaults[interface])
+        block[1] = interface.to_bytes(2, 'big')
+        return block
+
+    def block_of(self, interface):
+        return self.blocks.index(interface) + 1 if interface in self.blocks else 0
+
+    def reply(self, data):
+        if self.extended:
+            frame = bytes([0x82, 0, 0]) + (len(data) + 1).to_bytes(2, 'big') + data
+        else:
+            frame = bytes([0x02, len(data) + 1]) + data
+        return frame + bytes([checksum(frame)])
+
+    def version_data(self):
+        end = max(off + size for _, off, size in self.layout.values())
+        data = bytearray(end - 2)
+        for name, (kind, off, size) in self.layout.items():
+            value = self.version[name]
+            if kind == 'String':
+                data[off - 2:off - 2 + size] = value.ljust(size).encode()[:size]
+            else:
+                data[off - 2:off - 2 + size] = value.to_bytes(size, 'big')
+        return bytes(data)
+
+    def read_memory(self, address, length):
+        out = bytearray(b'\xff' * length)
+        for start, image in self.memory.items():
+            for i in range(length):
+                if 0 <= address + i - start < len(image):
+                    out[i] = image[address + i - start]
+        return bytes(out)
+
+    def handle(self, op, body):
+        """Answer one command; returns the reply bytes."""
+        cur = self.active.get(self.current, {})
+        if op == 0x011B:
+            return self.reply(self.version_data())
+        if op == 0x0009 and len(body) == 1:
+            answer = ACK
+            self.extended = body[0] == 1
+            return answer
+        if op == 0x0011 and len(body) == 2:
+            item = int.from_bytes(body, 'big')
+            if item == 1:
+                return self.reply(self.current.to_bytes(2, 'big'))
+            return self.reply(cur[item]) if item in cur else NAK
+        if op == 0x0010 and len(body) >= 2:
+            item, value = int.from_bytes(body[:2], 'big'), bytes(body[2:])
+            return self.write_config(item, value)
+        if op in (0x0012, 0x0015):
+            (self.user if op == 0x0012 else self.factory)[self.current] = dict(cur)
+            return ACK
+        if op == 0x0018 and len(body) == 1:
+            self.active[self.current] = self.default_block(self.current)
+            for copy in ([self.user] if body[0] == 1 else [self.factory] if body[0] == 2 else []):
+                copy[self.current] = self.default_block(self.current)
+            return ACK
+        if op == 0x001A:
+            self.resets += 1
+            return ACK
+        if op == 0x0008:
+            return self.reply(b'S' if self.changed else b'f')
+        if op == 0x0132 and len(body) == 6:
+            return self.reply(self.read_memory(int.from_bytes(body[:4], 'big'), body[5]))
+        if op == 0x0240 and len(body) == 1 and body[0] in (2, 4, 6):
+            return self.reply({2: self.serial, 4: self.model, 6: self.board_serial}[body[0]].ljust(10).encode())
+        if op == 0x0346:
+            return self.reply(b''.join(i.to_bytes(2, 'big') + b'\x01' for i in self.interfaces))
+        if op == 0x0242:
+            return self.reply(b''.join(bytes([i, self.block_of(i)]) for i in self.interfaces))
+        if op == 0x0146:
+            data = b''.join(t.to_bytes(2, 'big') + bytes([len(v)]) + v for t, v in sorted(cur.items()))
+            self.block_parts = [data[i:i + 64] for i in range(0, len(data), 64)]
+        if op in (0x0146, 0x0246):
+            return self.reply(op.to_bytes(2, 'big') + self.block_parts.pop(0)) if self.block_parts else ACK
+        if op == 0x002C and len(body) == 1:
+            return self.reply(self.events[body[0]] if body[0] < len(self.events) else b'')
+        if op == 0x022C and len(body) == 1:
+            return self.reply(b'\x01' + self.event_texts[body[0]].encode() if body[0] < len(self.event_texts) else b'\x00')
+        if op == 0x0031 and len(body) == 1:
+            return self.reply(self.stats[body[0]].to_bytes(4, 'big'))
+        if op == 0x0131 and body[:1] == b'\x00':
+            return self.reply(b'\x01' + len(self.stat_texts).to_bytes(4, 'big') + b'Enhanced statistics')
+        if op == 0x0131 and len(body) == 3:
+            n = int.from_bytes(body[1:], 'big')
+            return self.reply(b'\x01' + self.stat_texts[n].encode() if n < len(self.stat_texts) else b'\x00')
+        if op == 0x0270 and body[:1] == b'\x01':
+            return self.reply(self.featureset.to_bytes(2, 'big') + b'\x00\x00')
+        if op == 0x0270 and len(body) == 3:
+            mask = int.from_bytes(body[1:], 'big')
+            self.featureset = self.featureset | mask if body[0] == 0 else self.featureset & ~mask
+            return ACK
+        return NAK
+
+    def write_config(self, item, value):
+        codes = self.codes
+        interface = int.from_bytes(value, 'big') if value else 0
+        if item == 1 or item == codes['ChangeInterfaceWithoutRestore']:
+            if interface not in self.interfaces:
+                return NAK
+            self.current = interface
+        elif item == codes['RestoreInterfaceFromMaster'] and interface in self.blocks:
+            self.current = interface
+            self.active[interface] = self.default_block(interface)
+        elif item == codes['RestoreInterfaceFromFactory'] and interface in self.blocks:
+            self.current = interface
+            self.active[interface] = dict(self.factory[interface])
+        elif item in (codes['CommitInterfaceToUser'], codes['CommitInterfaceToFactory'], codes['CommitInterfaceToBothUserAndFactory']):
+            if item != codes['CommitInterfaceToFactory']:
+                self.user[self.current] = dict(self.active[self.current])
+            if item != codes['CommitInterfaceToUser']:
+                self.factory[self.current] = dict(self.active[self.current])
+        elif item == 0x7FF8 and len(value) >= 4:
+            address = 0x400C0000 + int.from_bytes(value[:2], 'big')
+            image = bytearray(self.read_memory(0x400C0000, max(address - 0x400C0000 + len(value) - 4, 0)))
+            image[address - 0x400C0000:] = value[4:]
+            self.memory[0x400C0000] = bytes(image)
+        elif self.current in self.active:
+            self.active[self.current][item] = value
+        else:
+            return NAK
+        self.changed = True
+        return ACK
+
+    def reset(self):
+        """What the scanner does after it has acknowledged ResetScanner."""
+        self.extended = False
+        self.active = {i: dict(b) for i, b in self.user.items()}
+
+    def state(self):
+        lines = ['model=%s' % self.model, 'interface=%04X' % self.current, 'resets=%d' % self.resets,
+                 'featureset=%04X' % self.featureset, 'extended=%d' % self.extended]
+        for name, copy in (('active', self.active), ('user', self.user), ('factory', self.factory)):
+            for i, block in sorted(copy.items()):
+                lines += ['%s.%04X.%04X=%s' % (name, i, t, v.hex().upper()) for t, v in sorted(block.items())]
+        return '\n'.join(lines) + '\n'
+
+
+def frames(buf):
+    """Split complete command frames off the front of buf; yields (op, body) or None for a bad frame."""
+    while buf:
+        if buf[0] == 0x81:
+            if len(buf) < 5:
+                return
+            total = 5 + int.from_bytes(buf[3:5], 'big')
+            start = 5
+        elif buf[0] == 0x01:
+            if len(buf) < 2:
+                return
+            total = 2 + buf[1]
+            start = 2
+        else:
+            del buf[0]
+            yield None
+            continue
+        if len(buf) < total:
+            return
+        frame = bytes(buf[:total])
+        del buf[:total]
+        if sum(frame) & 0xFF or total < start + 3:
+            yield None
+        else:
+            yield int.from_bytes(frame[start:start + 2], 'big'), frame[start + 2:-1]
+
+
+def build_shim():
+    lib, src = os.path.join(HERE, 'libptyshim.so'), os.path.join(HERE, 'ptyshim.c')
+    if not os.path.exists(lib) or os.path.getmtime(lib) < os.path.getmtime(src):
+        subprocess.check_call(['gcc', '-shared', '-fPIC', '-O2', '-o', lib, src, '-ldl'])
+
+
+def main():
+    parser = argparse.ArgumentParser(description='Scanner stand-in on a pseudo-terminal.')
+    parser.add_argument('--link', default='/dev/ttyUSB9')
+    parser.add_argument('--xml', default=os.path.join(SRC, 'Database', 'MglFxdLaser', '830001.xml'))
+    parser.add_argument('--type-code', type=int, default=42, help='ScannerType code of the model (42 = 8300)')
+    parser.add_argument('--state')
+    parser.add_argument('--silent', action='store_true')
+    parser.add_argument('--reboot-ms', type=int, default=1000)
+    args = parser.parse_args()
+
+    build_shim()
+    scanner = Scanner(args.xml, args.type_code, args.reboot_ms / 1000.0)
+    master, slave = os.openpty()
+    tty.setraw(slave)
+    if os.path.islink(args.link):
+        os.unlink(args.link)
+    os.symlink(os.ttyname(slave), args.link)
+
+    def stop(*_):
+        if os.path.islink(args.link) and os.readlink(args.link) == os.ttyname(slave):
+            os.unlink(args.link)
+        sys.exit(0)
+    signal.signal(signal.SIGTERM, stop)
+    signal.signal(signal.SIGINT, stop)
+
+    def save():
+        if args.state:
+            with open(args.state + '.tmp', 'w') as f:
+                f.write(scanner.state())
+            os.replace(args.state + '.tmp', args.state)
+    save()
+    print('ready', args.link, flush=True)
+
+    buf = bytearray()
+    rebooting_until = 0
+    while True:
+        select.select([master], [], [])
+        data = os.read(master, 4096)
+        if time.time() < rebooting_until or args.silent:
+            continue
+        buf += data
+        for command in frames(buf):
+            if command is None:
+                os.write(master, NAK)
+                continue
+            answer = scanner.handle(*command)
+            os.write(master, answer)
+            if command[0] == 0x001A:
+                scanner.reset()
+                rebooting_until = time.time() + scanner.reboot_s
+                buf.clear()
+            save()
+
+
+if __name__ == '__main__':
+    main()
