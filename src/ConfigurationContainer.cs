@@ -194,10 +194,12 @@ namespace Scanalyzer
             }
 
             // Every block except the current one is copied first, and the current block is copied
-            // last. This leaves both containers back on this container's own current interface.
+            // last. This leaves both containers back on this container's own current interface,
+            // or on the last block when that interface has no block (a new container is on 0).
+            ushort own = this.current_interface;
             foreach (ushort inf in this.ConfigMaster.BlockInterfaces())
             {
-                if (inf == this.current_interface) continue;
+                if (inf == own) continue;
                 cc.CurrentInterface = inf;
                 CurrentInterface = inf;
 
@@ -209,8 +211,11 @@ namespace Scanalyzer
 
             // cc is given this container's current interface rather than its own, so cc's previous
             // interface is not restored.
-            cc.current_interface = this.current_interface;
-            this.CurrentInterface = this.current_interface;
+            if (FullConfig.ContainsKey(this.ConfigMaster.TranslateInterface(own)))
+            {
+                cc.current_interface = own;
+                this.CurrentInterface = own;
+            }
 
             foreach (ushort tagid in cc.GetTags())
             {

@@ -162,7 +162,7 @@ namespace Scanalyzer
             switch (Action)
             {
                 case TestPortCommands.strTPCmdChangeInterfaceWithoutRestore:
-                case TestPortCommands.strTPCmdCommitInterfaceToFactory:
+                case TestPortCommands.strTPCmdRestoreInterfaceFromFactory:
                 case TestPortCommands.strTPCmdRestoreInterfaceFromMaster:
                     targetInterface = SupportFunctions.HexStringToByte(bytes);
                     // The interface becomes current only if TranslateInterface gives a non-zero
@@ -186,8 +186,8 @@ namespace Scanalyzer
                     }
                     this.FileConfig[this.FileConfig.CurrentInterface] = new TagContainer((ushort)1, interfaceData);
 
-                    // This branch can only be reached by the three cases above, and
-                    // strTPCmdCommitInterfaceToBothUserAndFactory is not one of them.
+                    // This branch is reached only by the three interface switches above, never by a
+                    // commit, so the two commit tests below never match and the file is marked User.
                     if (Action.CompareTo(TestPortCommands.strTPCmdCommitInterfaceToBothUserAndFactory) == 0)
                     {
                         this.FileConfig.Factory = true;
@@ -232,7 +232,7 @@ namespace Scanalyzer
                     }
                     break;
                 case TestPortCommands.strTPCmdCommitInterfaceToUser:
-                case TestPortCommands.strTPCmdRestoreInterfaceFromFactory:
+                case TestPortCommands.strTPCmdCommitInterfaceToFactory:
                 case TestPortCommands.strTPCmdCommitInterfaceToBothUserAndFactory:
                     break;
                 default:
