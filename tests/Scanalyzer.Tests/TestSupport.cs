@@ -32,7 +32,7 @@ namespace Scanalyzer.Tests
 
         public static string SampleCez
         {
-            get { return Path.Combine(Path.GetDirectoryName(typeof(MasterMDI).Assembly.Location), "Sample.CEZ"); }
+            get { return Path.Combine(Path.GetDirectoryName(new Uri(typeof(MasterMDI).Assembly.CodeBase).LocalPath), "Sample.CEZ"); }
         }
 
         /// <summary>

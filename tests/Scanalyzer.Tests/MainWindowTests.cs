@@ -1,0 +1,166 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Scanalyzer.Application_Forms;
+using Scanalyzer.Base_Generics;
+using Xunit;
+
+namespace Scanalyzer.Tests
+{
+    /// <summary>
+    /// The main window's own jobs, driven through its menus as the user drives them.
+    /// </summary>
+    public class MainWindowTests
+    {
+        private static void WithMainWindow(Action<MasterMDI> body)
+        {
+            TestSupport.ResetSettings();
+            MasterMDI mdi = new MasterMDI();
+            try
+            {
+                mdi.Show();
+                Application.DoEvents();
+                body(mdi);
+            }
+            finally
+            {
+                mdi.Dispose();
+            }
+        }
+
+        private static ToolStripMenuItem Item(MasterMDI mdi, string name)
+        {
+            return Items(mdi.Controls.OfType<MenuStrip>().Single().Items).Single(i => i.Name == name);
+        }
+
+        private static IEnumerable<ToolStripMenuItem> Items(ToolStripItemCollection items)
+        {
+            foreach (ToolStripMenuItem item in items.OfType<ToolStripMenuItem>())
+            {
+                yield return item;
+                foreach (ToolStripMenuItem inner in Items(item.DropDownItems))
+                {
+                    yield return inner;
+                }
+            }
+        }
+
+        private static string StatusText(MasterMDI mdi)
+        {
+            return string.Join("|", mdi.Controls.OfType<StatusStrip>().SelectMany(s => s.Items.Cast<ToolStripItem>()).Select(i => i.Text));
+        }
+
+        private static T Find<T>(Control parent, string name) where T : Control
+        {
+            return (T)parent.Controls.Find(name, true).Single();
+        }
+
+        [Fact]
+        public void StartUpShowsMainWindowWithQuickManager()
+        {
+            WithMainWindow(mdi =>
+            {
+                QuickManager qm = mdi.GetQuickManagerHandle();
+                Assert.Same(qm, mdi.MdiChildren.Single());
+                Assert.True(qm.Visible);
+                Assert.Equal("Connect To &Scanner", Item(mdi, "connectToScannerToolStripMenuItem").Text);
+                Assert.False(Item(mdi, "commandConsoleToolStripMenuItem").Available);
+                Assert.False(Item(mdi, "ConfigurationManagerToolStripMenuItem").Available);
+                Assert.Equal(new[] { "Connect To Scanner" },
+                    TestSupport.AllControls(qm).OfType<Button>().Where(b => b.Visible).Select(b => b.Text));
+                Assert.Contains("Not Connected.", StatusText(mdi));
+            });
+        }
+
+        [Fact]
+        public void ConfigurationKeepsAdvancedUserDebugModeAndPaths()
+        {
+            WithMainWindow(mdi =>
+            {
+                bool debugShown = false;
+                string cezShown = null;
+                List<string> seen = TestSupport.Answering(f =>
+                {
+                    if (!(f is ScanalyzerConfiguration))
+                    {
+                        return "No";
+                    }
+                    SecurityHandler.userHasSecureStatus = true;
+                    Find<CheckBox>(f, "AdvancedUser").Checked = true;
+                    debugShown = Find<CheckBox>(f, "DebugMode").Visible;
+                    cezShown = Find<TextBox>(f, "CEZFileText").Text;
+                    Find<CheckBox>(f, "DebugMode").Checked = true;
+                    // OK asks about a restart: pressed after this answer, so that box is answered too.
+                    f.BeginInvoke(new Action(Find<Button>(f, "OK_Button").PerformClick));
+                    return "";
+                }, () => Item(mdi, "configurationToolStripMenuItem").PerformClick());
+                SecurityHandler.userHasSecureStatus = false;
+
+                Assert.True(debugShown);
+                Assert.Equal(TestSupport.SampleCez, cezShown);
+                Assert.Contains(seen, s => s.Contains("Would you like to restart Scanalyzer now?"));
+                Assert.True(MasterMDI.AdvancedUser);
+                using (DataSaver d = new DataSaver())
+                {
+                    Assert.Equal(1, d.GetInt("EnableDebugMode", 0));
+                }
+                using (DataSaver d = new DataSaver("FileBase"))
+                {
+                    Assert.Equal(TestSupport.SampleCez, d.GetString("CEZ", ""));
+                }
+            });
+        }
+
+        [Fact]
+        public void SetComPortKeepsThePortAndCtrlPStepsToTheNext()
+        {
+            WithMainWindow(mdi =>
+            {
+                List<string> ports = ComPortDialog.ValidComPorts;
+                string chosen = ports.Count > 0 ? ports[ports.Count - 1] : "/dev/ttyUSB7";
+                TestSupport.Answering(f =>
+                {
+                    f.Controls.OfType<ComboBox>().Single().Text = chosen;
+                    return "OK";
+                }, () => Item(mdi, "setComPortToolStripMenuItem").PerformClick());
+                Assert.Equal(chosen, new ComPortDialog().ComNumber);
+                Assert.Contains("Using Com Port: " + chosen + " ", StatusText(mdi));
+
+                // The last port wraps round to the first; with no ports the choice stays.
+                object[] args = { new Message(), Keys.Control | Keys.P };
+                Assert.True((bool)typeof(MasterMDI).GetMethod("ProcessCmdKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(mdi, args));
+                string next = ports.Count > 0 ? ports[0] : chosen;
+                Assert.Equal(next, new ComPortDialog().ComNumber);
+                Assert.Contains("Using Com Port: " + next + " ", StatusText(mdi));
+            });
+        }
+
+        [Fact]
+        public void AboutShowsVersionDatabaseSizeAndYear()
+        {
+            WithMainWindow(mdi =>
+            {
+                List<string> seen = TestSupport.Answering(f => "OK",
+                    () => Item(mdi, "versionToolStripMenuItem_AboutScanalyzer").PerformClick());
+                string about = seen.Single();
+                Assert.StartsWith("About Scanalyzer: Version: 1.0.0", about);
+                Assert.Contains("Database Version: " + new FileInfo(TestSupport.SampleCez).Length + "\n", about);
+                Assert.Contains("© " + DateTime.Now.Year + " Velrara", about);
+            });
+        }
+
+        [Fact]
+        public void ExitClosesTheMainWindow()
+        {
+            WithMainWindow(mdi =>
+            {
+                Item(mdi, "exitToolStripMenuItem").PerformClick();
+                Application.DoEvents();
+                Assert.True(mdi.IsDisposed);
+            });
+        }
+    }
+}
