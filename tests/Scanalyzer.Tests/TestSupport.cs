@@ -21,7 +21,7 @@ namespace Scanalyzer.Tests
         {
             get
             {
-                string dir = Path.GetDirectoryName(typeof(TestSupport).Assembly.Location);
+                string dir = Path.GetDirectoryName(new Uri(typeof(TestSupport).Assembly.CodeBase).LocalPath);
                 while (!File.Exists(Path.Combine(dir, "src", "Scanalyzer.csproj")))
                 {
                     dir = Path.GetDirectoryName(dir);
