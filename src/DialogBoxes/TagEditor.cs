@@ -72,21 +72,20 @@ namespace Scanalyzer.DialogBoxes
 
         private void OK_B_Click(object sender, EventArgs e)
         {
-            // Nothing is written unless every row holds a value the tag accepts.
-            List<TagContainer> values = new List<TagContainer>();
+            // A shown value the tag refuses keeps the editor open and shows why. Rows of
+            // interfaces without the tag show no editor and are not checked.
+            if (!ValidateChildren(ValidationConstraints.Visible))
+            {
+                return;
+            }
+            // An enumeration row with no pick is left as it was.
             foreach (InterfaceValueEditor row in ValidRows)
             {
                 TagContainer tc = row.PublicTagContainer;
-                if (!Details.ValidateTagItem(tc, false, true))
+                if (Details.ValidateTagItem(tc, false, true))
                 {
-                    row.Focus();
-                    return;
+                    Config.SetInterfaceTagItem(row.Interface, tc);
                 }
-                values.Add(tc);
-            }
-            for (int i = 0; i < values.Count; i++)
-            {
-                Config.SetInterfaceTagItem(ValidRows[i].Interface, values[i]);
             }
             DialogResult = DialogResult.OK;
         }
