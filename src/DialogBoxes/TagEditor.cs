@@ -141,6 +141,9 @@ namespace Scanalyzer.DialogBoxes
             this.Controls.Add(this.RowPanel);
             this.Controls.Add(this.OK_B);
             this.Controls.Add(this.Cancel_B);
+            // The rows' buttons are 20 pixels high; under Mono their text shows only in a font
+            // this small.
+            this.Font = new Font("Microsoft Sans Serif", 7F);
             this.FormBorderStyle = FormBorderStyle.FixedDialog;
             this.MaximizeBox = false;
             this.MinimizeBox = false;

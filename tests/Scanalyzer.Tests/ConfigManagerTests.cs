@@ -56,9 +56,23 @@ namespace Scanalyzer.Tests
             return f.Text == "No Scanner Detected" ? "Yes" : "OK";
         }
 
+        /// <summary>
+        /// A settings store for an advanced user, the main window, and off-line mode entered
+        /// through the Quick Manager's button.
+        /// </summary>
+        private static MasterMDI StartOffLine()
+        {
+            TestSupport.ResetSettings();
+            MasterMDI.AdvancedUser = true;
+            MasterMDI mdi = new MasterMDI();
+            mdi.Show();
+            OpenOffLine(mdi);
+            return mdi;
+        }
+
         private static ConfigManager OpenOffLine(MasterMDI mdi)
         {
-            TestSupport.Answering(OffLine, () => mdi.manageConfigurationToolStripMenuItem_Click(null, null));
+            TestSupport.Answering(OffLine, () => ButtonOf(mdi.GetQuickManagerHandle(), "Configuration Manager").PerformClick());
             return mdi.GetConfigManager;
         }
 
@@ -84,13 +98,9 @@ namespace Scanalyzer.Tests
         [Fact]
         public void OffLineEditSaveReloadAndLeave()
         {
-            TestSupport.ResetSettings();
-            MasterMDI.AdvancedUser = true;
             string tex = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".tex");
-            MasterMDI mdi = new MasterMDI();
-            mdi.Show();
-
-            ConfigManager cm = OpenOffLine(mdi);
+            MasterMDI mdi = StartOffLine();
+            ConfigManager cm = mdi.GetConfigManager;
             Assert.True(MasterMDI.ScannerInOffLineMode);
             Assert.Contains("CI_BEEP_VOLUME : 5", Shown(cm));
             Assert.Contains("CI_BAUD_RATE : 9600", Shown(cm));
@@ -140,6 +150,24 @@ namespace Scanalyzer.Tests
             Assert.True(connect.Enabled);
             mdi.Close();
             File.Delete(tex);
+        }
+
+        [Fact]
+        public void ChangeInterfaceOffLine()
+        {
+            MasterMDI mdi = StartOffLine();
+            string preselected = null;
+            TestSupport.Answering(f =>
+            {
+                ListBox list = Find<ListBox>(f, "InterfaceList");
+                preselected = (string)list.SelectedItem;
+                list.SelectedItem = "USB_KBD";
+                return "OK";
+            }, () => ButtonOf(mdi.GetQuickManagerHandle(), "Change Interface").PerformClick());
+            Assert.Equal("RS232_STD", preselected);
+            Assert.Equal("USB_KBD", mdi.Scanner.GetCurrentInterface().InterfaceName);
+            mdi.GetConfigManager.Close();
+            mdi.Close();
         }
     }
 }
