@@ -548,7 +548,7 @@ namespace Scanalyzer
                     {
                         try
                         {
-                            ccHandle.CloseCommandConsoleWindow();
+                            cmHandle.Close();
                         }
                         catch
                         {
@@ -558,6 +558,7 @@ namespace Scanalyzer
 
                     disconnectAndResetClicked = true;
                     DisconnectAndReset();
+                    disconnectAndResetClicked = false;
                     LockTheMainFileMenuStrip(false);
                     QM.UnLockTheQuickManagerButtonPanel();
 

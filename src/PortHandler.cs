@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Scanalyzer.BootCommandsNameSpace;
 
 namespace Scanalyzer
@@ -47,42 +48,59 @@ namespace Scanalyzer
             }
             lock (this)
             {
-                _Port.DoSpecialOperations();
-                AddPortMessage("TX", send.DataBytes);
-                _Port.Write(send.DataBytes);
-
-                byte[] buffer = new byte[0x10000];
-                int count = 0;
-                int expected = 0;
-                DateTime end = DateTime.Now.AddMilliseconds(timeout);
-                while (expected == 0 || count < expected)
+                try
                 {
-                    int wait = (int)(end - DateTime.Now).TotalMilliseconds;
+                    _Port.DoSpecialOperations();
+                    AddPortMessage("TX", send.DataBytes);
+                    _Port.Write(send.DataBytes);
+                    return Read(send, receive, timeout);
+                }
+                catch (Exception ex) when (ex is IOException || ex is InvalidOperationException)
+                {
+                    // The port has gone, e.g. the cable or adapter was pulled.
+                    Log.Error("Port failed during {0}", send.ToSpacedString());
+                    Log.Error(ex);
+                    return false;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Collects the reply to send, byte runs as they arrive, until it is whole.
+        /// </summary>
+        private bool Read(ByteMessage send, ByteMessage receive, int timeout)
+        {
+            byte[] buffer = new byte[0x10000];
+            int count = 0;
+            int expected = 0;
+            DateTime end = DateTime.Now.AddMilliseconds(timeout);
+            while (expected <= 0 || count < expected)
+            {
+                int wait = (int)(end - DateTime.Now).TotalMilliseconds;
+                if (count > 0 && expected < 0)
+                {
+                    wait = Math.Min(wait, InterByteGap);
+                }
+                int read = wait > 0 ? _Port.Read(buffer, count, wait) : 0;
+                if (read == 0)
+                {
                     if (count > 0 && expected < 0)
                     {
-                        wait = Math.Min(wait, InterByteGap);
+                        break;
                     }
-                    int read = wait > 0 ? _Port.Read(buffer, count, wait) : 0;
-                    if (read == 0)
+                    Log.Error("No complete reply within {0} ms to {1}; received {2} bytes.", timeout, send.ToSpacedString(), count);
+                    if (count > 0)
                     {
-                        if (count > 0 && expected < 0)
-                        {
-                            break;
-                        }
-                        Log.Error("No complete reply within {0} ms to {1}; received {2} bytes.", timeout, send.ToSpacedString(), count);
-                        if (count > 0)
-                        {
-                            AddPortMessage("RX (incomplete)", CopyOf(buffer, count));
-                        }
-                        return false;
+                        AddPortMessage("RX (incomplete)", CopyOf(buffer, count));
                     }
-                    count += read;
-                    expected = ReplyLength(buffer, count, send is BootCommands);
+                    return false;
                 }
-                receive.DataBytes = CopyOf(buffer, expected > 0 ? expected : count);
-                AddPortMessage("RX", receive.DataBytes);
-                return true;
+                count += read;
+                expected = ReplyLength(buffer, count, send is BootCommands);
             }
+            receive.DataBytes = CopyOf(buffer, expected > 0 ? expected : count);
+            AddPortMessage("RX", receive.DataBytes);
+            return true;
         }
 
         /// <summary>

@@ -17,10 +17,11 @@ Configuration blocks (ReadFirstConfigBlock / ReadSuccessiveConfigBlock) carry th
 interface as records [tag16][length8][value], split into parts of at most 64 bytes; a single ACK
 follows the last part.
 
-Start:  python3 stubs/scanner_standin.py [--link /dev/ttyUSB9] [--state FILE] [--silent]
+Start:  python3 stubs/scanner_standin.py [--link /dev/ttyUSB9] [--state FILE] [--silent] [--set TAG=HEX]
 It prints "ready <link>" when the port can be opened and runs until SIGTERM or Ctrl-C, which remove the
 link. --state names a file rewritten after every change, one "key=value" per line (interface, resets,
-featureset, active.<interface>.<tag>, user..., factory...). --silent reads but never answers.
+featureset, active.<interface>.<tag>, user..., factory...). --silent reads but never answers. --set
+0103=0BB8 holds that value for tag 0103 in every block in place of the default (repeatable).
 Mono cannot open a pty without stubs/ptyshim.c: run the program with LD_PRELOAD=stubs/libptyshim.so
 (the stand-in builds that library with gcc when it is missing).
 """
@@ -80,7 +81,7 @@ class Scanner:
             'R99VersionForMCF': os.path.splitext(os.path.basename(xml_path))[0],
             'ScaleInterfaceHardware': 0, 'ScaleInterfaceSelected': 0xFF,
             'CompileTimeStringAddress': 0x00100000, 'DoesScannerSupportExtendedMode': 0}
-        self.memory = {0x00100000: b'Jan 01 2024 12:00:00 ' + self.model.encode()}
+        self.memory = {0x00100000: ('Jan 01 2024 12:00:00 ' + self.model).ljust(0x60).encode()}
         # Interfaces: the values of tag 0001; one configuration block per interface that has a default.
         names, self.defaults = {}, {}
         for item in root.find('tagitems').findall('tagitem'):
@@ -293,10 +294,17 @@ def main():
     parser.add_argument('--state')
     parser.add_argument('--silent', action='store_true')
     parser.add_argument('--reboot-ms', type=int, default=1000)
+    parser.add_argument('--set', action='append', default=[], metavar='TAG=HEX',
+                        help='hold this value (hex) for the tag (hex) in every block instead of its default')
     args = parser.parse_args()
 
     build_shim()
     scanner = Scanner(args.xml, args.type_code, args.reboot_ms / 1000.0)
+    for setting in args.set:
+        tag, value = setting.split('=')
+        for copy in (scanner.active, scanner.user, scanner.factory):
+            for block in copy.values():
+                block[int(tag, 16)] = bytes.fromhex(value)
     master, slave = os.openpty()
     tty.setraw(slave)
     if os.path.islink(args.link):

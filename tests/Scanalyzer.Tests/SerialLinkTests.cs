@@ -1,0 +1,285 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Scanalyzer.Application_Forms;
+using Xunit;
+
+namespace Scanalyzer.Tests
+{
+    /// <summary>
+    /// The jobs on the serial link, driven through the main window against the scanner stand-in
+    /// (stubs/scanner_standin.py). The process must run with stubs/libptyshim.so preloaded.
+    /// </summary>
+    public class SerialLinkTests
+    {
+        private const string Connect = "connectToScannerToolStripMenuItem";
+
+        /// <summary>
+        /// The stand-in on a port of this test run, and the state it reports.
+        /// </summary>
+        private sealed class StandIn : IDisposable
+        {
+            public static readonly string Port = "/dev/ttyUSB" + (900 + Process.GetCurrentProcess().Id % 100);
+            private readonly string state = Path.GetTempFileName();
+            private readonly Process process;
+
+            public StandIn(string options = "")
+            {
+                process = Process.Start(new ProcessStartInfo("python3", string.Format("{0} --link {1} --state {2} --reboot-ms 300 {3}",
+                    Path.Combine(TestSupport.RepoRoot, "stubs", "scanner_standin.py"), Port, state, options))
+                    { RedirectStandardOutput = true, UseShellExecute = false });
+                Assert.Equal("ready " + Port, process.StandardOutput.ReadLine());
+            }
+
+            public Dictionary<string, string> State
+            {
+                get { return File.ReadAllLines(state).Select(l => l.Split('=')).ToDictionary(p => p[0], p => p[1]); }
+            }
+
+            public void Dispose()
+            {
+                Process.Start("kill", "-TERM " + process.Id).WaitForExit();
+                process.WaitForExit(5000);
+                File.Delete(state);
+            }
+        }
+
+        /// <summary>
+        /// Settings with the stand-in's port and short waits, and the main window.
+        /// </summary>
+        private static MasterMDI Start()
+        {
+            TestSupport.ResetSettings();
+            using (DataSaver d = new DataSaver())
+            {
+                d.SetString("InterMessageDelay", "10");
+                d.SetString("RestartScannerTimeout", "1000");
+                d.SetString("ConnectToScannerTimeout", "2000");
+            }
+            new ComPortDialog().ComNumber = StandIn.Port;
+            MasterMDI mdi = new MasterMDI();
+            mdi.Show();
+            Application.DoEvents();
+            return mdi;
+        }
+
+        private static void Close(MasterMDI mdi)
+        {
+            if (mdi.Scanner != null)
+            {
+                mdi.Scanner.Dispose();
+            }
+            mdi.Dispose();
+        }
+
+        /// <summary>
+        /// The stand-in and the main window connected to it.
+        /// </summary>
+        private static void Connected(string options, Action<StandIn, MasterMDI> body)
+        {
+            using (StandIn scanner = new StandIn(options))
+            {
+                MasterMDI mdi = Start();
+                try
+                {
+                    Assert.Empty(Click(mdi, Connect, f => "OK"));
+                    body(scanner, mdi);
+                }
+                finally
+                {
+                    Close(mdi);
+                }
+            }
+        }
+
+        private static ToolStripMenuItem Menu(MasterMDI mdi, string name)
+        {
+            return mdi.Controls.OfType<MenuStrip>().Single().Items.OfType<ToolStripMenuItem>()
+                .SelectMany(i => i.DropDownItems.OfType<ToolStripMenuItem>()).Single(i => i.Name == name);
+        }
+
+        private static List<string> Click(MasterMDI mdi, string item, Func<Form, string> answer)
+        {
+            return TestSupport.Answering(answer, Menu(mdi, item).PerformClick);
+        }
+
+        private static string StatusText(MasterMDI mdi)
+        {
+            return string.Join("|", mdi.Controls.OfType<StatusStrip>().SelectMany(s => s.Items.Cast<ToolStripItem>()).Select(i => i.Text));
+        }
+
+        private static IEnumerable<TreeNode> Nodes(TreeNodeCollection nodes)
+        {
+            foreach (TreeNode n in nodes)
+            {
+                yield return n;
+                foreach (TreeNode inner in Nodes(n.Nodes))
+                {
+                    yield return inner;
+                }
+            }
+        }
+
+        [Fact]
+        public void ConnectIdentifiesTheScannerAndShowsIt()
+        {
+            Connected("", (scanner, mdi) =>
+            {
+                Assert.Equal("8300", ScannerIdentifier.LastScannerInformation.ScannerType);
+                Assert.True(mdi.Scanner.IsConnected);
+                Assert.Contains("Using Com Port: " + StandIn.Port + "  ->  Connected to 8300, with files 830001.xml, DR8300.evt, 8300.jpg", StatusText(mdi));
+                QuickManager qm = mdi.GetQuickManagerHandle();
+                Assert.Contains(TestSupport.AllControls(qm).OfType<Label>(), l => l.Text == "Connected: 8300");
+                Assert.NotNull(TestSupport.AllControls(qm).OfType<PictureBox>().Single().Image);
+                Assert.Equal("&Disconnect", Menu(mdi, Connect).Text);
+                Assert.True(Menu(mdi, "ConfigurationManagerToolStripMenuItem").Available);
+                Assert.True(Menu(mdi, "changeInterfaceToolStripMenuItem").Available);
+                Assert.True(Menu(mdi, "commandConsoleToolStripMenuItem").Available);
+                Assert.False(Menu(mdi, "setComPortToolStripMenuItem").Enabled);
+                Assert.Contains(mdi.GetAutoBuffer().GetMessages(), m => m.EndsWith(" TX: 01 03 01 1B E0"));
+            });
+        }
+
+        [Fact]
+        public void ConfigurationManagerShowsThenPushesTheScannersConfiguration()
+        {
+            Connected("--set 0103=0BB8", (scanner, mdi) =>
+            {
+                Assert.Empty(Click(mdi, "ConfigurationManagerToolStripMenuItem", f => "OK"));
+                TreeView tree = TestSupport.AllControls(mdi.GetConfigManager).OfType<TreeView>().Single();
+                Assert.Contains("CI_BEEP_FREQUENCY : 3000", Nodes(tree.Nodes).Select(n => n.Text));
+
+                ComplexConfigContainer full = mdi.Scanner.GetFullConfig();
+                Assert.Equal(1, full.Active.CurrentInterface);
+                Assert.Equal(new byte[] { 5 }, full.Active[0x0102].Value);
+                full.Active[0x0102] = new TagContainer(0x0102, new byte[] { 7 });
+                mdi.Scanner.SetFullConfig(full.Active);
+
+                Dictionary<string, string> state = scanner.State;
+                Assert.Equal("07", state["active.0001.0102"]);
+                Assert.Equal("07", state["user.0001.0102"]);
+                Assert.Equal("05", state["active.0003.0102"]);
+                Assert.Equal("0001", state["interface"]);
+                Assert.Equal("1", state["resets"]);
+                Assert.True(mdi.Scanner.IsConnected);
+            });
+        }
+
+        [Fact]
+        public void ChangeInterfaceSwitchesTheScannersInterface()
+        {
+            Connected("", (scanner, mdi) =>
+            {
+                Click(mdi, "changeInterfaceToolStripMenuItem", f =>
+                {
+                    TestSupport.AllControls(f).OfType<ListBox>().Single().SelectedItem = "USB_KBD";
+                    return "OK";
+                });
+                Assert.Equal("0013", scanner.State["interface"]);
+                Assert.Equal("USB_KBD", mdi.Scanner.GetCurrentInterface().InterfaceName);
+            });
+        }
+
+        [Fact]
+        public void DisconnectAsksWhetherToResetTheScanner()
+        {
+            Connected("", (scanner, mdi) =>
+            {
+                Assert.Equal(new[] { "Would you like to reset the Scanner?: Would you like to reset the Scanner?" }, Click(mdi, Connect, f => "Cancel"));
+                Assert.True(mdi.Scanner.IsConnected);
+
+                Click(mdi, Connect, f => "No");
+                Assert.Null(mdi.Scanner);
+                Assert.Equal("0", scanner.State["resets"]);
+
+                Assert.Empty(Click(mdi, Connect, f => "OK"));
+                Click(mdi, "ConfigurationManagerToolStripMenuItem", f => "OK");
+                Click(mdi, Connect, f => "Yes");
+                Assert.Null(mdi.Scanner);
+                Assert.Equal("1", scanner.State["resets"]);
+                Assert.False(mdi.GetConfigManager.Visible);
+                Assert.Equal("Connect To &Scanner", Menu(mdi, Connect).Text);
+                Assert.Contains("Disconnected", StatusText(mdi));
+
+                // The scanner answers again once it has restarted.
+                Assert.Empty(Click(mdi, Connect, f => "OK"));
+                Assert.True(mdi.Scanner.IsConnected);
+            });
+        }
+
+        [Fact]
+        public void ClosingTheMainWindowWhileConnected()
+        {
+            Connected("", (scanner, mdi) =>
+            {
+                TestSupport.Answering(f => "Cancel", mdi.Close);
+                Assert.False(mdi.IsDisposed);
+                Assert.True(mdi.Scanner.IsConnected);
+
+                TestSupport.Answering(f => "No", mdi.Close);
+                Assert.True(mdi.IsDisposed);
+                Assert.Equal("0", scanner.State["resets"]);
+
+                MasterMDI again = Start();
+                Assert.Empty(Click(again, Connect, f => "OK"));
+                TestSupport.Answering(f => "Yes", again.Close);
+                Assert.True(again.IsDisposed);
+                Assert.Equal("1", scanner.State["resets"]);
+            });
+        }
+
+        [Fact]
+        public void ConnectWithoutAnAnsweringScannerSaysSoAndStaysUsable()
+        {
+            MasterMDI mdi = Start();
+            try
+            {
+                Assert.Contains("Could Not Find The Specified Com Port On The System: " + StandIn.Port, Click(mdi, Connect, f => "OK").Single());
+                Assert.Null(mdi.Scanner);
+                using (new StandIn("--silent"))
+                {
+                    Assert.Equal(new[] { "Unable To Communicate With The Scanner.: Sorry, Scanner type is not recognized.  Can not connect!" }, Click(mdi, Connect, f => "OK"));
+                }
+                Assert.Null(mdi.Scanner);
+                Assert.Equal("Connect To &Scanner", Menu(mdi, Connect).Text);
+                using (new StandIn())
+                {
+                    Assert.Empty(Click(mdi, Connect, f => "OK"));
+                    Assert.True(mdi.Scanner.IsConnected);
+                    mdi.Scanner.Dispose();
+                }
+            }
+            finally
+            {
+                mdi.Dispose();
+            }
+        }
+
+        [Fact]
+        public void ScannerLostAfterAResetAndReconnectIsReportedAsNotResponding()
+        {
+            MasterMDI mdi = Start();
+            try
+            {
+                using (new StandIn())
+                {
+                    Click(mdi, Connect, f => "OK");
+                    Click(mdi, Connect, f => "Yes");
+                    Click(mdi, Connect, f => "OK");
+                    Assert.True(mdi.Scanner.IsConnected);
+                }
+                List<string> seen = TestSupport.Answering(f => "OK", () => mdi.Scanner.GetScannerInformation());
+                Assert.StartsWith("Non-responsive scanner!: ", seen.Single());
+                Assert.Null(mdi.Scanner);
+                Assert.Equal("Connect To &Scanner", Menu(mdi, Connect).Text);
+            }
+            finally
+            {
+                Close(mdi);
+            }
+        }
+    }
+}
