@@ -40,7 +40,7 @@ namespace Scanalyzer.Base_Generics
                 return;
             }
             InformationLabel.Text = text;
-            Refresh();
+            Repaint();
         }
 
         public void SetErrorMessage(string text)
@@ -51,7 +51,7 @@ namespace Scanalyzer.Base_Generics
                 return;
             }
             ErrorLabel.Text = text;
-            Refresh();
+            Repaint();
         }
 
         /// <summary>
@@ -66,7 +66,7 @@ namespace Scanalyzer.Base_Generics
             }
             Progress.Value = 0;
             Progress.Maximum = Math.Max(count, 1);
-            Refresh();
+            Repaint();
         }
 
         public void IncrementOne()
@@ -80,7 +80,7 @@ namespace Scanalyzer.Base_Generics
             {
                 Progress.Value++;
             }
-            Refresh();
+            Repaint();
         }
 
         /// <summary>
@@ -91,7 +91,20 @@ namespace Scanalyzer.Base_Generics
             ErrorLabel.Text = "";
             Progress.Value = 0;
             Show();
+            Repaint();
+        }
+
+        /// <summary>
+        /// Paints the window and its controls now: the work runs on this thread, so no message
+        /// loop paints them meanwhile.
+        /// </summary>
+        private void Repaint()
+        {
             Refresh();
+            foreach (Control c in Controls)
+            {
+                c.Update();
+            }
         }
 
         private void InitializeComponent()
@@ -111,13 +124,13 @@ namespace Scanalyzer.Base_Generics
             // ErrorLabel
             // 
             this.ErrorLabel.ForeColor = Color.Red;
-            this.ErrorLabel.Location = new Point(12, 56);
+            this.ErrorLabel.Location = new Point(12, 80);
             this.ErrorLabel.Name = "ErrorLabel";
             this.ErrorLabel.Size = new Size(360, 20);
             // 
             // Progress
             // 
-            this.Progress.Location = new Point(12, 80);
+            this.Progress.Location = new Point(12, 56);
             this.Progress.Name = "Progress";
             this.Progress.Size = new Size(360, 20);
             // 
