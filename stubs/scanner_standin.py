@@ -153,9 +153,8 @@ class Scanner:
         if op == 0x011B:
             return self.reply(self.version_data())
         if op == 0x0009 and len(body) == 1:
-            answer = ACK
             self.extended = body[0] == 1
-            return answer
+            return ACK
         if op == 0x0011 and len(body) == 2:
             item = int.from_bytes(body, 'big')
             if item == 1:
