@@ -93,12 +93,15 @@ namespace Scanalyzer.Application_Forms
             Log.Log("Loading the configuration from the scanner.");
 
             // The active configuration holds the current interface only; it is laid over the
-            // scanner's stored blocks so every interface can be edited.
+            // scanner's stored blocks so every interface can be edited, and keeps its own name
+            // and the areas it is committed to.
             ComplexConfigContainer full = Scanner.GetFullConfig();
             Active = full.Factory ?? full.User;
+            Active.CurrentInterface = full.Active.CurrentInterface;
             Active.MergeOverwriteConfig(full.Active);
             Active.ConfigurationName = full.Active.ConfigurationName;
-            Active.CurrentInterface = full.Active.CurrentInterface;
+            Active.User = full.Active.User;
+            Active.Factory = full.Active.Factory;
 
             ConfigurationItemManager cim = Active.ConfigMaster;
             foreach (string category in cim.CategoriesAndValues.Keys)
