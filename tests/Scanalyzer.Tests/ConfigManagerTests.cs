@@ -102,6 +102,9 @@ namespace Scanalyzer.Tests
             MasterMDI mdi = StartOffLine();
             ConfigManager cm = mdi.GetConfigManager;
             Assert.True(MasterMDI.ScannerInOffLineMode);
+            // One at a time.
+            Assert.Equal(new[] { "Configuration Manager Already Loaded.: Configuration Manager Already Loaded." },
+                TestSupport.Answering(f => "OK", () => ButtonOf(mdi.GetQuickManagerHandle(), "Configuration Manager").PerformClick()));
             Assert.Contains("CI_BEEP_VOLUME : 5", Shown(cm));
             Assert.Contains("CI_BAUD_RATE : 9600", Shown(cm));
 
