@@ -111,6 +111,11 @@ namespace Scanalyzer.Tests
             return string.Join("|", mdi.Controls.OfType<StatusStrip>().SelectMany(s => s.Items.Cast<ToolStripItem>()).Select(i => i.Text));
         }
 
+        private static Button ButtonOf(Control parent, string text)
+        {
+            return TestSupport.AllControls(parent).OfType<Button>().First(b => b.Text.Replace("&", "") == text);
+        }
+
         private static IEnumerable<TreeNode> Nodes(TreeNodeCollection nodes)
         {
             foreach (TreeNode n in nodes)
@@ -149,19 +154,26 @@ namespace Scanalyzer.Tests
             Connected("--set 0103=0BB8", (scanner, mdi) =>
             {
                 Assert.Empty(Click(mdi, "ConfigurationManagerToolStripMenuItem", f => "OK"));
-                TreeView tree = TestSupport.AllControls(mdi.GetConfigManager).OfType<TreeView>().Single();
+                ConfigManager cm = mdi.GetConfigManager;
+                TreeView tree = TestSupport.AllControls(cm).OfType<TreeView>().Single();
+                Assert.Contains("CI_INTERFACE : RS232_STD", Nodes(tree.Nodes).Select(n => n.Text));
                 Assert.Contains("CI_BEEP_FREQUENCY : 3000", Nodes(tree.Nodes).Select(n => n.Text));
 
-                ComplexConfigContainer full = mdi.Scanner.GetFullConfig();
-                Assert.Equal(1, full.Active.CurrentInterface);
-                Assert.Equal(new byte[] { 5 }, full.Active[0x0102].Value);
-                full.Active[0x0102] = new TagContainer(0x0102, new byte[] { 7 });
-                mdi.Scanner.SetFullConfig(full.Active);
+                tree.SelectedNode = Nodes(tree.Nodes).First(n => n.Text.StartsWith("CI_BEEP_VOLUME :"));
+                TestSupport.Answering(editor =>
+                {
+                    InterfaceValueEditor row = TestSupport.AllControls(editor).OfType<InterfaceValueEditor>()
+                        .First(r => TestSupport.AllControls(r).OfType<GroupBox>().First().Text == "RS232_STD:");
+                    TestSupport.AllControls(row).OfType<TextBox>().First(t => t.Name == "TagEditText").Text = "7";
+                    return "OK";
+                }, () => ButtonOf(cm, "Edit Tag").PerformClick());
+                Assert.Empty(TestSupport.Answering(f => "OK", ButtonOf(cm, "Push Active to Scanner").PerformClick));
 
                 Dictionary<string, string> state = scanner.State;
                 Assert.Equal("07", state["active.0001.0102"]);
                 Assert.Equal("07", state["user.0001.0102"]);
                 Assert.Equal("05", state["active.0003.0102"]);
+                Assert.Equal("0BB8", state["active.0003.0103"]);
                 Assert.Equal("0001", state["interface"]);
                 Assert.Equal("1", state["resets"]);
                 Assert.True(mdi.Scanner.IsConnected);
