@@ -73,13 +73,14 @@ namespace Scanalyzer.Tests
                     }
                     string press = answer(f);
                     Button button = AllControls(f).OfType<Button>().FirstOrDefault(b => press != null && b.Text.Replace("&", "") == press);
+                    // Posted, so that a window the press opens is answered by later ticks.
                     if (button != null)
                     {
-                        button.PerformClick();
+                        f.BeginInvoke(new Action(button.PerformClick));
                     }
                     else if (press == null)
                     {
-                        f.Close();
+                        f.BeginInvoke(new Action(f.Close));
                     }
                 }
             };
