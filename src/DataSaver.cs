@@ -30,9 +30,13 @@ namespace Scanalyzer
             this.key = key;
         }
 
+        /// <summary>
+        /// The key is flushed, not closed: under Mono closing one handle on a group also breaks
+        /// every other handle open on it.
+        /// </summary>
         public void Dispose()
         {
-            key.Close();
+            key.Flush();
         }
 
         /// <summary>
