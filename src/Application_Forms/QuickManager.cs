@@ -114,7 +114,6 @@ namespace Scanalyzer.Application_Forms
             // console and the update only for a scanner on the port.
             configManagerButton.Visible = scanner != null || MasterMDI.AdvancedUser;
             changeInterfaceButton.Visible = scanner != null;
-            uleScriptEditorButton.Visible = scanner != null;
             commandConsoleButton.Visible = connected;
             updateScannerButton.Visible = connected;
         }

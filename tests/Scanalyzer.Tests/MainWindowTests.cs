@@ -69,7 +69,7 @@ namespace Scanalyzer.Tests
                 Assert.Equal("Connect To &Scanner", Item(mdi, "connectToScannerToolStripMenuItem").Text);
                 Assert.False(Item(mdi, "commandConsoleToolStripMenuItem").Available);
                 Assert.False(Item(mdi, "ConfigurationManagerToolStripMenuItem").Available);
-                Assert.Equal(new[] { "Connect To Scanner" },
+                Assert.Equal(new[] { "Connect To Scanner", "ULE Script Editor" },
                     TestSupport.AllControls(qm).OfType<Button>().Where(b => b.Visible).Select(b => b.Text));
                 Assert.Contains("Not Connected.", StatusText(mdi));
             });
