@@ -1058,7 +1058,8 @@ namespace Scanalyzer
 
                 using (DataSaver scannerkey = ds.GetSub(scanInfo.ScannerType))
                 {
-                    if (scannerkey.GetSubs().Contains("FeatureKey"))
+                    // Key names are case-insensitive; Mono lists them in lower case.
+                    if (scannerkey.GetSubs().Exists(s => s.Equals("FeatureKey", StringComparison.OrdinalIgnoreCase)))
                     {
                         retValue = true;
                     }
