@@ -6,9 +6,11 @@ namespace Scanalyzer.Application_Forms
 {
     /// <summary>
     /// The feature keys of a scanner type. The features are the values of the settings group
-    /// Scanners\&lt;type&gt;\FeatureKey: value name = feature name, DWord value = its bit in the
-    /// feature set. The list ticks those that are on in the scanner's feature set; a user with
-    /// secure status may tick others and write the new set, anyone else only sees it.
+    /// Scanners\&lt;type&gt;\FeatureKey: value name = feature name, value = its bit in the feature
+    /// set as a number (1, 2, 4, ...). The list ticks those that are on in the scanner's feature
+    /// set; a user with secure status may tick others and write the new set, anyone else only
+    /// sees it. The window works on the scanner connected when it opened: if that one stops
+    /// answering, the scanner's own teardown closes the window.
     /// </summary>
     public class FeatureKey : Form
     {
@@ -16,6 +18,7 @@ namespace Scanalyzer.Application_Forms
         private CheckedListBox Features_List;
         private Button Write_Button;
         private List<UInt16> Bits = new List<UInt16>();
+        private BasicFRSScanner Scanner;
 
         public FeatureKey()
         {
@@ -25,6 +28,7 @@ namespace Scanalyzer.Application_Forms
         public FeatureKey(string scannerType)
         {
             InitializeComponent();
+            Scanner = (BasicFRSScanner)MasterMDI.GetMasterMDI.Scanner;
             using (DataSaver ds = new DataSaver("Scanners\\" + scannerType + "\\FeatureKey"))
             {
                 foreach (string name in ds.GetValues())
@@ -65,7 +69,7 @@ namespace Scanalyzer.Application_Forms
 
         private void ShowFeatureKey()
         {
-            UInt16 featureSet = ((BasicFRSScanner)MasterMDI.GetMasterMDI.Scanner).GetFeatureKey();
+            UInt16 featureSet = Scanner.GetFeatureKey();
             Log.Log("Feature set read: {0:X4}", featureSet);
             for (int i = 0; i < Bits.Count; i++)
             {
@@ -89,7 +93,7 @@ namespace Scanalyzer.Application_Forms
                     featureSet |= Bits[i];
                 }
             }
-            ((BasicFRSScanner)MasterMDI.GetMasterMDI.Scanner).SetFeatureKey(featureSet, mask);
+            Scanner.SetFeatureKey(featureSet, mask);
             ShowFeatureKey();
         }
 

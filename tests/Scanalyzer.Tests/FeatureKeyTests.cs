@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -11,12 +12,16 @@ using Xunit;
 namespace Scanalyzer.Tests
 {
     /// <summary>
-    /// File ▸ Manage / View Feature Key(s) against the scanner stand-in.
+    /// File ▸ Manage / View Feature Key(s), with the main window connected to the scanner stand-in
+    /// and three features defined for its type.
     /// </summary>
-    public class FeatureKeyTests
+    public class FeatureKeyTests : IDisposable
     {
-        [Fact]
-        public void ViewShowsTheFeatureSetAndOnlyASecureUserWritesIt()
+        private string state = Path.GetTempFileName();
+        private Process standIn;
+        private MasterMDI mdi;
+
+        public FeatureKeyTests()
         {
             TestSupport.ResetSettings();
             using (DataSaver d = new DataSaver(@"Scanners\8300\FeatureKey"))
@@ -25,55 +30,87 @@ namespace Scanalyzer.Tests
                 d.SetString("Remote", "2");
                 d.SetString("Imager", "4");
             }
-            new ComPortDialog().ComNumber = "/dev/ttyUSB9";
-            string state = Path.GetTempFileName();
-            Process standIn = Process.Start(new ProcessStartInfo("python3", Path.Combine(TestSupport.RepoRoot, "stubs", "scanner_standin.py") + " --state " + state) { RedirectStandardOutput = true, UseShellExecute = false });
-            MasterMDI mdi = new MasterMDI();
+            new ComPortDialog().ComNumber = "/dev/ttyUSB6";
+            standIn = Process.Start(new ProcessStartInfo("python3", Path.Combine(TestSupport.RepoRoot, "stubs", "scanner_standin.py") + " --link /dev/ttyUSB6 --state " + state) { RedirectStandardOutput = true, UseShellExecute = false });
+            mdi = new MasterMDI();
             try
             {
-                Assert.Equal("ready /dev/ttyUSB9", standIn.StandardOutput.ReadLine());
+                Assert.Equal("ready /dev/ttyUSB6", standIn.StandardOutput.ReadLine());
                 mdi.Show();
                 TestSupport.Answering(f => "OK", () => mdi.connectToScannerToolStripMenuItem_Click(null, null));
-                ToolStripMenuItem item = (ToolStripMenuItem)typeof(MasterMDI).GetField("manageFeatureKeyToolStripMenuItem", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mdi);
-                Assert.Equal("View Feature &Key(s)", item.Text);
-                // The item stays disabled for a user without secure status, so its handler is called.
-                MethodInfo click = typeof(MasterMDI).GetMethod("manageFeatureKeyToolStripMenuItem_Click", BindingFlags.NonPublic | BindingFlags.Instance);
-                Func<CheckedListBox> open = () =>
-                {
-                    click.Invoke(mdi, new object[] { item, EventArgs.Empty });
-                    return TestSupport.AllControls(mdi.getFeatureKeyHandle).OfType<CheckedListBox>().Single();
-                };
-                Action<CheckedListBox, string> write = (list, name) =>
-                {
-                    list.SetItemChecked(list.Items.IndexOf(name), true);
-                    list.Parent.Controls.OfType<Button>().Single().PerformClick();
-                };
-
-                SecurityHandler.userHasSecureStatus = true;
-                CheckedListBox manage = open();
-                Assert.StartsWith("Manage Feature Key(s)", manage.Parent.Text);
-                Assert.Empty(manage.CheckedItems);
-                manage.SetItemChecked(manage.Items.IndexOf("Scale"), true);
-                write(manage, "Imager");
-                Assert.Contains("featureset=0005", File.ReadAllText(state));
-                Assert.Equal(new[] { "Imager", "Scale" }, manage.CheckedItems.Cast<string>().OrderBy(n => n));
-                mdi.getFeatureKeyHandle.Close();
-
-                SecurityHandler.userHasSecureStatus = false;
-                CheckedListBox view = open();
-                Assert.StartsWith("View Feature Key(s)", view.Parent.Text);
-                Assert.Equal(new[] { "Imager", "Scale" }, view.CheckedItems.Cast<string>().OrderBy(n => n));
-                write(view, "Remote");
-                Assert.Contains("featureset=0005", File.ReadAllText(state));
             }
-            finally
+            catch
             {
-                SecurityHandler.userHasSecureStatus = false;
-                mdi.Dispose();
-                standIn.Kill();
-                standIn.WaitForExit();
-                File.Delete(state);
+                Dispose();
+                throw;
             }
+        }
+
+        public void Dispose()
+        {
+            SecurityHandler.userHasSecureStatus = false;
+            mdi.Dispose();
+            Process.Start("kill", standIn.Id.ToString()).WaitForExit();
+            standIn.WaitForExit();
+            File.Delete(state);
+        }
+
+        private ToolStripMenuItem Item
+        {
+            get { return (ToolStripMenuItem)typeof(MasterMDI).GetField("manageFeatureKeyToolStripMenuItem", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mdi); }
+        }
+
+        /// <summary>
+        /// Clicks the menu item (through its handler: the item stays disabled for a user without
+        /// secure status) and returns the feature list of the window it opens.
+        /// </summary>
+        private CheckedListBox Open()
+        {
+            typeof(MasterMDI).GetMethod("manageFeatureKeyToolStripMenuItem_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(mdi, new object[] { Item, EventArgs.Empty });
+            return TestSupport.AllControls(mdi.getFeatureKeyHandle).OfType<CheckedListBox>().Single();
+        }
+
+        private static void Write(CheckedListBox list, string name)
+        {
+            list.SetItemChecked(list.Items.IndexOf(name), true);
+            list.Parent.Controls.OfType<Button>().Single().PerformClick();
+        }
+
+        [Fact]
+        public void ViewShowsTheFeatureSetAndOnlyASecureUserWritesIt()
+        {
+            Assert.Equal("View Feature &Key(s)", Item.Text);
+            SecurityHandler.userHasSecureStatus = true;
+            CheckedListBox manage = Open();
+            Assert.StartsWith("Manage Feature Key(s)", manage.Parent.Text);
+            Assert.Empty(manage.CheckedItems);
+            manage.SetItemChecked(manage.Items.IndexOf("Scale"), true);
+            Write(manage, "Imager");
+            Assert.Contains("featureset=0005", File.ReadAllText(state));
+            Assert.Equal(new[] { "Imager", "Scale" }, manage.CheckedItems.Cast<string>().OrderBy(n => n));
+            mdi.getFeatureKeyHandle.Close();
+
+            SecurityHandler.userHasSecureStatus = false;
+            CheckedListBox view = Open();
+            Assert.StartsWith("View Feature Key(s)", view.Parent.Text);
+            Assert.Equal(new[] { "Imager", "Scale" }, view.CheckedItems.Cast<string>().OrderBy(n => n));
+            Write(view, "Remote");
+            Assert.Contains("featureset=0005", File.ReadAllText(state));
+        }
+
+        [Fact]
+        public void AScannerThatStopsAnsweringDuringAWriteClosesTheWindow()
+        {
+            SecurityHandler.userHasSecureStatus = true;
+            CheckedListBox list = Open();
+            FeatureKey window = mdi.getFeatureKeyHandle;
+            Process.Start("kill", "-STOP " + standIn.Id).WaitForExit();
+            List<string> seen = TestSupport.Answering(f => "OK", () => Write(list, "Scale"));
+            Process.Start("kill", "-CONT " + standIn.Id).WaitForExit();
+            Assert.Contains(seen, s => s.StartsWith("Non-responsive scanner!"));
+            Application.DoEvents();
+            Assert.True(window.IsDisposed);
+            Assert.Null(mdi.Scanner);
         }
     }
 }
