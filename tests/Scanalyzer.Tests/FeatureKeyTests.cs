@@ -17,6 +17,7 @@ namespace Scanalyzer.Tests
     /// </summary>
     public class FeatureKeyTests : IDisposable
     {
+        private static readonly string Port = "/dev/ttyUSB" + (800 + Process.GetCurrentProcess().Id % 100);
         private string state = Path.GetTempFileName();
         private Process standIn;
         private MasterMDI mdi;
@@ -30,12 +31,12 @@ namespace Scanalyzer.Tests
                 d.SetString("Remote", "2");
                 d.SetString("Imager", "4");
             }
-            new ComPortDialog().ComNumber = "/dev/ttyUSB6";
-            standIn = Process.Start(new ProcessStartInfo("python3", Path.Combine(TestSupport.RepoRoot, "stubs", "scanner_standin.py") + " --link /dev/ttyUSB6 --state " + state) { RedirectStandardOutput = true, UseShellExecute = false });
+            new ComPortDialog().ComNumber = Port;
+            standIn = Process.Start(new ProcessStartInfo("python3", Path.Combine(TestSupport.RepoRoot, "stubs", "scanner_standin.py") + " --link " + Port + " --state " + state) { RedirectStandardOutput = true, UseShellExecute = false });
             mdi = new MasterMDI();
             try
             {
-                Assert.Equal("ready /dev/ttyUSB6", standIn.StandardOutput.ReadLine());
+                Assert.Equal("ready " + Port, standIn.StandardOutput.ReadLine());
                 mdi.Show();
                 TestSupport.Answering(f => "OK", () => mdi.connectToScannerToolStripMenuItem_Click(null, null));
             }
@@ -50,7 +51,10 @@ namespace Scanalyzer.Tests
         {
             SecurityHandler.userHasSecureStatus = false;
             mdi.Dispose();
-            Process.Start("kill", standIn.Id.ToString()).WaitForExit();
+            foreach (string signal in new[] { "-TERM ", "-CONT " })
+            {
+                Process.Start("kill", signal + standIn.Id).WaitForExit();
+            }
             standIn.WaitForExit();
             File.Delete(state);
         }
@@ -106,7 +110,6 @@ namespace Scanalyzer.Tests
             FeatureKey window = mdi.getFeatureKeyHandle;
             Process.Start("kill", "-STOP " + standIn.Id).WaitForExit();
             List<string> seen = TestSupport.Answering(f => "OK", () => Write(list, "Scale"));
-            Process.Start("kill", "-CONT " + standIn.Id).WaitForExit();
             Assert.Contains(seen, s => s.StartsWith("Non-responsive scanner!"));
             Application.DoEvents();
             Assert.True(window.IsDisposed);
