@@ -90,6 +90,9 @@ namespace Scanalyzer.Application_Forms
         private void ConfigManager_Load(object sender, EventArgs e)
         {
             CM_WindowIsOpen = true;
+            // A window that reads the configuration afresh holds no changes that a lost scanner
+            // could have left unpushed.
+            SupportFunctions.ConfigManagerErrorState = false;
             Log.Log("Loading the configuration from the scanner.");
 
             // The active configuration holds the current interface only; it is laid over the
