@@ -503,7 +503,7 @@ namespace Scanalyzer
                 // The last folder used is remembered under "CONSOLE_LOG", falling back to the
                 // current directory. An existing file is overwritten.
                 sfd.InitialDirectory = folderSaver.GetString("CONSOLE_LOG", Directory.GetCurrentDirectory());
-                sfd.Filter = "Log File (.log}|*.log";
+                sfd.Filter = "Log File (.log)|*.log";
                 if (DialogResult.OK == sfd.ShowDialog())
                 {
                     folderSaver.SetString("CONSOLE_LOG", Path.GetDirectoryName(sfd.FileName));
@@ -873,7 +873,9 @@ namespace Scanalyzer
                 string str = null;
                 try
                 {
-                    str = currentHostPort.ReadExisting();
+                    // Nothing waiting reads as "": Mono's ReadExisting would instead wait
+                    // ReadTimeout and throw, so a chunk would never be flushed.
+                    str = (0 < currentHostPort.BytesToRead) ? currentHostPort.ReadExisting() : "";
                 }
                 catch
                 {

@@ -63,6 +63,12 @@ namespace Scanalyzer
             return value == null ? defaultValue : Convert.ToInt32(value);
         }
 
+        public void SetInt(string name, int value)
+        {
+            key.SetValue(name, value, RegistryValueKind.DWord);
+            key.Flush();
+        }
+
         public string GetString(string name, string defaultValue)
         {
             object value = key.GetValue(name);

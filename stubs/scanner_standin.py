@@ -16,6 +16,13 @@ replies 02 L data CS or 82 00 00 L16 data CS; the checksum makes the byte sum of
 Configuration blocks (ReadFirstConfigBlock / ReadSuccessiveConfigBlock) carry the tags of the current
 interface as records [tag16][length8][value], split into parts of at most 64 bytes; a single ACK
 follows the last part.
+Event log and statistics grow with use: a refused request (NAK) logs the model's .evt event
+Host_not_responding and a reset Motor_stalled (one record per event, with its count); the statistics
+(ids 0-5) are power-on seconds, commands received, refused, resets, configuration writes and labels read.
+The host port (--host-link, default /dev/ttyACM9) is a second pty: whatever the host sends there makes
+the scanner read a label and send its data (UPC-A digits and CR). While running, both links are listed
+in HKLM\HARDWARE\DEVICEMAP\SERIALCOMM of Mono's registry ($MONO_REGISTRY_PATH or /etc/mono/registry),
+as a serial driver lists its ports on Windows.
 
 Start:  python3 stubs/scanner_standin.py [--link /dev/ttyUSB9] [--state FILE] [--silent] [--set TAG=HEX]
 It prints "ready <link>" when the port can be opened and runs until SIGTERM or Ctrl-C, which remove the
@@ -106,10 +113,13 @@ class Scanner:
         self.resets = 0
         self.featureset = 0
         self.block_parts = []
-        self.events = [bytes([1, 2, 3]) + (0x100 + n).to_bytes(4, 'big') + (n).to_bytes(4, 'big') + (100 + n).to_bytes(2, 'big') + bytes([1]) for n in range(3)]
-        self.event_texts = ['Power up', 'Configuration changed']
-        self.stats = {n: 1000 + n for n in range(256)}
-        self.stat_texts = ['Scans per hour', 'Labels read']
+        # Event log, statistics and labels: kept as the scanner is used (see note, log_event, statistics).
+        self.started = time.time()
+        self.event_codes = read_evt(evt[0]) if evt else {}
+        self.events = []
+        self.commands = {}
+        self.refused = 0
+        self.labels = 0
         self.serial, self.board_serial = 'SN00012345', 'BS00067890'
 
     def default_block(self, interface):
@@ -190,16 +200,17 @@ class Scanner:
         if op in (0x0146, 0x0246):
             return self.reply(op.to_bytes(2, 'big') + self.block_parts.pop(0)) if self.block_parts else ACK
         if op == 0x002C and len(body) == 1:
-            return self.reply(self.events[body[0]] if body[0] < len(self.events) else b'')
+            return self.reply(self.event_record(self.events[body[0]]) if body[0] < len(self.events) else b'')
         if op == 0x022C and len(body) == 1:
-            return self.reply(b'\x01' + self.event_texts[body[0]].encode() if body[0] < len(self.event_texts) else b'\x00')
-        if op == 0x0031 and len(body) == 1:
-            return self.reply(self.stats[body[0]].to_bytes(4, 'big'))
+            return self.reply(b'\x01' + self.event_text(self.events[body[0]]).encode() if body[0] < len(self.events) else b'\x00')
+        stats = self.statistics()
+        if op == 0x0031 and len(body) == 1 and body[0] < len(stats):
+            return self.reply(stats[body[0]][1].to_bytes(4, 'big'))
         if op == 0x0131 and body[:1] == b'\x00':
-            return self.reply(b'\x01' + len(self.stat_texts).to_bytes(4, 'big') + b'Enhanced statistics')
+            return self.reply(b'\x01' + len(stats).to_bytes(4, 'big') + ('Statistics of the %s' % self.model).encode())
         if op == 0x0131 and len(body) == 3:
             n = int.from_bytes(body[1:], 'big')
-            return self.reply(b'\x01' + self.stat_texts[n].encode() if n < len(self.stat_texts) else b'\x00')
+            return self.reply(b'\x01' + ('%s: %d' % stats[n]).encode() if n < len(stats) else b'\x00')
         if op == 0x0270 and body[:1] == b'\x01':
             return self.reply(self.featureset.to_bytes(2, 'big') + b'\x00\x00')
         if op == 0x0270 and len(body) == 3:
@@ -207,6 +218,44 @@ class Scanner:
             self.featureset = self.featureset | mask if body[0] == 0 else self.featureset & ~mask
             return ACK
         return NAK
+
+    def note(self, op, answer):
+        """Counts a command once answered (op None: a frame that could not be read); a refused one is logged."""
+        self.commands[op] = self.commands.get(op, 0) + 1
+        if answer == NAK:
+            self.refused += 1
+            self.log_event('Host_not_responding', op or 0, self.refused)
+
+    def log_event(self, name, data, extra=0):
+        """Records an event of the model's .evt file: one record per module and code, with its count."""
+        module, code = self.event_codes.get(name, (0, 0))
+        hours = int(time.time() - self.started) // 3600
+        for record in self.events:
+            if record[1:3] == [module, code]:
+                record[3:] = [data, extra, hours, min(record[6] + 1, 255)]
+                return
+        self.events.append([1, module, code, data, extra, hours, 1])
+
+    def event_record(self, record):
+        kind, module, code, data, extra, hours, count = record
+        return bytes([kind, module, code]) + data.to_bytes(4, 'big') + extra.to_bytes(4, 'big') + hours.to_bytes(2, 'big') + bytes([count])
+
+    def event_text(self, record):
+        names = {v: k for k, v in self.event_codes.items()}
+        return '%s: %d time(s), last data %08X, at %d hours' % (names.get(tuple(record[1:3]), 'Event'), record[6], record[3], record[5])
+
+    def statistics(self):
+        """The counters, by statistic id: (name, value)."""
+        return [('Power on seconds', int(time.time() - self.started)), ('Commands received', sum(self.commands.values())),
+                ('Commands refused', self.refused), ('Resets', self.resets),
+                ('Configuration writes', self.commands.get(0x0010, 0)), ('Labels read', self.labels)]
+
+    def scan_label(self):
+        """The data of the next label read, as sent on the host port: a UPC-A number and CR."""
+        self.labels += 1
+        digits = '%011d' % (40000000000 + self.labels)
+        check = (10 - (3 * sum(map(int, digits[0::2])) + sum(map(int, digits[1::2]))) % 10) % 10
+        return (digits + str(check) + '\r').encode()
 
     def write_config(self, item, value):
         codes = self.codes
@@ -242,10 +291,12 @@ class Scanner:
         """What the scanner does after it has acknowledged ResetScanner."""
         self.extended = False
         self.active = {i: dict(b) for i, b in self.user.items()}
+        self.log_event('Motor_stalled', self.resets)
 
     def state(self):
         lines = ['model=%s' % self.model, 'interface=%04X' % self.current, 'resets=%d' % self.resets,
-                 'featureset=%04X' % self.featureset, 'extended=%d' % self.extended]
+                 'featureset=%04X' % self.featureset, 'extended=%d' % self.extended, 'refused=%d' % self.refused,
+                 'labels=%d' % self.labels]
         for name, copy in (('active', self.active), ('user', self.user), ('factory', self.factory)):
             for i, block in sorted(copy.items()):
                 lines += ['%s.%04X.%04X=%s' % (name, i, t, v.hex().upper()) for t, v in sorted(block.items())]
@@ -279,6 +330,36 @@ def frames(buf):
             yield int.from_bytes(frame[start:start + 2], 'big'), frame[start + 2:-1]
 
 
+def read_evt(path):
+    """The events of the model's .evt file, as {code name: (module, code)}."""
+    sections, section = {}, None
+    for line in open(path):
+        line = line.strip()
+        if line.startswith('['):
+            section = sections.setdefault(line.strip('[]'), {})
+        elif '=' in line and section is not None:
+            key, value = line.split('=', 1)
+            section[int(key, 16)] = value
+    return {name: (module, code) for module, title in sections.get('Modules', {}).items()
+            for code, name in sections.get(title, {}).items()}
+
+
+def serial_map(links, add):
+    """Adds or removes the links in HKLM\\HARDWARE\\DEVICEMAP\\SERIALCOMM of Mono's registry, as a serial
+    driver fills that map on Windows (Mono keeps a key as values.xml in a folder named after its path)."""
+    folder = os.path.join(os.environ.get('MONO_REGISTRY_PATH', '/etc/mono/registry'), 'LocalMachine', 'hardware', 'devicemap', 'serialcomm')
+    os.makedirs(folder, exist_ok=True)
+    path = os.path.join(folder, 'values.xml')
+    root = ET.parse(path).getroot() if os.path.exists(path) else ET.Element('values')
+    names = ['\\Device\\' + os.path.basename(link) for link in links]
+    for value in [v for v in root if v.get('name') in names]:
+        root.remove(value)
+    for name, link in zip(names, links) if add else []:
+        ET.SubElement(root, 'value', name=name, type='string').text = link
+    ET.ElementTree(root).write(path + '.tmp')
+    os.replace(path + '.tmp', path)
+
+
 def build_shim():
     lib, src = os.path.join(HERE, 'libptyshim.so'), os.path.join(HERE, 'ptyshim.c')
     if not os.path.exists(lib) or os.path.getmtime(lib) < os.path.getmtime(src):
@@ -293,6 +374,7 @@ def main():
     parser.add_argument('--state')
     parser.add_argument('--silent', action='store_true')
     parser.add_argument('--reboot-ms', type=int, default=1000)
+    parser.add_argument('--host-link', default='/dev/ttyACM9', help='link of the scanner\'s host port')
     parser.add_argument('--set', action='append', default=[], metavar='TAG=HEX',
                         help='hold this value (hex) for the tag (hex) in every block instead of its default')
     args = parser.parse_args()
@@ -309,10 +391,19 @@ def main():
     if os.path.islink(args.link):
         os.unlink(args.link)
     os.symlink(os.ttyname(slave), args.link)
+    host, host_slave = os.openpty()
+    tty.setraw(host_slave)
+    if os.path.islink(args.host_link):
+        os.unlink(args.host_link)
+    os.symlink(os.ttyname(host_slave), args.host_link)
+    serial_map([args.link, args.host_link], True)
 
     def stop(*_):
         if os.path.islink(args.link) and os.readlink(args.link) == os.ttyname(slave):
             os.unlink(args.link)
+        if os.path.islink(args.host_link) and os.readlink(args.host_link) == os.ttyname(host_slave):
+            os.unlink(args.host_link)
+        serial_map([args.link, args.host_link], False)
         sys.exit(0)
     signal.signal(signal.SIGTERM, stop)
     signal.signal(signal.SIGINT, stop)
@@ -328,7 +419,13 @@ def main():
     buf = bytearray()
     rebooting_until = 0
     while True:
-        select.select([master], [], [])
+        ready = select.select([master, host], [], [])[0]
+        # On the host port, whatever the host sends triggers a read: the scanner sends the label's data.
+        if host in ready and os.read(host, 4096) and time.time() >= rebooting_until and not args.silent:
+            os.write(host, scanner.scan_label())
+            save()
+        if master not in ready:
+            continue
         data = os.read(master, 4096)
         if time.time() < rebooting_until or args.silent:
             continue
@@ -336,9 +433,11 @@ def main():
         for command in frames(buf):
             if command is None:
                 os.write(master, NAK)
+                scanner.note(None, NAK)
                 continue
             answer = scanner.handle(*command)
             os.write(master, answer)
+            scanner.note(command[0], answer)
             if command[0] == 0x001A:
                 scanner.reset()
                 rebooting_until = time.time() + scanner.reboot_s

@@ -20,7 +20,7 @@ namespace Scanalyzer.Tests
         /// <summary>
         /// The stand-in on a port of this test run, and the state it reports.
         /// </summary>
-        private sealed class StandIn : IDisposable
+        internal sealed class StandIn : IDisposable
         {
             public static readonly string Port = "/dev/ttyUSB" + (900 + Process.GetCurrentProcess().Id % 100);
             private readonly string state = Path.GetTempFileName();
@@ -50,7 +50,7 @@ namespace Scanalyzer.Tests
         /// <summary>
         /// Settings with the stand-in's port and short waits, and the main window.
         /// </summary>
-        private static MasterMDI Start()
+        internal static MasterMDI Start()
         {
             TestSupport.ResetSettings();
             using (DataSaver d = new DataSaver())
@@ -78,7 +78,7 @@ namespace Scanalyzer.Tests
         /// <summary>
         /// The stand-in and the main window connected to it.
         /// </summary>
-        private static void Connected(string options, Action<StandIn, MasterMDI> body)
+        internal static void Connected(string options, Action<StandIn, MasterMDI> body)
         {
             using (StandIn scanner = new StandIn(options))
             {
@@ -95,13 +95,13 @@ namespace Scanalyzer.Tests
             }
         }
 
-        private static ToolStripMenuItem Menu(MasterMDI mdi, string name)
+        internal static ToolStripMenuItem Menu(MasterMDI mdi, string name)
         {
             return mdi.Controls.OfType<MenuStrip>().Single().Items.OfType<ToolStripMenuItem>()
                 .SelectMany(i => i.DropDownItems.OfType<ToolStripMenuItem>()).Single(i => i.Name == name);
         }
 
-        private static List<string> Click(MasterMDI mdi, string item, Func<Form, string> answer)
+        internal static List<string> Click(MasterMDI mdi, string item, Func<Form, string> answer)
         {
             return TestSupport.Answering(answer, Menu(mdi, item).PerformClick);
         }
@@ -111,7 +111,7 @@ namespace Scanalyzer.Tests
             return string.Join("|", mdi.Controls.OfType<StatusStrip>().SelectMany(s => s.Items.Cast<ToolStripItem>()).Select(i => i.Text));
         }
 
-        private static Button ButtonOf(Control parent, string text)
+        internal static Button ButtonOf(Control parent, string text)
         {
             return TestSupport.AllControls(parent).OfType<Button>().First(b => b.Text.Replace("&", "") == text);
         }
