@@ -19,7 +19,7 @@ follows the last part.
 Event log and statistics grow with use: a refused request (NAK) logs the model's .evt event
 Host_not_responding and a reset Motor_stalled (one record per event, with its count); the statistics
 (ids 0-5) are power-on seconds, commands received, refused, resets, configuration writes and labels read.
-The host port (--host-link, default /dev/ttyACM9) is a second pty: whatever the host sends there makes
+The host port (--host-link, default /dev/ttyACM9 beside /dev/ttyUSB9) is a second pty: whatever the host sends there makes
 the scanner read a label and send its data (UPC-A digits and CR). While running, both links are listed
 in HKLM\HARDWARE\DEVICEMAP\SERIALCOMM of Mono's registry ($MONO_REGISTRY_PATH or /etc/mono/registry),
 as a serial driver lists its ports on Windows.
@@ -374,10 +374,11 @@ def main():
     parser.add_argument('--state')
     parser.add_argument('--silent', action='store_true')
     parser.add_argument('--reboot-ms', type=int, default=1000)
-    parser.add_argument('--host-link', default='/dev/ttyACM9', help='link of the scanner\'s host port')
+    parser.add_argument('--host-link', help='link of the scanner\'s host port (default: --link with USB replaced by ACM)')
     parser.add_argument('--set', action='append', default=[], metavar='TAG=HEX',
                         help='hold this value (hex) for the tag (hex) in every block instead of its default')
     args = parser.parse_args()
+    args.host_link = args.host_link or (args.link.replace('USB', 'ACM') if 'USB' in args.link else args.link + 'H')
 
     build_shim()
     scanner = Scanner(args.xml, args.type_code, args.reboot_ms / 1000.0)

@@ -56,10 +56,10 @@ namespace Scanalyzer
             {
                 Label label = new Label();
                 label.Location = new Point(12, 15 + i * 28);
-                label.Size = new Size(180, 20);
+                label.Size = new Size(210, 20);
                 label.Text = Keys[i] + " (ms):";
                 this.Values[i] = new NumericUpDown();
-                this.Values[i].Location = new Point(196, 12 + i * 28);
+                this.Values[i].Location = new Point(226, 12 + i * 28);
                 this.Values[i].Maximum = int.MaxValue;
                 this.Values[i].Name = Keys[i];
                 this.Values[i].Size = new Size(100, 22);
@@ -71,7 +71,7 @@ namespace Scanalyzer
             // OK_B
             // 
             this.OK_B.DialogResult = DialogResult.OK;
-            this.OK_B.Location = new Point(140, 20 + Keys.Length * 28);
+            this.OK_B.Location = new Point(170, 20 + Keys.Length * 28);
             this.OK_B.Name = "OK_B";
             this.OK_B.Size = new Size(75, 23);
             this.OK_B.TabIndex = Keys.Length;
@@ -81,7 +81,7 @@ namespace Scanalyzer
             // Cancel_B
             // 
             this.Cancel_B.DialogResult = DialogResult.Cancel;
-            this.Cancel_B.Location = new Point(221, 20 + Keys.Length * 28);
+            this.Cancel_B.Location = new Point(251, 20 + Keys.Length * 28);
             this.Cancel_B.Name = "Cancel_B";
             this.Cancel_B.Size = new Size(75, 23);
             this.Cancel_B.TabIndex = Keys.Length + 1;
@@ -91,7 +91,7 @@ namespace Scanalyzer
             // 
             this.AcceptButton = this.OK_B;
             this.CancelButton = this.Cancel_B;
-            this.ClientSize = new Size(308, 55 + Keys.Length * 28);
+            this.ClientSize = new Size(338, 55 + Keys.Length * 28);
             this.Controls.Add(this.OK_B);
             this.Controls.Add(this.Cancel_B);
             this.FormBorderStyle = FormBorderStyle.FixedDialog;

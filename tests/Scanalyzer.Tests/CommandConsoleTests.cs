@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -16,14 +15,14 @@ namespace Scanalyzer.Tests
     /// </summary>
     public class CommandConsoleTests
     {
-        private static readonly string HostPort = "/dev/ttyACM" + (900 + Process.GetCurrentProcess().Id % 100);
+        private static readonly string HostPort = SerialLinkTests.StandIn.Port.Replace("USB", "ACM");
 
         /// <summary>
         /// The console of an advanced user, opened from the main window connected to the stand-in.
         /// </summary>
         private static void Console(Action<SerialLinkTests.StandIn, MasterMDI, CommandConsole> body)
         {
-            SerialLinkTests.Connected("--host-link " + HostPort, (scanner, mdi) =>
+            SerialLinkTests.Connected("", (scanner, mdi) =>
             {
                 MasterMDI.AdvancedUser = true;
                 SerialLinkTests.Click(mdi, "commandConsoleToolStripMenuItem", f => "OK");
