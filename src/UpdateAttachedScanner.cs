@@ -1,7 +1,72 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Scanalyzer.Base_Generics;
+using Scanalyzer.TestPortCommandsNameSpace;
+
 namespace Scanalyzer
 {
+    /// <summary>
+    /// Firmware update of the models without a boot loader: every S-record line of the .s37
+    /// file goes, as its text, to the running scanner through the service port in a
+    /// MosaicS37Record command, and each must be acknowledged. The scanner takes the new firmware
+    /// into use by itself, so there is no reset afterwards.
+    /// </summary>
     public class UpdateAttachedScanner
     {
-        public UpdateAttachedScanner(bool bootloaderRecovery) { }
+        private Logger Log = new Logger("UpdateAttachedScanner");
+        private List<string> Records;
+
+        /// <summary>
+        /// A model without a boot loader has no boot loader to recover; the records go the same
+        /// way in either case.
+        /// </summary>
+        public UpdateAttachedScanner(bool bootloaderRecovery)
+        {
+        }
+
+        /// <summary>
+        /// Takes the S-records of the file. False when it cannot be read, has no records, or a
+        /// line is not an S-record whose byte count and checksum (ones' complement of the sum of
+        /// the count, address and data bytes) are right.
+        /// </summary>
+        public bool LoadFile(string filename)
+        {
+            List<string> records = new List<string>();
+            try
+            {
+                foreach (string line in File.ReadAllLines(filename).Select(l => l.Trim()).Where(l => l.Length > 0))
+                {
+                    byte[] bytes;
+                    if (line.Length < 4 || line[0] != 'S' || !SupportFunctions.TryHexStringToByteArray(line.Substring(2), out bytes)
+                        || bytes.Length != bytes[0] + 1 || (bytes.Sum(b => b) & 0xFF) != 0xFF)
+                    {
+                        Log.Error("Not an S-record in {0}: {1}", filename, line);
+                        return false;
+                    }
+                    records.Add(line);
+                }
+            }
+            catch (IOException ex)
+            {
+                Log.Error(ex);
+                return false;
+            }
+            Records = records;
+            return records.Count > 0;
+        }
+
+        /// <summary>
+        /// Sends the records from LoadFile; the outcome is left in
+        /// PortHandler.firmwareUpdateSuccessStatus.
+        /// </summary>
+        public void Update(ScannerAbstraction scanner)
+        {
+            List<ByteMessage> commands = Records.Select(r => (ByteMessage)new MosaicS37Record(Encoding.ASCII.GetBytes(r))).ToList();
+            List<ByteMessage> acks = Records.Select(r => new ByteMessage(new byte[] { 0x06 })).ToList();
+            LoadingForm.GetLoadingForm.SetInformationText(string.Format("Sending {0} S-records...", commands.Count));
+            scanner.DownloadSyncCmdResponse(commands, acks, false, false);
+        }
     }
 }

@@ -16,6 +16,10 @@ replies 02 L data CS or 82 00 00 L16 data CS; the checksum makes the byte sum of
 Configuration blocks (ReadFirstConfigBlock / ReadSuccessiveConfigBlock) carry the tags of the current
 interface as records [tag16][length8][value], split into parts of at most 64 bytes; a single ACK
 follows the last part.
+The boot loader (entered by EnterBoatLoaderMode 0047, or held in from the start with --bootloader, as DTR
+holds a scanner there for a recovery) answers boot frames 01 SIZE16 CMD payload CS (PROTOCOL.md 1.5):
+interface parameters, baud rate, erase block, program device and reset system; the state file shows its
+flash program blocks as "flash" (trailing 0xFF left out) and "boot" = 1 while it runs.
 
 Start:  python3 stubs/scanner_standin.py [--link /dev/ttyUSB9] [--state FILE] [--silent] [--set TAG=HEX]
 It prints "ready <link>" when the port can be opened and runs until SIGTERM or Ctrl-C, which remove the
@@ -111,6 +115,7 @@ class Scanner:
         self.stats = {n: 1000 + n for n in range(256)}
         self.stat_texts = ['Scans per hour', 'Labels read']
         self.serial, self.board_serial = 'SN00012345', 'BS00067890'
+        self.init_boot_loader()
 
     def default_block(self, interface):
         block = dict(self.defaults.get(None, {}))
@@ -150,6 +155,11 @@ class Scanner:
     def handle(self, op, body):
         """Answer one command; returns the reply bytes."""
         cur = self.active.get(self.current, {})
+        if self.boot:
+            return self.boot_handle(op, body)
+        if op == 0x0047:
+            self.boot, self.extended = True, False
+            return ACK
         if op == 0x011B:
             return self.reply(self.version_data())
         if op == 0x0009 and len(body) == 1:
@@ -243,9 +253,65 @@ class Scanner:
         self.extended = False
         self.active = {i: dict(b) for i, b in self.user.items()}
 
+    # Boot loader (design/PROTOCOL.md sections 1.5, 3.9 and 5.5). Flash of 64 KB in four blocks:
+    # block 0 holds the boot loader itself, blocks 1-3 (type 0x50) the program, at first an old
+    # firmware. Program blocks are erased to 0xFF; a program record is refused unless every byte
+    # it writes lies in a program block and is erased.
+    BLOCK_STARTS, FLASH_END, BLOCK_TYPES = [0x0000, 0x4000, 0x8000, 0xC000], 0xFFFF, [0x42, 0x50, 0x50, 0x50]
+
+    def init_boot_loader(self):
+        self.boot = False
+        self.baud = 19200
+        self.flash = bytearray(b'\xff' * (self.FLASH_END + 1))
+        self.flash[0:0x100] = b'BOOT' * 0x40
+        old = b'OLD FIRMWARE 1.0 ' * 40
+        self.flash[0x4000:0x4000 + len(old)] = old
+
+    def block_at(self, address):
+        return max(i for i, start in enumerate(self.BLOCK_STARTS) if start <= address)
+
+    def boot_reply(self, data):
+        frame = b'\x02' + (len(data) + 1).to_bytes(2, 'big') + data
+        return frame + bytes([checksum(frame)])
+
+    def boot_handle(self, cmd, body):
+        """Answer one boot-loader command."""
+        blocks = len(self.BLOCK_STARTS)
+        if cmd == 0x03:
+            return self.boot_reply(bytes([0x01, self.version['ScannerType'] & 0xFF, 0, blocks, 1, 0])
+                                   + self.version['ApplicationCode'].ljust(8).encode()[:8] + (0x0110).to_bytes(2, 'big')
+                                   + b''.join(a.to_bytes(4, 'big') for a in self.BLOCK_STARTS + [self.FLASH_END])
+                                   + bytes(self.BLOCK_TYPES))
+        bauds = {0x14: 9600, 0x15: 19200, 0x16: 38400, 0x17: 57600, 0x18: 115200, 0x20: 230400, 0x21: 460800, 0x22: 921600}
+        if cmd in bauds:
+            self.baud = bauds[cmd]
+            return ACK
+        if cmd == 0x07 and len(body) == 1 and body[0] < blocks and self.BLOCK_TYPES[body[0]] == 0x50:
+            end = (self.BLOCK_STARTS + [self.FLASH_END + 1])[body[0] + 1]
+            self.flash[self.BLOCK_STARTS[body[0]]:end] = b'\xff' * (end - self.BLOCK_STARTS[body[0]])
+            return ACK
+        if cmd == 0x0B and len(body) >= 6:
+            length, address, data = int.from_bytes(body[:2], 'big'), int.from_bytes(body[2:6], 'big'), body[6:]
+            if (len(data) != length or address + length > self.FLASH_END + 1
+                    or any(self.BLOCK_TYPES[self.block_at(a)] != 0x50 for a in (address, address + length - 1))
+                    or any(b != 0xFF for b in self.flash[address:address + length])):
+                return NAK
+            self.flash[address:address + length] = data
+            return ACK
+        if cmd == 0x02:
+            self.boot = False
+            self.resets += 1
+            return ACK
+        return NAK
+
+    def boot_state(self):
+        program = bytes(self.flash[self.BLOCK_STARTS[1]:]).rstrip(b'\xff')
+        return ['boot=%d' % self.boot, 'baud=%d' % self.baud, 'flash=%s' % program.hex().upper()]
+
     def state(self):
         lines = ['model=%s' % self.model, 'interface=%04X' % self.current, 'resets=%d' % self.resets,
                  'featureset=%04X' % self.featureset, 'extended=%d' % self.extended]
+        lines += self.boot_state()
         for name, copy in (('active', self.active), ('user', self.user), ('factory', self.factory)):
             for i, block in sorted(copy.items()):
                 lines += ['%s.%04X.%04X=%s' % (name, i, t, v.hex().upper()) for t, v in sorted(block.items())]
@@ -279,6 +345,22 @@ def frames(buf):
             yield int.from_bytes(frame[start:start + 2], 'big'), frame[start + 2:-1]
 
 
+def boot_frames(buf):
+    """Split complete boot-loader frames (01 SIZE16 CMD payload CS, SIZE counting the bytes after
+    it) off the front of buf; yields (cmd, payload) or None for a bad frame."""
+    while buf:
+        if buf[0] != 0x01:
+            del buf[0]
+            yield None
+            continue
+        if len(buf) < 3 or len(buf) < 3 + int.from_bytes(buf[1:3], 'big'):
+            return
+        total = 3 + int.from_bytes(buf[1:3], 'big')
+        frame = bytes(buf[:total])
+        del buf[:total]
+        yield None if sum(frame) & 0xFF or total < 5 else (frame[3], frame[4:-1])
+
+
 def build_shim():
     lib, src = os.path.join(HERE, 'libptyshim.so'), os.path.join(HERE, 'ptyshim.c')
     if not os.path.exists(lib) or os.path.getmtime(lib) < os.path.getmtime(src):
@@ -293,12 +375,15 @@ def main():
     parser.add_argument('--state')
     parser.add_argument('--silent', action='store_true')
     parser.add_argument('--reboot-ms', type=int, default=1000)
+    parser.add_argument('--bootloader', action='store_true',
+                        help='start held in the boot loader, as DTR holds the scanner there for a recovery')
     parser.add_argument('--set', action='append', default=[], metavar='TAG=HEX',
                         help='hold this value (hex) for the tag (hex) in every block instead of its default')
     args = parser.parse_args()
 
     build_shim()
     scanner = Scanner(args.xml, args.type_code, args.reboot_ms / 1000.0)
+    scanner.boot = args.bootloader
     for setting in args.set:
         tag, value = setting.split('=')
         for copy in (scanner.active, scanner.user, scanner.factory):
@@ -333,13 +418,14 @@ def main():
         if time.time() < rebooting_until or args.silent:
             continue
         buf += data
-        for command in frames(buf):
+        for command in (boot_frames(buf) if scanner.boot else frames(buf)):
             if command is None:
                 os.write(master, NAK)
                 continue
+            boot = scanner.boot
             answer = scanner.handle(*command)
             os.write(master, answer)
-            if command[0] == 0x001A:
+            if command[0] == (0x02 if boot else 0x001A):
                 scanner.reset()
                 rebooting_until = time.time() + scanner.reboot_s
                 buf.clear()

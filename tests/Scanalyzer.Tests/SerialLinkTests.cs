@@ -20,7 +20,7 @@ namespace Scanalyzer.Tests
         /// <summary>
         /// The stand-in on a port of this test run, and the state it reports.
         /// </summary>
-        private sealed class StandIn : IDisposable
+        internal sealed class StandIn : IDisposable
         {
             public static readonly string Port = "/dev/ttyUSB" + (900 + Process.GetCurrentProcess().Id % 100);
             private readonly string state = Path.GetTempFileName();
@@ -50,7 +50,7 @@ namespace Scanalyzer.Tests
         /// <summary>
         /// Settings with the stand-in's port and short waits, and the main window.
         /// </summary>
-        private static MasterMDI Start()
+        internal static MasterMDI Start(bool advancedUser = false)
         {
             TestSupport.ResetSettings();
             using (DataSaver d = new DataSaver())
@@ -58,6 +58,8 @@ namespace Scanalyzer.Tests
                 d.SetString("InterMessageDelay", "10");
                 d.SetString("RestartScannerTimeout", "1000");
                 d.SetString("ConnectToScannerTimeout", "2000");
+                d.SetString("EnterBootloaderDelay", "500");
+                d.SetBool("AdvancedUser", advancedUser);
             }
             new ComPortDialog().ComNumber = StandIn.Port;
             MasterMDI mdi = new MasterMDI();
@@ -66,7 +68,7 @@ namespace Scanalyzer.Tests
             return mdi;
         }
 
-        private static void Close(MasterMDI mdi)
+        internal static void Close(MasterMDI mdi)
         {
             if (mdi.Scanner != null)
             {
@@ -78,7 +80,7 @@ namespace Scanalyzer.Tests
         /// <summary>
         /// The stand-in and the main window connected to it.
         /// </summary>
-        private static void Connected(string options, Action<StandIn, MasterMDI> body)
+        internal static void Connected(string options, Action<StandIn, MasterMDI> body)
         {
             using (StandIn scanner = new StandIn(options))
             {
@@ -101,7 +103,7 @@ namespace Scanalyzer.Tests
                 .SelectMany(i => i.DropDownItems.OfType<ToolStripMenuItem>()).Single(i => i.Name == name);
         }
 
-        private static List<string> Click(MasterMDI mdi, string item, Func<Form, string> answer)
+        internal static List<string> Click(MasterMDI mdi, string item, Func<Form, string> answer)
         {
             return TestSupport.Answering(answer, Menu(mdi, item).PerformClick);
         }
