@@ -70,6 +70,12 @@ namespace Scanalyzer.Tests
 
         internal static void Close(MasterMDI mdi)
         {
+            // Disposing the main window closes no child, so a Configuration Manager would stay
+            // marked open for the next test.
+            foreach (Form child in mdi.MdiChildren)
+            {
+                child.Close();
+            }
             if (mdi.Scanner != null)
             {
                 mdi.Scanner.Dispose();
