@@ -50,7 +50,7 @@ namespace Scanalyzer.Tests
         /// <summary>
         /// Settings with the stand-in's port and short waits, and the main window.
         /// </summary>
-        internal static MasterMDI Start()
+        internal static MasterMDI Start(bool advancedUser = false)
         {
             TestSupport.ResetSettings();
             using (DataSaver d = new DataSaver())
@@ -58,6 +58,8 @@ namespace Scanalyzer.Tests
                 d.SetString("InterMessageDelay", "10");
                 d.SetString("RestartScannerTimeout", "1000");
                 d.SetString("ConnectToScannerTimeout", "2000");
+                d.SetString("EnterBootloaderDelay", "500");
+                d.SetBool("AdvancedUser", advancedUser);
             }
             new ComPortDialog().ComNumber = StandIn.Port;
             MasterMDI mdi = new MasterMDI();
@@ -66,8 +68,14 @@ namespace Scanalyzer.Tests
             return mdi;
         }
 
-        private static void Close(MasterMDI mdi)
+        internal static void Close(MasterMDI mdi)
         {
+            // Disposing the main window closes no child, so a Configuration Manager would stay
+            // marked open for the next test.
+            foreach (Form child in mdi.MdiChildren)
+            {
+                child.Close();
+            }
             if (mdi.Scanner != null)
             {
                 mdi.Scanner.Dispose();
