@@ -54,6 +54,7 @@ namespace Scanalyzer.Application_Forms
         private void OK_B_Click(object sender, EventArgs e)
         {
             Dictionary<string, string> rows = new Dictionary<string, string>();
+            StatsGrid.EndEdit();
             foreach (DataGridViewRow row in StatsGrid.Rows)
             {
                 string name = Convert.ToString(row.Cells[0].Value).Trim();

@@ -263,11 +263,17 @@ namespace Scanalyzer.Tests
                 Press(cc, "Version");
                 Assert.Contains(Line("Version Send", "01 1B"), Text(cc));
                 Assert.Contains(Line("Version Recv", "00 2A 31 30 44 52 38 33 30 30"), Text(cc));
+                bool[] okEnabled = new bool[2];
                 TestSupport.Answering(f =>
                 {
-                    TestSupport.AllControls(f).OfType<TextBox>().Single().Text = "01 03";
+                    TextBox bytes = TestSupport.AllControls(f).OfType<TextBox>().Single();
+                    bytes.Text = "01";
+                    okEnabled[0] = SerialLinkTests.ButtonOf(f, "OK").Enabled;
+                    bytes.Text = "01 03";
+                    okEnabled[1] = SerialLinkTests.ButtonOf(f, "OK").Enabled;
                     return "OK";
                 }, () => Press(cc, "Read Tag"));
+                Assert.Equal(new[] { false, true }, okEnabled);
                 Assert.Contains(Line("Read Tag Send", "00 11 01 03"), Text(cc));
                 Assert.Contains(Line("Read Tag Recv", "07 D0"), Text(cc));
             });
