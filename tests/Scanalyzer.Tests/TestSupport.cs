@@ -49,7 +49,8 @@ namespace Scanalyzer.Tests
 
         /// <summary>
         /// Runs the action while every modal window that opens is handed to answer, which returns
-        /// the text of the button to press (null closes the window). Returns "caption: text" of
+        /// the text of the button to press (null, or a text no button has, closes the window, so
+        /// that an unexpected window cannot hang the test). Returns "caption: text" of
         /// each message box seen, in order.
         /// </summary>
         public static List<string> Answering(Func<Form, string> answer, Action action)
@@ -78,7 +79,7 @@ namespace Scanalyzer.Tests
                     {
                         f.BeginInvoke(new Action(button.PerformClick));
                     }
-                    else if (press == null)
+                    else
                     {
                         f.BeginInvoke(new Action(f.Close));
                     }
