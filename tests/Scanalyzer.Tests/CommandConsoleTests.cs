@@ -6,6 +6,7 @@ using System.Threading;
 using System.Windows.Forms;
 using Scanalyzer.Application_Forms;
 using Xunit;
+using static Scanalyzer.Tests.TestSupport;
 
 namespace Scanalyzer.Tests
 {
@@ -56,13 +57,7 @@ namespace Scanalyzer.Tests
 
         private static void Press(CommandConsole cc, string button)
         {
-            SerialLinkTests.ButtonOf(cc, button).PerformClick();
-        }
-
-        private static ToolStripMenuItem Item(CommandConsole cc, string name)
-        {
-            return TestSupport.AllControls(cc).OfType<MenuStrip>().Single().Items.OfType<ToolStripMenuItem>()
-                .SelectMany(i => new[] { i }.Concat(i.DropDownItems.OfType<ToolStripMenuItem>())).Single(i => i.Name == name);
+            ButtonOf(cc, button).PerformClick();
         }
 
         /// <summary>
@@ -175,7 +170,7 @@ namespace Scanalyzer.Tests
                     Grid(f).Rows.Add("Power on seconds", "0");
                     Grid(f).Rows.Add("Commands refused", "02");
                     return "OK";
-                }, Item(cc, "statisticsToolStripMenuItem").PerformClick);
+                }, MenuItem(cc, "statisticsToolStripMenuItem").PerformClick);
                 TwoRefusedCommands(cc);
                 Press(cc, "Get Statistics");
                 string[] lines = Text(cc).Split('\n').SkipWhile(l => !l.StartsWith("Power on seconds")).Take(3).ToArray();
@@ -259,7 +254,7 @@ namespace Scanalyzer.Tests
                     Grid(f).Rows.Add("Version", "01 1b", "0");
                     Grid(f).Rows.Add("Read Tag", "0011", "2");
                     return "OK";
-                }, Item(cc, "buttonsToolStripMenuItem").PerformClick);
+                }, MenuItem(cc, "buttonsToolStripMenuItem").PerformClick);
                 Press(cc, "Version");
                 Assert.Contains(Line("Version Send", "01 1B"), Text(cc));
                 Assert.Contains(Line("Version Recv", "00 2A 31 30 44 52 38 33 30 30"), Text(cc));
@@ -268,9 +263,9 @@ namespace Scanalyzer.Tests
                 {
                     TextBox bytes = TestSupport.AllControls(f).OfType<TextBox>().Single();
                     bytes.Text = "01";
-                    okEnabled[0] = SerialLinkTests.ButtonOf(f, "OK").Enabled;
+                    okEnabled[0] = ButtonOf(f, "OK").Enabled;
                     bytes.Text = "01 03";
-                    okEnabled[1] = SerialLinkTests.ButtonOf(f, "OK").Enabled;
+                    okEnabled[1] = ButtonOf(f, "OK").Enabled;
                     return "OK";
                 }, () => Press(cc, "Read Tag"));
                 Assert.Equal(new[] { false, true }, okEnabled);
@@ -311,7 +306,7 @@ namespace Scanalyzer.Tests
                     TestSupport.AllControls(f).OfType<NumericUpDown>().Single(n => n.Name == "InterMessageDelay").Value = 20;
                     TestSupport.AllControls(f).OfType<NumericUpDown>().Single(n => n.Name == "RestartScannerTimeout").Value = 1500;
                     return "OK";
-                }, Item(cc, "timeoutsToolStripMenuItem").PerformClick);
+                }, MenuItem(cc, "timeoutsToolStripMenuItem").PerformClick);
                 Assert.Equal(20, MasterMDI.InterMessageDelay);
                 Assert.Equal(1500, MasterMDI.RestartScannerTimeout);
                 Assert.Equal(2000, MasterMDI.ConnectToScannerimeout);
@@ -323,10 +318,10 @@ namespace Scanalyzer.Tests
         {
             Console((scanner, mdi, cc) =>
             {
-                Item(cc, "exitToolStripMenuItem").PerformClick();
+                MenuItem(cc, "exitToolStripMenuItem").PerformClick();
                 Assert.True(cc.IsDisposed);
                 Assert.False(CommandConsole.CC_WindowIsOpen);
-                Assert.True(SerialLinkTests.Menu(mdi, "commandConsoleToolStripMenuItem").Enabled);
+                Assert.True(MenuItem(mdi, "commandConsoleToolStripMenuItem").Enabled);
             });
         }
 
@@ -335,7 +330,7 @@ namespace Scanalyzer.Tests
         {
             Console((scanner, mdi, cc) =>
             {
-                ToolStripMenuItem hostMode = Item(cc, "enterHostPortModeToolStripMenuItem");
+                ToolStripMenuItem hostMode = MenuItem(cc, "enterHostPortModeToolStripMenuItem");
                 TestSupport.Answering(f =>
                 {
                     TestSupport.AllControls(f).OfType<ComboBox>().First().Text = HostPort;
@@ -344,7 +339,7 @@ namespace Scanalyzer.Tests
                 Assert.Contains("Now Connected to Host Port.", Text(cc));
                 Assert.DoesNotContain("UNABLE TO CONNECT", Text(cc));
                 Assert.Null(mdi.Scanner);
-                Assert.False(SerialLinkTests.ButtonOf(cc, "Get Version").Enabled);
+                Assert.False(ButtonOf(cc, "Get Version").Enabled);
 
                 Send(cc, "\"T\"", Line("From Scanner :", "400000000015"));
                 Send(cc, "\"T\"", Line("From Scanner :", "400000000022"));
@@ -353,7 +348,7 @@ namespace Scanalyzer.Tests
                 TestSupport.Answering(f => "OK", hostMode.PerformClick);
                 Assert.Contains("Now Connected to Service Port.", Text(cc));
                 Assert.True(mdi.Scanner.IsConnected);
-                Assert.True(SerialLinkTests.ButtonOf(cc, "Get Version").Enabled);
+                Assert.True(ButtonOf(cc, "Get Version").Enabled);
             });
         }
     }

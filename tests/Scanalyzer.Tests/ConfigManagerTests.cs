@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Scanalyzer.Application_Forms;
 using Xunit;
+using static Scanalyzer.Tests.TestSupport;
 
 namespace Scanalyzer.Tests
 {
@@ -13,28 +14,6 @@ namespace Scanalyzer.Tests
     /// </summary>
     public class ConfigManagerTests
     {
-        private static T Find<T>(Control parent, string name) where T : Control
-        {
-            return TestSupport.AllControls(parent).OfType<T>().First(c => c.Name == name);
-        }
-
-        private static Button ButtonOf(Control parent, string text)
-        {
-            return TestSupport.AllControls(parent).OfType<Button>().First(b => b.Text.Replace("&", "") == text);
-        }
-
-        private static IEnumerable<TreeNode> Nodes(TreeNodeCollection nodes)
-        {
-            foreach (TreeNode n in nodes)
-            {
-                yield return n;
-                foreach (TreeNode inner in Nodes(n.Nodes))
-                {
-                    yield return inner;
-                }
-            }
-        }
-
         private static List<string> Shown(ConfigManager cm)
         {
             return Nodes(Find<TreeView>(cm, "TagTree").Nodes).Select(n => n.Text).ToList();

@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using Scanalyzer.Application_Forms;
 using Scanalyzer.Base_Generics;
 using Xunit;
+using static Scanalyzer.Tests.TestSupport;
 
 namespace Scanalyzer.Tests
 {
@@ -31,33 +32,6 @@ namespace Scanalyzer.Tests
             }
         }
 
-        private static ToolStripMenuItem Item(MasterMDI mdi, string name)
-        {
-            return Items(mdi.Controls.OfType<MenuStrip>().Single().Items).Single(i => i.Name == name);
-        }
-
-        private static IEnumerable<ToolStripMenuItem> Items(ToolStripItemCollection items)
-        {
-            foreach (ToolStripMenuItem item in items.OfType<ToolStripMenuItem>())
-            {
-                yield return item;
-                foreach (ToolStripMenuItem inner in Items(item.DropDownItems))
-                {
-                    yield return inner;
-                }
-            }
-        }
-
-        private static string StatusText(MasterMDI mdi)
-        {
-            return string.Join("|", mdi.Controls.OfType<StatusStrip>().SelectMany(s => s.Items.Cast<ToolStripItem>()).Select(i => i.Text));
-        }
-
-        private static T Find<T>(Control parent, string name) where T : Control
-        {
-            return (T)parent.Controls.Find(name, true).Single();
-        }
-
         [Fact]
         public void StartUpShowsMainWindowWithQuickManager()
         {
@@ -66,9 +40,9 @@ namespace Scanalyzer.Tests
                 QuickManager qm = mdi.GetQuickManagerHandle();
                 Assert.Same(qm, mdi.MdiChildren.Single());
                 Assert.True(qm.Visible);
-                Assert.Equal("Connect To &Scanner", Item(mdi, "connectToScannerToolStripMenuItem").Text);
-                Assert.False(Item(mdi, "commandConsoleToolStripMenuItem").Available);
-                Assert.False(Item(mdi, "ConfigurationManagerToolStripMenuItem").Available);
+                Assert.Equal("Connect To &Scanner", MenuItem(mdi, "connectToScannerToolStripMenuItem").Text);
+                Assert.False(MenuItem(mdi, "commandConsoleToolStripMenuItem").Available);
+                Assert.False(MenuItem(mdi, "ConfigurationManagerToolStripMenuItem").Available);
                 Assert.Equal(new[] { "Connect To Scanner", "ULE Script Editor" },
                     TestSupport.AllControls(qm).OfType<Button>().Where(b => b.Visible).Select(b => b.Text));
                 Assert.Contains("Not Connected.", StatusText(mdi));
@@ -96,7 +70,7 @@ namespace Scanalyzer.Tests
                     // OK asks about a restart: pressed after this answer, so that box is answered too.
                     f.BeginInvoke(new Action(Find<Button>(f, "OK_Button").PerformClick));
                     return "";
-                }, () => Item(mdi, "configurationToolStripMenuItem").PerformClick());
+                }, () => MenuItem(mdi, "configurationToolStripMenuItem").PerformClick());
                 SecurityHandler.userHasSecureStatus = false;
 
                 Assert.True(debugShown);
@@ -125,7 +99,7 @@ namespace Scanalyzer.Tests
                 {
                     f.Controls.OfType<ComboBox>().Single().Text = chosen;
                     return "OK";
-                }, () => Item(mdi, "setComPortToolStripMenuItem").PerformClick());
+                }, () => MenuItem(mdi, "setComPortToolStripMenuItem").PerformClick());
                 Assert.Equal(chosen, new ComPortDialog().ComNumber);
                 Assert.Contains("Using Com Port: " + chosen + " ", StatusText(mdi));
 
@@ -144,7 +118,7 @@ namespace Scanalyzer.Tests
             WithMainWindow(mdi =>
             {
                 List<string> seen = TestSupport.Answering(f => "OK",
-                    () => Item(mdi, "versionToolStripMenuItem_AboutScanalyzer").PerformClick());
+                    () => MenuItem(mdi, "versionToolStripMenuItem_AboutScanalyzer").PerformClick());
                 string about = seen.Single();
                 Assert.StartsWith("About Scanalyzer: Version: 1.0.0", about);
                 Assert.Contains("Database Version: " + new FileInfo(TestSupport.SampleCez).Length + "\n", about);
@@ -157,7 +131,7 @@ namespace Scanalyzer.Tests
         {
             WithMainWindow(mdi =>
             {
-                Item(mdi, "exitToolStripMenuItem").PerformClick();
+                MenuItem(mdi, "exitToolStripMenuItem").PerformClick();
                 Application.DoEvents();
                 Assert.True(mdi.IsDisposed);
             });

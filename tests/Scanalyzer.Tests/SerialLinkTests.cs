@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Scanalyzer.Application_Forms;
 using Xunit;
+using static Scanalyzer.Tests.TestSupport;
 
 namespace Scanalyzer.Tests
 {
@@ -103,37 +104,9 @@ namespace Scanalyzer.Tests
             }
         }
 
-        internal static ToolStripMenuItem Menu(MasterMDI mdi, string name)
-        {
-            return mdi.Controls.OfType<MenuStrip>().Single().Items.OfType<ToolStripMenuItem>()
-                .SelectMany(i => i.DropDownItems.OfType<ToolStripMenuItem>()).Single(i => i.Name == name);
-        }
-
         internal static List<string> Click(MasterMDI mdi, string item, Func<Form, string> answer)
         {
-            return TestSupport.Answering(answer, Menu(mdi, item).PerformClick);
-        }
-
-        private static string StatusText(MasterMDI mdi)
-        {
-            return string.Join("|", mdi.Controls.OfType<StatusStrip>().SelectMany(s => s.Items.Cast<ToolStripItem>()).Select(i => i.Text));
-        }
-
-        internal static Button ButtonOf(Control parent, string text)
-        {
-            return TestSupport.AllControls(parent).OfType<Button>().First(b => b.Text.Replace("&", "") == text);
-        }
-
-        private static IEnumerable<TreeNode> Nodes(TreeNodeCollection nodes)
-        {
-            foreach (TreeNode n in nodes)
-            {
-                yield return n;
-                foreach (TreeNode inner in Nodes(n.Nodes))
-                {
-                    yield return inner;
-                }
-            }
+            return TestSupport.Answering(answer, MenuItem(mdi, item).PerformClick);
         }
 
         [Fact]
@@ -147,11 +120,11 @@ namespace Scanalyzer.Tests
                 QuickManager qm = mdi.GetQuickManagerHandle();
                 Assert.Contains(TestSupport.AllControls(qm).OfType<Label>(), l => l.Text == "Connected: 8300");
                 Assert.NotNull(TestSupport.AllControls(qm).OfType<PictureBox>().Single().Image);
-                Assert.Equal("&Disconnect", Menu(mdi, Connect).Text);
-                Assert.True(Menu(mdi, "ConfigurationManagerToolStripMenuItem").Available);
-                Assert.True(Menu(mdi, "changeInterfaceToolStripMenuItem").Available);
-                Assert.True(Menu(mdi, "commandConsoleToolStripMenuItem").Available);
-                Assert.False(Menu(mdi, "setComPortToolStripMenuItem").Enabled);
+                Assert.Equal("&Disconnect", MenuItem(mdi, Connect).Text);
+                Assert.True(MenuItem(mdi, "ConfigurationManagerToolStripMenuItem").Available);
+                Assert.True(MenuItem(mdi, "changeInterfaceToolStripMenuItem").Available);
+                Assert.True(MenuItem(mdi, "commandConsoleToolStripMenuItem").Available);
+                Assert.False(MenuItem(mdi, "setComPortToolStripMenuItem").Enabled);
                 Assert.Contains(mdi.GetAutoBuffer().GetMessages(), m => m.EndsWith(" TX: 01 03 01 1B E0"));
             });
         }
@@ -221,7 +194,7 @@ namespace Scanalyzer.Tests
                 Assert.Null(mdi.Scanner);
                 Assert.Equal("1", scanner.State["resets"]);
                 Assert.False(mdi.GetConfigManager.Visible);
-                Assert.Equal("Connect To &Scanner", Menu(mdi, Connect).Text);
+                Assert.Equal("Connect To &Scanner", MenuItem(mdi, Connect).Text);
                 Assert.Contains("Disconnected", StatusText(mdi));
 
                 // The scanner answers again once it has restarted.
@@ -264,7 +237,7 @@ namespace Scanalyzer.Tests
                     Assert.Equal(new[] { "Unable To Communicate With The Scanner.: Sorry, Scanner type is not recognized.  Can not connect!" }, Click(mdi, Connect, f => "OK"));
                 }
                 Assert.Null(mdi.Scanner);
-                Assert.Equal("Connect To &Scanner", Menu(mdi, Connect).Text);
+                Assert.Equal("Connect To &Scanner", MenuItem(mdi, Connect).Text);
                 using (new StandIn())
                 {
                     Assert.Empty(Click(mdi, Connect, f => "OK"));
@@ -294,7 +267,7 @@ namespace Scanalyzer.Tests
                 List<string> seen = TestSupport.Answering(f => "OK", () => mdi.Scanner.GetScannerInformation());
                 Assert.StartsWith("Non-responsive scanner!: ", seen.Single());
                 Assert.Null(mdi.Scanner);
-                Assert.Equal("Connect To &Scanner", Menu(mdi, Connect).Text);
+                Assert.Equal("Connect To &Scanner", MenuItem(mdi, Connect).Text);
             }
             finally
             {

@@ -110,5 +110,53 @@ namespace Scanalyzer.Tests
                 }
             }
         }
+
+        public static T Find<T>(Control parent, string name) where T : Control
+        {
+            return AllControls(parent).OfType<T>().First(c => c.Name == name);
+        }
+
+        public static Button ButtonOf(Control parent, string text)
+        {
+            return AllControls(parent).OfType<Button>().First(b => b.Text.Replace("&", "") == text);
+        }
+
+        /// <summary>
+        /// The item of that name in the window's own menus, at any depth.
+        /// </summary>
+        public static ToolStripMenuItem MenuItem(Form window, string name)
+        {
+            return AllControls(window).OfType<MenuStrip>().Where(m => m.FindForm() == window)
+                .SelectMany(m => MenuItems(m.Items)).First(i => i.Name == name);
+        }
+
+        private static IEnumerable<ToolStripMenuItem> MenuItems(ToolStripItemCollection items)
+        {
+            foreach (ToolStripMenuItem item in items.OfType<ToolStripMenuItem>())
+            {
+                yield return item;
+                foreach (ToolStripMenuItem inner in MenuItems(item.DropDownItems))
+                {
+                    yield return inner;
+                }
+            }
+        }
+
+        public static string StatusText(MasterMDI mdi)
+        {
+            return string.Join("|", mdi.Controls.OfType<StatusStrip>().SelectMany(s => s.Items.Cast<ToolStripItem>()).Select(i => i.Text));
+        }
+
+        public static IEnumerable<TreeNode> Nodes(TreeNodeCollection nodes)
+        {
+            foreach (TreeNode n in nodes)
+            {
+                yield return n;
+                foreach (TreeNode inner in Nodes(n.Nodes))
+                {
+                    yield return inner;
+                }
+            }
+        }
     }
 }
