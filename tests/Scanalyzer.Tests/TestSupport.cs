@@ -56,23 +56,42 @@ namespace Scanalyzer.Tests
         public static List<string> Answering(Func<Form, string> answer, Action action)
         {
             List<string> seen = new List<string>();
-            HashSet<Form> answered = new HashSet<Form>();
+            Dictionary<Form, DateTime> answered = new Dictionary<Form, DateTime>();
             Timer timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
                 foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
                 {
-                    if (!f.Modal || !f.Visible || answered.Contains(f))
+                    if (!f.Modal || !f.Visible)
                     {
                         continue;
                     }
-                    answered.Add(f);
+                    if (answered.ContainsKey(f))
+                    {
+                        // A window still open long after its answer would hang the test.
+                        if (DateTime.Now - answered[f] > TimeSpan.FromSeconds(10))
+                        {
+                            seen.Add(f.Text + ": left open");
+                            answered[f] = DateTime.MaxValue;
+                            f.BeginInvoke(new Action(f.Close));
+                        }
+                        continue;
+                    }
+                    answered.Add(f, DateTime.Now);
                     FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                     if (text != null)
                     {
                         seen.Add(f.Text + ": " + text.GetValue(f));
                     }
-                    string press = answer(f);
+                    string press = null;
+                    try
+                    {
+                        press = answer(f);
+                    }
+                    catch (Exception ex)
+                    {
+                        seen.Add(f.Text + ": answer failed: " + ex.Message);
+                    }
                     Button button = AllControls(f).OfType<Button>().FirstOrDefault(b => press != null && b.Text.Replace("&", "") == press);
                     // Posted, so that a window the press opens is answered by later ticks.
                     if (button != null)
