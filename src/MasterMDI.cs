@@ -205,7 +205,7 @@ namespace Scanalyzer
 
             // Logs only when a key was stored before and IsValidKey now returns false. A missing
             // stored key is not logged.
-            if ((hashKeyLastStored != null) && !constainsNoValueInRegistryForRegistryKeyStoredLoc)
+            if (!String.IsNullOrEmpty(hashKeyLastStored) && !constainsNoValueInRegistryForRegistryKeyStoredLoc)
             {
                 Log.Log("User attempted to use a key value that is not valid.");
             }
@@ -344,6 +344,7 @@ namespace Scanalyzer
                     changeInterfaceToolStripMenuItem.Visible = false;
                     commandConsoleToolStripMenuItem.Visible = false;
                     updateScannerToolStripMenuItem.Visible = false;
+                    manageFeatureKeyToolStripMenuItem.Visible = false;
                     recoverBootloaderScannerToolStripMenuItem.Enabled = true;
                     exitToolStripMenuItem.Visible = true;
                     setComPortToolStripMenuItem.Enabled = true;

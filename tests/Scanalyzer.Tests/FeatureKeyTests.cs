@@ -65,12 +65,11 @@ namespace Scanalyzer.Tests
         }
 
         /// <summary>
-        /// Clicks the menu item (through its handler: the item stays disabled for a user without
-        /// secure status) and returns the feature list of the window it opens.
+        /// Clicks the menu item and returns the feature list of the window it opens.
         /// </summary>
         private CheckedListBox Open()
         {
-            typeof(MasterMDI).GetMethod("manageFeatureKeyToolStripMenuItem_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(mdi, new object[] { Item, EventArgs.Empty });
+            Item.PerformClick();
             return TestSupport.AllControls(mdi.getFeatureKeyHandle).OfType<CheckedListBox>().Single();
         }
 
@@ -100,6 +99,12 @@ namespace Scanalyzer.Tests
             Assert.Equal(new[] { "Imager", "Scale" }, view.CheckedItems.Cast<string>().OrderBy(n => n));
             Write(view, "Remote");
             Assert.Contains("featureset=0005", File.ReadAllText(state));
+            mdi.getFeatureKeyHandle.Close();
+
+            // Disconnected, the item goes with the other scanner menus.
+            TestSupport.Answering(f => "No", () => mdi.connectToScannerToolStripMenuItem_Click(null, null));
+            Assert.Null(mdi.Scanner);
+            Assert.False(Item.Available);
         }
 
         [Fact]
