@@ -24,6 +24,10 @@ namespace Scanalyzer
         /// </summary>
         public UpdateAttachedScanner(bool bootloaderRecovery)
         {
+            if (bootloaderRecovery)
+            {
+                Log.Log("No boot loader to recover: the records go as for an update.");
+            }
         }
 
         /// <summary>
