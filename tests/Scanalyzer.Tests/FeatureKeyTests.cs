@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -17,46 +15,26 @@ namespace Scanalyzer.Tests
     /// </summary>
     public class FeatureKeyTests : IDisposable
     {
-        private static readonly string Port = "/dev/ttyUSB" + (800 + Process.GetCurrentProcess().Id % 100);
-        private string state = Path.GetTempFileName();
-        private Process standIn;
+        private SerialLinkTests.StandIn scanner = new SerialLinkTests.StandIn();
         private MasterMDI mdi;
 
         public FeatureKeyTests()
         {
-            TestSupport.ResetSettings();
+            mdi = SerialLinkTests.Start();
             using (DataSaver d = new DataSaver(@"Scanners\8300\FeatureKey"))
             {
                 d.SetString("Scale", "1");
                 d.SetString("Remote", "2");
                 d.SetString("Imager", "4");
             }
-            new ComPortDialog().ComNumber = Port;
-            standIn = Process.Start(new ProcessStartInfo("python3", Path.Combine(TestSupport.RepoRoot, "stubs", "scanner_standin.py") + " --link " + Port + " --state " + state) { RedirectStandardOutput = true, UseShellExecute = false });
-            mdi = new MasterMDI();
-            try
-            {
-                Assert.Equal("ready " + Port, standIn.StandardOutput.ReadLine());
-                mdi.Show();
-                TestSupport.Answering(f => "OK", () => mdi.connectToScannerToolStripMenuItem_Click(null, null));
-            }
-            catch
-            {
-                Dispose();
-                throw;
-            }
+            TestSupport.Answering(f => "OK", () => mdi.connectToScannerToolStripMenuItem_Click(null, null));
         }
 
         public void Dispose()
         {
             SecurityHandler.userHasSecureStatus = false;
-            mdi.Dispose();
-            foreach (string signal in new[] { "-TERM ", "-CONT " })
-            {
-                Process.Start("kill", signal + standIn.Id).WaitForExit();
-            }
-            standIn.WaitForExit();
-            File.Delete(state);
+            SerialLinkTests.Close(mdi);
+            scanner.Dispose();
         }
 
         private ToolStripMenuItem Item
@@ -89,7 +67,7 @@ namespace Scanalyzer.Tests
             Assert.Empty(manage.CheckedItems);
             manage.SetItemChecked(manage.Items.IndexOf("Scale"), true);
             Write(manage, "Imager");
-            Assert.Contains("featureset=0005", File.ReadAllText(state));
+            Assert.Equal("0005", scanner.State["featureset"]);
             Assert.Equal(new[] { "Imager", "Scale" }, manage.CheckedItems.Cast<string>().OrderBy(n => n));
             mdi.getFeatureKeyHandle.Close();
 
@@ -98,7 +76,7 @@ namespace Scanalyzer.Tests
             Assert.StartsWith("View Feature Key(s)", view.Parent.Text);
             Assert.Equal(new[] { "Imager", "Scale" }, view.CheckedItems.Cast<string>().OrderBy(n => n));
             Write(view, "Remote");
-            Assert.Contains("featureset=0005", File.ReadAllText(state));
+            Assert.Equal("0005", scanner.State["featureset"]);
             mdi.getFeatureKeyHandle.Close();
 
             // Disconnected, the item goes with the other scanner menus.
@@ -113,7 +91,7 @@ namespace Scanalyzer.Tests
             SecurityHandler.userHasSecureStatus = true;
             CheckedListBox list = Open();
             FeatureKey window = mdi.getFeatureKeyHandle;
-            Process.Start("kill", "-STOP " + standIn.Id).WaitForExit();
+            scanner.Pause();
             List<string> seen = TestSupport.Answering(f => "OK", () => Write(list, "Scale"));
             Assert.Contains(seen, s => s.StartsWith("Non-responsive scanner!"));
             Application.DoEvents();

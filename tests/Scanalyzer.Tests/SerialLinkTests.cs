@@ -40,9 +40,20 @@ namespace Scanalyzer.Tests
                 get { return File.ReadAllLines(state).Select(l => l.Split('=')).ToDictionary(p => p[0], p => p[1]); }
             }
 
+            /// <summary>
+            /// Stops the stand-in where it is, as a scanner that stops answering.
+            /// </summary>
+            public void Pause()
+            {
+                Process.Start("kill", "-STOP " + process.Id).WaitForExit();
+            }
+
             public void Dispose()
             {
-                Process.Start("kill", "-TERM " + process.Id).WaitForExit();
+                foreach (string signal in new[] { "-TERM ", "-CONT " })
+                {
+                    Process.Start("kill", signal + process.Id).WaitForExit();
+                }
                 process.WaitForExit(5000);
                 File.Delete(state);
             }
