@@ -1,6 +1,6 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using Scanalyzer.Base_Generics;
 using Scanalyzer.BootCommandsNameSpace;
 
@@ -31,7 +31,7 @@ namespace Scanalyzer
         {
             try
             {
-                if (!File.ReadAllBytes(filename).Any(b => b != 0xFF))
+                if (Array.TrueForAll(File.ReadAllBytes(filename), b => b == 0xFF))
                 {
                     Log.Error("{0} holds no firmware.", filename);
                     return false;
@@ -63,7 +63,11 @@ namespace Scanalyzer
             LoadingForm.GetLoadingForm.SetInformationText("Erasing the program blocks...");
             ((BasicFRSScanner)scanner).EraseBlocks(ip);
             List<ByteMessage> records = FileLoader.GetFirmwareFile(ip, FirmwareFile);
-            List<ByteMessage> acks = records.Select(r => new ByteMessage(new byte[] { 0x06 })).ToList();
+            List<ByteMessage> acks = new List<ByteMessage>();
+            foreach (ByteMessage r in records)
+            {
+                acks.Add(new ByteMessage(new byte[] { 0x06 }));
+            }
             LoadingForm.GetLoadingForm.SetInformationText(string.Format("Programming {0} records of {1}...", records.Count, Path.GetFileName(FirmwareFile)));
             // The scanner is still in its boot loader, so it is reset with the boot loader's
             // ResetSystem.

@@ -55,8 +55,12 @@ namespace Scanalyzer
                     _Port.Write(send.DataBytes);
                     return Read(send, receive, timeout);
                 }
-                catch (Exception ex) when (ex is IOException || ex is InvalidOperationException)
+                catch (Exception ex)
                 {
+                    if (!(ex is IOException || ex is InvalidOperationException))
+                    {
+                        throw;
+                    }
                     // The port has gone, e.g. the cable or adapter was pulled.
                     Log.Error("Port failed during {0}", send.ToSpacedString());
                     Log.Error(ex);

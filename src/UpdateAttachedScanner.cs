@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Text;
 using Scanalyzer.Base_Generics;
 using Scanalyzer.TestPortCommandsNameSpace;
@@ -40,11 +39,24 @@ namespace Scanalyzer
             List<string> records = new List<string>();
             try
             {
-                foreach (string line in File.ReadAllLines(filename).Select(l => l.Trim()).Where(l => l.Length > 0))
+                foreach (string text in File.ReadAllLines(filename))
                 {
+                    string line = text.Trim();
+                    if (line.Length == 0)
+                    {
+                        continue;
+                    }
                     byte[] bytes;
-                    if (line.Length < 4 || line[0] != 'S' || !SupportFunctions.TryHexStringToByteArray(line.Substring(2), out bytes)
-                        || bytes.Length != bytes[0] + 1 || (bytes.Sum(b => b) & 0xFF) != 0xFF)
+                    int sum = 0;
+                    if (line.Length >= 4 && line[0] == 'S' && SupportFunctions.TryHexStringToByteArray(line.Substring(2), out bytes))
+                    {
+                        foreach (byte b in bytes)
+                        {
+                            sum += b;
+                        }
+                        sum = bytes.Length == bytes[0] + 1 ? sum & 0xFF : 0;
+                    }
+                    if (sum != 0xFF)
                     {
                         Log.Error("Not an S-record in {0}: {1}", filename, line);
                         return false;
@@ -67,8 +79,13 @@ namespace Scanalyzer
         /// </summary>
         public void Update(ScannerAbstraction scanner)
         {
-            List<ByteMessage> commands = Records.Select(r => (ByteMessage)new MosaicS37Record(Encoding.ASCII.GetBytes(r))).ToList();
-            List<ByteMessage> acks = Records.Select(r => new ByteMessage(new byte[] { 0x06 })).ToList();
+            List<ByteMessage> commands = new List<ByteMessage>();
+            List<ByteMessage> acks = new List<ByteMessage>();
+            foreach (string r in Records)
+            {
+                commands.Add(new MosaicS37Record(Encoding.ASCII.GetBytes(r)));
+                acks.Add(new ByteMessage(new byte[] { 0x06 }));
+            }
             LoadingForm.GetLoadingForm.SetInformationText(string.Format("Sending {0} S-records...", commands.Count));
             scanner.DownloadSyncCmdResponse(commands, acks, false, false);
         }
