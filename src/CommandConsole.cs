@@ -256,10 +256,10 @@ namespace Scanalyzer
             if (null != returnHexString)
             {
                 returnHexString = returnHexString.ToUpper();
-                // The upper-cased hex "001A" is treated as the reset command. The UI is locked
-                // here and stays locked until the sentinel handler in CommandConsoleAppendLine
-                // unlocks it.
-                if ("001A" == returnHexString)
+                // The upper-cased hex "001A" sent to the scanner is treated as the reset command.
+                // The UI is locked here and stays locked until the sentinel handler in
+                // CommandConsoleAppendLine unlocks it.
+                if ("001A" == returnHexString && !hostPortMode)
                 {
                     resetCMDsent = true;
 

@@ -77,7 +77,9 @@ namespace Scanalyzer {
 				Version_Box.Items.Clear();
 				List<String> temp = GetXMLFilesByTypeName(Type_String);
 				Version_Box.Items.AddRange(temp.ToArray());
-				Version_Box.SelectedIndex = 0;
+				if(temp.Count > 0) {
+					Version_Box.SelectedIndex = 0;
+				}
 				Version_Box_SelectedIndexChanged(this, new EventArgs()); //trigger this event so we're selected for real.
 				if(ScannerInformation.CanHaveScale(Type_String)) {
 					HasScale.Checked = true;
@@ -86,7 +88,7 @@ namespace Scanalyzer {
 					HasScale.Checked = false;
 					HasScale.Enabled = false;
 				}
-				OK_B.Enabled = true; //Ok button is enabled after a choice is presented.
+				OK_B.Enabled = temp.Count > 0; //Ok button is enabled after a choice is presented.
 			} else {
 				OK_B.Enabled = false;
 			}

@@ -28,11 +28,12 @@ the scanner read a label and send its data (UPC-A digits and CR). While running,
 in HKLM\HARDWARE\DEVICEMAP\SERIALCOMM of Mono's registry ($MONO_REGISTRY_PATH or /etc/mono/registry),
 as a serial driver lists its ports on Windows.
 
-Start:  python3 stubs/scanner_standin.py [--link /dev/ttyUSB9] [--state FILE] [--silent] [--set TAG=HEX]
+Start:  python3 stubs/scanner_standin.py [--link /dev/ttyUSB9] [--state FILE] [--silent] [--set TAG=HEX] [--featureset HEX]
 It prints "ready <link>" when the port can be opened and runs until SIGTERM or Ctrl-C, which remove the
 link. --state names a file rewritten after every change, one "key=value" per line (interface, resets,
 featureset, active.<interface>.<tag>, user..., factory...). --silent reads but never answers. --set
-0103=0BB8 holds that value for tag 0103 in every block in place of the default (repeatable).
+0103=0BB8 holds that value for tag 0103 in every block in place of the default (repeatable). --featureset 0005
+is the feature set the scanner starts with (else none).
 Mono cannot open a pty without stubs/ptyshim.c: run the program with LD_PRELOAD=stubs/libptyshim.so
 (the stand-in builds that library with gcc when it is missing).
 """
@@ -461,12 +462,14 @@ def main():
     parser.add_argument('--host-link', help='link of the scanner\'s host port (default: --link with USB replaced by ACM)')
     parser.add_argument('--set', action='append', default=[], metavar='TAG=HEX',
                         help='hold this value (hex) for the tag (hex) in every block instead of its default')
+    parser.add_argument('--featureset', type=lambda v: int(v, 16), default=0, help='feature set (hex) the scanner starts with')
     args = parser.parse_args()
     args.host_link = args.host_link or (args.link.replace('USB', 'ACM') if 'USB' in args.link else args.link + 'H')
 
     build_shim()
     scanner = Scanner(args.xml, args.type_code, args.reboot_ms / 1000.0)
     scanner.boot = args.bootloader
+    scanner.featureset = args.featureset
     for setting in args.set:
         tag, value = setting.split('=')
         for copy in (scanner.active, scanner.user, scanner.factory):

@@ -71,7 +71,6 @@ namespace Scanalyzer.Application_Forms
                 {
                     MessageBox.Show("Button \"" + name + "\" needs a command of whole bytes in hex and a byte count of 0 or more.", "Buttons",
                         MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1);
-                    DialogResult = DialogResult.None;
                     return;
                 }
                 rows[name] = command + "," + count;
@@ -88,6 +87,7 @@ namespace Scanalyzer.Application_Forms
                 }
             }
             Log.Log("{0} custom buttons kept.", rows.Count);
+            DialogResult = DialogResult.OK;
         }
 
         private void InitializeComponent()
@@ -110,7 +110,6 @@ namespace Scanalyzer.Application_Forms
             // 
             // OK_B
             // 
-            this.OK_B.DialogResult = DialogResult.OK;
             this.OK_B.Location = new Point(336, 242);
             this.OK_B.Name = "OK_B";
             this.OK_B.Size = new Size(75, 23);

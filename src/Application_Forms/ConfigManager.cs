@@ -218,7 +218,20 @@ namespace Scanalyzer.Application_Forms
         private void LoadFile_Click(object sender, EventArgs e)
         {
             ConfigurationFileReader reader = new ConfigurationFileReader(Scanner);
-            if (reader.LoadAfile())
+            bool loaded;
+            try
+            {
+                loaded = reader.LoadAfile();
+            }
+            catch (Exception ex)
+            {
+                // A code line that is not hex: the configuration shown stays.
+                Log.Error(ex);
+                MessageBox.Show("Invalid Config File.", "Invalid Config File.",
+                    MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1);
+                return;
+            }
+            if (loaded)
             {
                 Active = reader.FileConfig;
                 ShowValues();

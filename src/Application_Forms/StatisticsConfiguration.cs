@@ -68,7 +68,6 @@ namespace Scanalyzer.Application_Forms
                 {
                     MessageBox.Show("The id of \"" + name + "\" must be one byte in hex, 00 to FF.", "Statistics",
                         MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1);
-                    DialogResult = DialogResult.None;
                     return;
                 }
                 rows[name] = b.ToString("X2");
@@ -85,6 +84,7 @@ namespace Scanalyzer.Application_Forms
                 }
             }
             Log.Log("{0} statistics kept for {1}.", rows.Count, Group);
+            DialogResult = DialogResult.OK;
         }
 
         private void InitializeComponent()
@@ -106,7 +106,6 @@ namespace Scanalyzer.Application_Forms
             // 
             // OK_B
             // 
-            this.OK_B.DialogResult = DialogResult.OK;
             this.OK_B.Location = new Point(236, 242);
             this.OK_B.Name = "OK_B";
             this.OK_B.Size = new Size(75, 23);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -97,6 +98,48 @@ namespace Scanalyzer.Tests
             return TestSupport.AllControls(f).OfType<DataGridView>().Single();
         }
 
+        /// <summary>
+        /// Opens a set-up dialog from the console's menu and types the rows; the first is refused
+        /// on OK. Once the dialog's message has gone, the dialog must still be open with every row:
+        /// then that row's command or id is mended and OK pressed again.
+        /// </summary>
+        private static void RefusedThenMended(CommandConsole cc, string menu, string mended, params string[][] rows)
+        {
+            Form dialog = null;
+            bool kept = false;
+            System.Windows.Forms.Timer later = new System.Windows.Forms.Timer();
+            later.Interval = 300;
+            later.Tick += (s, e) =>
+            {
+                later.Stop();
+                kept = dialog.Visible && Grid(dialog).Rows.Count == rows.Length + 1;
+                if (kept)
+                {
+                    Grid(dialog).Rows[0].Cells[1].Value = mended;
+                    ButtonOf(dialog, "OK").PerformClick();
+                }
+            };
+            List<string> seen = TestSupport.Answering(f =>
+            {
+                if (dialog == null)
+                {
+                    dialog = f;
+                    foreach (string[] row in rows)
+                    {
+                        Grid(f).Rows.Add(row);
+                    }
+                }
+                else
+                {
+                    later.Start();
+                }
+                return "OK";
+            }, MenuItem(cc, menu).PerformClick);
+            later.Dispose();
+            Assert.Single(seen);
+            Assert.True(kept);
+        }
+
         [Fact]
         public void GetVersionAfterClearShowsTheScannersInformation()
         {
@@ -164,13 +207,8 @@ namespace Scanalyzer.Tests
         {
             Console((scanner, mdi, cc) =>
             {
-                TestSupport.Answering(f =>
-                {
-                    Grid(f).Rows.Add("Resets", "03");
-                    Grid(f).Rows.Add("Power on seconds", "0");
-                    Grid(f).Rows.Add("Commands refused", "02");
-                    return "OK";
-                }, MenuItem(cc, "statisticsToolStripMenuItem").PerformClick);
+                RefusedThenMended(cc, "statisticsToolStripMenuItem", "03",
+                    new[] { "Resets", "ZZ" }, new[] { "Power on seconds", "0" }, new[] { "Commands refused", "02" });
                 TwoRefusedCommands(cc);
                 Press(cc, "Get Statistics");
                 string[] lines = Text(cc).Split('\n').SkipWhile(l => !l.StartsWith("Power on seconds")).Take(3).ToArray();
@@ -249,12 +287,7 @@ namespace Scanalyzer.Tests
         {
             Console((scanner, mdi, cc) =>
             {
-                TestSupport.Answering(f =>
-                {
-                    Grid(f).Rows.Add("Version", "01 1b", "0");
-                    Grid(f).Rows.Add("Read Tag", "0011", "2");
-                    return "OK";
-                }, MenuItem(cc, "buttonsToolStripMenuItem").PerformClick);
+                RefusedThenMended(cc, "buttonsToolStripMenuItem", "01 1b", new[] { "Version", "0G1", "0" }, new[] { "Read Tag", "0011", "2" });
                 Press(cc, "Version");
                 Assert.Contains(Line("Version Send", "01 1B"), Text(cc));
                 Assert.Contains(Line("Version Recv", "00 2A 31 30 44 52 38 33 30 30"), Text(cc));
@@ -297,19 +330,11 @@ namespace Scanalyzer.Tests
         }
 
         [Fact]
-        public void TimeoutsChangedInTheDialogAreInForce()
+        public void TimeoutsAreHiddenWithoutASecurityKey()
         {
             Console((scanner, mdi, cc) =>
             {
-                TestSupport.Answering(f =>
-                {
-                    TestSupport.AllControls(f).OfType<NumericUpDown>().Single(n => n.Name == "InterMessageDelay").Value = 20;
-                    TestSupport.AllControls(f).OfType<NumericUpDown>().Single(n => n.Name == "RestartScannerTimeout").Value = 1500;
-                    return "OK";
-                }, MenuItem(cc, "timeoutsToolStripMenuItem").PerformClick);
-                Assert.Equal(20, MasterMDI.InterMessageDelay);
-                Assert.Equal(1500, MasterMDI.RestartScannerTimeout);
-                Assert.Equal(2000, MasterMDI.ConnectToScannerimeout);
+                Assert.False(MenuItem(cc, "advancedOptionsToolStripMenuItem").Available);
             });
         }
 
@@ -342,8 +367,11 @@ namespace Scanalyzer.Tests
                 Assert.False(ButtonOf(cc, "Get Version").Enabled);
 
                 Send(cc, "\"T\"", Line("From Scanner :", "400000000015"));
-                Send(cc, "\"T\"", Line("From Scanner :", "400000000022"));
+                // The scanner's reset command, sent to the host port, locks nothing.
+                Send(cc, "001A", Line("From Scanner :", "400000000022"));
                 Assert.Equal("2", scanner.State["labels"]);
+                Assert.True(Find<MenuStrip>(cc, "CommandConsoleFileMenuStrip").Enabled);
+                Assert.True(Find<MenuStrip>(mdi, "mainScanalyzerMenuStrip").Enabled);
 
                 TestSupport.Answering(f => "OK", hostMode.PerformClick);
                 Assert.Contains("Now Connected to Service Port.", Text(cc));

@@ -26,6 +26,9 @@ namespace Scanalyzer.Tests
         {
             if (f is SelectScannerConfig)
             {
+                // A type the database has no file for leaves OK disabled.
+                Find<ComboBox>(f, "Types_Box").SelectedItem = "1400i2D";
+                Assert.False(Find<Button>(f, "OK_B").Enabled);
                 Find<ComboBox>(f, "Types_Box").SelectedItem = "8300";
             }
             if (f is ChangeCurrentInterface)
@@ -121,6 +124,12 @@ namespace Scanalyzer.Tests
             TestSupport.Answering(f => FileDialog(f, tex, "Open"), () => ButtonOf(cm, "Load Configuration File...").PerformClick());
             Assert.Contains("CI_BEEP_VOLUME : 7", Shown(cm));
             Assert.Contains("CI_BAUD_RATE : 19200", Shown(cm));
+            // A code line that is not hex is refused, and what is shown stays.
+            File.WriteAllLines(tex, lines.Select(l => l.StartsWith("010207") ? "010207DG" : l));
+            Assert.Equal(new[] { "Invalid Config File.: Invalid Config File." },
+                TestSupport.Answering(f => f.Text == "Invalid Config File." ? "OK" : FileDialog(f, tex, "Open"),
+                    () => ButtonOf(cm, "Load Configuration File...").PerformClick()));
+            Assert.Contains("CI_BEEP_VOLUME : 7", Shown(cm));
             cm.Close();
 
             Assert.False(MasterMDI.ScannerInOffLineMode);

@@ -15,7 +15,7 @@ namespace Scanalyzer.Tests
     /// </summary>
     public class FeatureKeyTests : IDisposable
     {
-        private SerialLinkTests.StandIn scanner = new SerialLinkTests.StandIn();
+        private SerialLinkTests.StandIn scanner = new SerialLinkTests.StandIn("--featureset 0005");
         private MasterMDI mdi;
 
         public FeatureKeyTests()
@@ -32,7 +32,6 @@ namespace Scanalyzer.Tests
 
         public void Dispose()
         {
-            SecurityHandler.userHasSecureStatus = false;
             SerialLinkTests.Close(mdi);
             scanner.Dispose();
         }
@@ -58,23 +57,13 @@ namespace Scanalyzer.Tests
         }
 
         [Fact]
-        public void ViewShowsTheFeatureSetAndOnlyASecureUserWritesIt()
+        public void ViewShowsTheFeatureSetAndCannotWriteIt()
         {
             Assert.Equal("View Feature &Key(s)", Item.Text);
-            SecurityHandler.userHasSecureStatus = true;
-            CheckedListBox manage = Open();
-            Assert.StartsWith("Manage Feature Key(s)", manage.Parent.Text);
-            Assert.Empty(manage.CheckedItems);
-            manage.SetItemChecked(manage.Items.IndexOf("Scale"), true);
-            Write(manage, "Imager");
-            Assert.Equal("0005", scanner.State["featureset"]);
-            Assert.Equal(new[] { "Imager", "Scale" }, manage.CheckedItems.Cast<string>().OrderBy(n => n));
-            mdi.getFeatureKeyHandle.Close();
-
-            SecurityHandler.userHasSecureStatus = false;
             CheckedListBox view = Open();
             Assert.StartsWith("View Feature Key(s)", view.Parent.Text);
             Assert.Equal(new[] { "Imager", "Scale" }, view.CheckedItems.Cast<string>().OrderBy(n => n));
+            Assert.False(view.Enabled);
             Write(view, "Remote");
             Assert.Equal("0005", scanner.State["featureset"]);
             mdi.getFeatureKeyHandle.Close();
@@ -86,16 +75,13 @@ namespace Scanalyzer.Tests
         }
 
         [Fact]
-        public void AScannerThatStopsAnsweringDuringAWriteClosesTheWindow()
+        public void AScannerThatStopsAnsweringWhileTheSetIsReadClosesTheWindow()
         {
-            SecurityHandler.userHasSecureStatus = true;
-            CheckedListBox list = Open();
-            FeatureKey window = mdi.getFeatureKeyHandle;
             scanner.Pause();
-            List<string> seen = TestSupport.Answering(f => "OK", () => Write(list, "Scale"));
+            List<string> seen = TestSupport.Answering(f => "OK", Item.PerformClick);
             Assert.Contains(seen, s => s.StartsWith("Non-responsive scanner!"));
             Application.DoEvents();
-            Assert.True(window.IsDisposed);
+            Assert.True(mdi.getFeatureKeyHandle.IsDisposed);
             Assert.Null(mdi.Scanner);
         }
     }

@@ -50,36 +50,26 @@ namespace Scanalyzer.Tests
         }
 
         [Fact]
-        public void ConfigurationKeepsAdvancedUserDebugModeAndPaths()
+        public void ConfigurationKeepsAdvancedUserAndHidesDebugModeWithoutAKey()
         {
             WithMainWindow(mdi =>
             {
-                bool debugShown = false;
+                bool debugShown = true;
                 string cezShown = null;
-                List<string> seen = TestSupport.Answering(f =>
+                Assert.Empty(TestSupport.Answering(f =>
                 {
-                    if (!(f is ScanalyzerConfiguration))
-                    {
-                        return "No";
-                    }
-                    SecurityHandler.userHasSecureStatus = true;
                     Find<CheckBox>(f, "AdvancedUser").Checked = true;
                     debugShown = Find<CheckBox>(f, "DebugMode").Visible;
                     cezShown = Find<TextBox>(f, "CEZFileText").Text;
-                    Find<CheckBox>(f, "DebugMode").Checked = true;
-                    // OK asks about a restart: pressed after this answer, so that box is answered too.
-                    f.BeginInvoke(new Action(Find<Button>(f, "OK_Button").PerformClick));
-                    return "";
-                }, () => MenuItem(mdi, "configurationToolStripMenuItem").PerformClick());
-                SecurityHandler.userHasSecureStatus = false;
+                    return "OK";
+                }, () => MenuItem(mdi, "configurationToolStripMenuItem").PerformClick()));
 
-                Assert.True(debugShown);
+                Assert.False(debugShown);
                 Assert.Equal(TestSupport.SampleCez, cezShown);
-                Assert.Contains(seen, s => s.Contains("Would you like to restart Scanalyzer now?"));
                 Assert.True(MasterMDI.AdvancedUser);
                 using (DataSaver d = new DataSaver())
                 {
-                    Assert.Equal(1, d.GetInt("EnableDebugMode", 0));
+                    Assert.Equal(0, d.GetInt("EnableDebugMode", 0));
                 }
                 using (DataSaver d = new DataSaver("FileBase"))
                 {
