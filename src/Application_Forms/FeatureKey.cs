@@ -99,13 +99,34 @@ namespace Scanalyzer.Application_Forms
 
         private void InitializeComponent()
         {
-            Features_List = new CheckedListBox { Dock = DockStyle.Fill, CheckOnClick = true };
-            Write_Button = new Button { Text = "&Write", Dock = DockStyle.Bottom };
-            Write_Button.Click += Write_Button_Click;
-            Controls.Add(Features_List);
-            Controls.Add(Write_Button);
-            ClientSize = new System.Drawing.Size(280, 240);
-            Text = "Feature Key(s)";
+            this.Features_List = new CheckedListBox();
+            this.Write_Button = new Button();
+            this.SuspendLayout();
+            // 
+            // Features_List
+            // 
+            this.Features_List.CheckOnClick = true;
+            this.Features_List.Dock = DockStyle.Fill;
+            this.Features_List.Name = "Features_List";
+            this.Features_List.TabIndex = 0;
+            // 
+            // Write_Button
+            // 
+            this.Write_Button.Dock = DockStyle.Bottom;
+            this.Write_Button.Name = "Write_Button";
+            this.Write_Button.TabIndex = 1;
+            this.Write_Button.Text = "&Write";
+            this.Write_Button.Click += new EventHandler(this.Write_Button_Click);
+            // 
+            // FeatureKey
+            // 
+            this.ClientSize = new System.Drawing.Size(280, 240);
+            this.Controls.Add(this.Features_List);
+            this.Controls.Add(this.Write_Button);
+            this.Name = "FeatureKey";
+            this.Text = "Feature Key(s)";
+            this.ResumeLayout(false);
+            this.PerformLayout();
         }
     }
 }

@@ -34,51 +34,145 @@ namespace Scanalyzer.Application_Forms
 
         private void InitializeComponent()
         {
-            statusLabel = new Label();
-            statusLabel.Location = new Point(12, 12);
-            statusLabel.Size = new Size(436, 24);
-            statusLabel.Font = new Font(Font.FontFamily, 11F, FontStyle.Bold);
-
-            scannerPicture = new PictureBox();
-            scannerPicture.Location = new Point(12, 44);
-            scannerPicture.Size = new Size(220, 220);
-            scannerPicture.SizeMode = PictureBoxSizeMode.Zoom;
-            scannerPicture.BorderStyle = BorderStyle.FixedSingle;
-
-            buttonPanel = new FlowLayoutPanel();
-            buttonPanel.Location = new Point(244, 44);
-            buttonPanel.Size = new Size(204, 220);
-            buttonPanel.FlowDirection = FlowDirection.TopDown;
-            buttonPanel.WrapContents = false;
-
-            connectButton = AddButton("Connect To Scanner", (s, e) => MDI.connectToScannerToolStripMenuItem_Click(s, e));
-            configManagerButton = AddButton("Configuration Manager", (s, e) => MDI.manageConfigurationToolStripMenuItem_Click(s, e));
-            changeInterfaceButton = AddButton("Change Interface", (s, e) => MDI.changeInterfaceToolStripMenuItem_Click(s, e));
-            commandConsoleButton = AddButton("Command Console", (s, e) => MDI.commandConsoleToolStripMenuItem_Click(s, e));
-            updateScannerButton = AddButton("Update Scanner", (s, e) => MDI.updateScannerToolStripMenuItem_Click(s, e));
-            uleScriptEditorButton = AddButton("ULE Script Editor", (s, e) => MDI.uLEScriptEditorToolStripMenuItem_Click(s, e));
-
-            Controls.Add(statusLabel);
-            Controls.Add(scannerPicture);
-            Controls.Add(buttonPanel);
-            ControlBox = false;
-            FormBorderStyle = FormBorderStyle.FixedSingle;
-            MaximizeBox = false;
-            MinimizeBox = false;
-            ShowIcon = false;
-            ClientSize = new Size(460, 296);
-            Text = "Quick Manager";
+            this.statusLabel = new Label();
+            this.scannerPicture = new PictureBox();
+            this.buttonPanel = new FlowLayoutPanel();
+            this.connectButton = new Button();
+            this.configManagerButton = new Button();
+            this.changeInterfaceButton = new Button();
+            this.commandConsoleButton = new Button();
+            this.updateScannerButton = new Button();
+            this.uleScriptEditorButton = new Button();
+            this.buttonPanel.SuspendLayout();
+            this.SuspendLayout();
+            // 
+            // statusLabel
+            // 
+            this.statusLabel.Font = new Font(this.Font.FontFamily, 11F, FontStyle.Bold);
+            this.statusLabel.Location = new Point(12, 12);
+            this.statusLabel.Name = "statusLabel";
+            this.statusLabel.Size = new Size(436, 24);
+            this.statusLabel.TabIndex = 0;
+            // 
+            // scannerPicture
+            // 
+            this.scannerPicture.BorderStyle = BorderStyle.FixedSingle;
+            this.scannerPicture.Location = new Point(12, 44);
+            this.scannerPicture.Name = "scannerPicture";
+            this.scannerPicture.Size = new Size(220, 220);
+            this.scannerPicture.SizeMode = PictureBoxSizeMode.Zoom;
+            this.scannerPicture.TabIndex = 1;
+            // 
+            // buttonPanel
+            // 
+            this.buttonPanel.Controls.Add(this.connectButton);
+            this.buttonPanel.Controls.Add(this.configManagerButton);
+            this.buttonPanel.Controls.Add(this.changeInterfaceButton);
+            this.buttonPanel.Controls.Add(this.commandConsoleButton);
+            this.buttonPanel.Controls.Add(this.updateScannerButton);
+            this.buttonPanel.Controls.Add(this.uleScriptEditorButton);
+            this.buttonPanel.FlowDirection = FlowDirection.TopDown;
+            this.buttonPanel.Location = new Point(244, 44);
+            this.buttonPanel.Name = "buttonPanel";
+            this.buttonPanel.Size = new Size(204, 220);
+            this.buttonPanel.TabIndex = 2;
+            this.buttonPanel.WrapContents = false;
+            // 
+            // connectButton
+            // 
+            this.connectButton.Name = "connectButton";
+            this.connectButton.Size = new Size(196, 30);
+            this.connectButton.TabIndex = 0;
+            this.connectButton.Text = "Connect To Scanner";
+            this.connectButton.Click += new EventHandler(this.connectButton_Click);
+            // 
+            // configManagerButton
+            // 
+            this.configManagerButton.Name = "configManagerButton";
+            this.configManagerButton.Size = new Size(196, 30);
+            this.configManagerButton.TabIndex = 1;
+            this.configManagerButton.Text = "Configuration Manager";
+            this.configManagerButton.Click += new EventHandler(this.configManagerButton_Click);
+            // 
+            // changeInterfaceButton
+            // 
+            this.changeInterfaceButton.Name = "changeInterfaceButton";
+            this.changeInterfaceButton.Size = new Size(196, 30);
+            this.changeInterfaceButton.TabIndex = 2;
+            this.changeInterfaceButton.Text = "Change Interface";
+            this.changeInterfaceButton.Click += new EventHandler(this.changeInterfaceButton_Click);
+            // 
+            // commandConsoleButton
+            // 
+            this.commandConsoleButton.Name = "commandConsoleButton";
+            this.commandConsoleButton.Size = new Size(196, 30);
+            this.commandConsoleButton.TabIndex = 3;
+            this.commandConsoleButton.Text = "Command Console";
+            this.commandConsoleButton.Click += new EventHandler(this.commandConsoleButton_Click);
+            // 
+            // updateScannerButton
+            // 
+            this.updateScannerButton.Name = "updateScannerButton";
+            this.updateScannerButton.Size = new Size(196, 30);
+            this.updateScannerButton.TabIndex = 4;
+            this.updateScannerButton.Text = "Update Scanner";
+            this.updateScannerButton.Click += new EventHandler(this.updateScannerButton_Click);
+            // 
+            // uleScriptEditorButton
+            // 
+            this.uleScriptEditorButton.Name = "uleScriptEditorButton";
+            this.uleScriptEditorButton.Size = new Size(196, 30);
+            this.uleScriptEditorButton.TabIndex = 5;
+            this.uleScriptEditorButton.Text = "ULE Script Editor";
+            this.uleScriptEditorButton.Click += new EventHandler(this.uleScriptEditorButton_Click);
+            // 
+            // QuickManager
+            // 
+            this.ControlBox = false;
+            this.Controls.Add(this.statusLabel);
+            this.Controls.Add(this.scannerPicture);
+            this.Controls.Add(this.buttonPanel);
+            this.FormBorderStyle = FormBorderStyle.FixedSingle;
+            this.MaximizeBox = false;
+            this.MinimizeBox = false;
+            this.Name = "QuickManager";
+            this.ShowIcon = false;
+            this.ClientSize = new Size(460, 296);
+            this.Text = "Quick Manager";
+            this.buttonPanel.ResumeLayout(false);
+            this.buttonPanel.PerformLayout();
+            this.ResumeLayout(false);
+            this.PerformLayout();
         }
 
-        private Button AddButton(string text, EventHandler click)
+        private void connectButton_Click(object sender, EventArgs e)
         {
-            Button b = new Button();
-            b.Text = text;
-            b.Size = new Size(196, 30);
-            b.TabIndex = buttonPanel.Controls.Count;
-            b.Click += click;
-            buttonPanel.Controls.Add(b);
-            return b;
+            MDI.connectToScannerToolStripMenuItem_Click(sender, e);
+        }
+
+        private void configManagerButton_Click(object sender, EventArgs e)
+        {
+            MDI.manageConfigurationToolStripMenuItem_Click(sender, e);
+        }
+
+        private void changeInterfaceButton_Click(object sender, EventArgs e)
+        {
+            MDI.changeInterfaceToolStripMenuItem_Click(sender, e);
+        }
+
+        private void commandConsoleButton_Click(object sender, EventArgs e)
+        {
+            MDI.commandConsoleToolStripMenuItem_Click(sender, e);
+        }
+
+        private void updateScannerButton_Click(object sender, EventArgs e)
+        {
+            MDI.updateScannerToolStripMenuItem_Click(sender, e);
+        }
+
+        private void uleScriptEditorButton_Click(object sender, EventArgs e)
+        {
+            MDI.uLEScriptEditorToolStripMenuItem_Click(sender, e);
         }
 
         /// <summary>

@@ -16,6 +16,9 @@ namespace Scanalyzer.Application_Forms
         private TextBox ScriptText;
         private ComboBox VersionBox;
         private Label SizeLabel;
+        private FlowLayoutPanel ButtonBar;
+        private Button OpenButton;
+        private Button SaveButton;
 
         public ULEScriptEditor()
         {
@@ -25,27 +28,82 @@ namespace Scanalyzer.Application_Forms
 
         private void InitializeComponent()
         {
-            Button openButton = new Button { Text = "Open...", AutoSize = true };
-            Button saveButton = new Button { Text = "Save...", AutoSize = true };
-            openButton.Click += new EventHandler(OpenButton_Click);
-            saveButton.Click += new EventHandler(SaveButton_Click);
-            VersionBox = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
-            VersionBox.Items.AddRange(new object[] { ULEVersion.ULEVersion1, ULEVersion.ULEVersion2 });
-            VersionBox.SelectedIndex = 0;
-            SizeLabel = new Label { AutoSize = true, Anchor = AnchorStyles.Left };
-            FlowLayoutPanel bar = new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true };
-            bar.Controls.AddRange(new Control[] { openButton, saveButton, VersionBox, SizeLabel });
-            ScriptText = new TextBox
-            {
-                Multiline = true, AcceptsReturn = true, AcceptsTab = true, WordWrap = false,
-                ScrollBars = ScrollBars.Both, Dock = DockStyle.Fill, Font = new Font(FontFamily.GenericMonospace, 9)
-            };
-            Controls.Add(ScriptText);
-            Controls.Add(bar);
-            Text = "ULE Script Editor";
-            ClientSize = new Size(600, 400);
-            StartPosition = FormStartPosition.CenterParent;
-            ShowInTaskbar = false;
+            this.ButtonBar = new FlowLayoutPanel();
+            this.OpenButton = new Button();
+            this.SaveButton = new Button();
+            this.VersionBox = new ComboBox();
+            this.SizeLabel = new Label();
+            this.ScriptText = new TextBox();
+            this.ButtonBar.SuspendLayout();
+            this.SuspendLayout();
+            // 
+            // ButtonBar
+            // 
+            this.ButtonBar.AutoSize = true;
+            this.ButtonBar.Controls.Add(this.OpenButton);
+            this.ButtonBar.Controls.Add(this.SaveButton);
+            this.ButtonBar.Controls.Add(this.VersionBox);
+            this.ButtonBar.Controls.Add(this.SizeLabel);
+            this.ButtonBar.Dock = DockStyle.Top;
+            this.ButtonBar.Name = "ButtonBar";
+            this.ButtonBar.TabIndex = 1;
+            // 
+            // OpenButton
+            // 
+            this.OpenButton.AutoSize = true;
+            this.OpenButton.Name = "OpenButton";
+            this.OpenButton.TabIndex = 0;
+            this.OpenButton.Text = "Open...";
+            this.OpenButton.Click += new EventHandler(this.OpenButton_Click);
+            // 
+            // SaveButton
+            // 
+            this.SaveButton.AutoSize = true;
+            this.SaveButton.Name = "SaveButton";
+            this.SaveButton.TabIndex = 1;
+            this.SaveButton.Text = "Save...";
+            this.SaveButton.Click += new EventHandler(this.SaveButton_Click);
+            // 
+            // VersionBox
+            // 
+            this.VersionBox.DropDownStyle = ComboBoxStyle.DropDownList;
+            this.VersionBox.Items.AddRange(new object[] { ULEVersion.ULEVersion1, ULEVersion.ULEVersion2 });
+            this.VersionBox.Name = "VersionBox";
+            this.VersionBox.SelectedIndex = 0;
+            this.VersionBox.TabIndex = 2;
+            // 
+            // SizeLabel
+            // 
+            this.SizeLabel.Anchor = AnchorStyles.Left;
+            this.SizeLabel.AutoSize = true;
+            this.SizeLabel.Name = "SizeLabel";
+            this.SizeLabel.TabIndex = 3;
+            // 
+            // ScriptText
+            // 
+            this.ScriptText.AcceptsReturn = true;
+            this.ScriptText.AcceptsTab = true;
+            this.ScriptText.Dock = DockStyle.Fill;
+            this.ScriptText.Font = new Font(FontFamily.GenericMonospace, 9);
+            this.ScriptText.Multiline = true;
+            this.ScriptText.Name = "ScriptText";
+            this.ScriptText.ScrollBars = ScrollBars.Both;
+            this.ScriptText.TabIndex = 0;
+            this.ScriptText.WordWrap = false;
+            // 
+            // ULEScriptEditor
+            // 
+            this.ClientSize = new Size(600, 400);
+            this.Controls.Add(this.ScriptText);
+            this.Controls.Add(this.ButtonBar);
+            this.Name = "ULEScriptEditor";
+            this.ShowInTaskbar = false;
+            this.StartPosition = FormStartPosition.CenterParent;
+            this.Text = "ULE Script Editor";
+            this.ButtonBar.ResumeLayout(false);
+            this.ButtonBar.PerformLayout();
+            this.ResumeLayout(false);
+            this.PerformLayout();
         }
 
         /// <summary>
