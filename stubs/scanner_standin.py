@@ -4,9 +4,9 @@
 There is no scanner on a test machine, so this program takes its place. It makes a pseudo-terminal
 pair, links the program's end where SerialPort.GetPortNames() lists it (default /dev/ttyUSB9, so it
 needs root), and answers the service-port protocol (design/PROTOCOL.md section 5) from state it keeps:
-the version reply of the model in the sample database, the current interface, the configuration of
-every interface (active, user and factory copies, read and written tag by tag or in blocks), feature
-set, event logs, statistics, serial, model and board serial, and resets.
+the version reply of the model it plays (--type-code, --xml; an 8300 by default), the current interface,
+the configuration of every interface (active, user and factory copies, read and written tag by tag or in
+blocks), feature set, event logs, statistics, serial, model and board serial, and resets.
 
 What it shares with the program is read from the program's own files: the six strTPCmd action codes
 (src/ServicePort/TestPortCommands.cs), the ReadVersion layout (src/ServicePort/ReadVersionResponse.cs),
@@ -20,6 +20,15 @@ The boot loader (entered by EnterBoatLoaderMode 0047, or held in from the start 
 holds a scanner there for a recovery) answers boot frames 01 SIZE16 CMD payload CS (PROTOCOL.md 1.5):
 interface parameters, baud rate, erase block, program device and reset system; the state file shows its
 flash program blocks as "flash" (trailing 0xFF left out) and "boot" = 1 while it runs.
+A model without a boot loader (e.g. --type-code 55 --xml src/Database/Mgl9800i/980001.xml, a 9800i) is updated
+by MosaicS37Record (0600 00 record text in ASCII, as src/UpdateAttachedScanner.cs sends it). Project decisions:
+the stand-in takes both frame formats, so its ReadVersion reports extended mode supported (flags bit 0) and
+src/ScannerInformation.cs decides whether the program switches to it (the fixed lasers never, the 9800i does);
+data replies then come in extended frames. A record is answered by a bare ACK, or NAK when it fails its check,
+in either format, as the updater compares the reply with a bare 06. The check: S, a type digit other than 4
+(address of 2, 3 or 4 bytes by type), a byte count of the bytes after it, a checksum making their sum 0xFF, and
+for S1-S3 data within the program blocks of the boot loader's flash (0x4000-0xFFFF), where it is programmed.
+The first record of a download (any record while none is under way) erases the program blocks; S7-S9 end it.
 Event log and statistics grow with use: a refused request (NAK) logs the model's .evt event
 Host_not_responding and a reset Motor_stalled (one record per event, with its count); the statistics
 (ids 0-5) are power-on seconds, commands received, refused, resets, configuration writes and labels read.
@@ -29,6 +38,7 @@ in HKLM\HARDWARE\DEVICEMAP\SERIALCOMM of Mono's registry ($MONO_REGISTRY_PATH or
 as a serial driver lists its ports on Windows.
 
 Start:  python3 stubs/scanner_standin.py [--link /dev/ttyUSB9] [--state FILE] [--silent] [--set TAG=HEX]
+        [--type-code 42 --xml src/Database/MglFxdLaser/830001.xml] [--bootloader]
 It prints "ready <link>" when the port can be opened and runs until SIGTERM or Ctrl-C, which remove the
 link. --state names a file rewritten after every change, one "key=value" per line (interface, resets,
 featureset, active.<interface>.<tag>, user..., factory...). --silent reads but never answers. --set
@@ -91,7 +101,7 @@ class Scanner:
             'CometROMNumber': 'CR10000001', 'CPLDRevisionNumber': 1,
             'R99VersionForMCF': os.path.splitext(os.path.basename(xml_path))[0],
             'ScaleInterfaceHardware': 0, 'ScaleInterfaceSelected': 0xFF,
-            'CompileTimeStringAddress': 0x00100000, 'DoesScannerSupportExtendedMode': 0}
+            'CompileTimeStringAddress': 0x00100000, 'DoesScannerSupportExtendedMode': 1}
         self.memory = {0x00100000: ('Jan 01 2024 12:00:00 ' + self.model).ljust(0x60).encode()}
         # Interfaces: the values of tag 0001; one configuration block per interface that has a default.
         names, self.defaults = {}, {}
@@ -221,6 +231,8 @@ class Scanner:
         if op == 0x0131 and len(body) == 3:
             n = int.from_bytes(body[1:], 'big')
             return self.reply(b'\x01' + ('%s: %d' % stats[n]).encode() if n < len(stats) else b'\x00')
+        if op == 0x0600 and body[:1] == b'\x00':
+            return self.s37_record(bytes(body[1:]))
         if op == 0x0270 and body[:1] == b'\x01':
             return self.reply(self.featureset.to_bytes(2, 'big') + b'\x00\x00')
         if op == 0x0270 and len(body) == 3:
@@ -311,6 +323,7 @@ class Scanner:
 
     def init_boot_loader(self):
         self.boot = False
+        self.s37_loading = False
         self.baud = 19200
         self.flash = bytearray(b'\xff' * (self.FLASH_END + 1))
         self.flash[0:0x100] = b'BOOT' * 0x40
@@ -353,6 +366,28 @@ class Scanner:
             self.resets += 1
             return ACK
         return NAK
+
+    # Address bytes of each S-record type (S4 is reserved).
+    S37_ADDRESS = {0: 2, 1: 2, 2: 3, 3: 4, 5: 2, 6: 3, 7: 4, 8: 3, 9: 2}
+
+    def s37_record(self, text):
+        """One S-record of a MosaicS37Record (its text): ACK once checked and, for a data record, programmed."""
+        try:
+            kind, data = int(text[1:2].decode()), bytes.fromhex(text[2:].decode())
+        except ValueError:
+            return NAK
+        size = self.S37_ADDRESS.get(kind)
+        if text[:1] != b'S' or size is None or len(data) < size + 2 or data[0] != len(data) - 1 or sum(data) & 0xFF != 0xFF:
+            return NAK
+        address, payload = int.from_bytes(data[1:1 + size], 'big'), data[1 + size:-1]
+        if kind in (1, 2, 3) and not self.BLOCK_STARTS[1] <= address <= address + len(payload) <= self.FLASH_END + 1:
+            return NAK
+        if not self.s37_loading:
+            self.flash[self.BLOCK_STARTS[1]:] = b'\xff' * (self.FLASH_END + 1 - self.BLOCK_STARTS[1])
+        self.s37_loading = kind < 7
+        if kind in (1, 2, 3):
+            self.flash[address:address + len(payload)] = payload
+        return ACK
 
     def boot_state(self):
         program = bytes(self.flash[self.BLOCK_STARTS[1]:]).rstrip(b'\xff')
