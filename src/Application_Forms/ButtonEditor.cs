@@ -39,7 +39,11 @@ namespace Scanalyzer.Application_Forms
                 foreach (string name in d.GetValues())
                 {
                     string[] parts = d.GetString(name, ",0").Split(',');
-                    buttons.Add(new CustomButton { ButtonName = name, Command = parts[0], PromptForBytes = int.Parse(parts[1]) });
+                    CustomButton b = new CustomButton();
+                    b.ButtonName = name;
+                    b.Command = parts[0];
+                    b.PromptForBytes = int.Parse(parts[1]);
+                    buttons.Add(b);
                 }
             }
             buttons.Sort((a, b) => string.CompareOrdinal(a.ButtonName, b.ButtonName));

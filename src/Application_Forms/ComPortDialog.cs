@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO.Ports;
-using System.Linq;
 using System.Windows.Forms;
 
 namespace Scanalyzer.Application_Forms
@@ -44,7 +43,12 @@ namespace Scanalyzer.Application_Forms
         /// </summary>
         public static List<string> ValidComPorts
         {
-            get { return SerialPort.GetPortNames().OrderBy(p => p, StringComparer.Ordinal).ToList(); }
+            get
+            {
+                List<string> ports = new List<string>(SerialPort.GetPortNames());
+                ports.Sort(StringComparer.Ordinal);
+                return ports;
+            }
         }
 
         /// <summary>
@@ -52,7 +56,11 @@ namespace Scanalyzer.Application_Forms
         /// </summary>
         public string ComNumber
         {
-            get { return GetSetting("ComNumber", null) ?? ValidComPorts.FirstOrDefault() ?? ""; }
+            get
+            {
+                List<string> ports = ValidComPorts;
+                return GetSetting("ComNumber", null) ?? (ports.Count > 0 ? ports[0] : "");
+            }
             set { SetSetting("ComNumber", value); }
         }
 

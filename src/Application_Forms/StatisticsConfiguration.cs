@@ -40,7 +40,10 @@ namespace Scanalyzer.Application_Forms
             {
                 foreach (string name in d.GetValues())
                 {
-                    stats.Add(new StatsCommands { Name = name, value = byte.Parse(d.GetString(name, "00"), NumberStyles.HexNumber) });
+                    StatsCommands s = new StatsCommands();
+                    s.Name = name;
+                    s.value = byte.Parse(d.GetString(name, "00"), NumberStyles.HexNumber);
+                    stats.Add(s);
                 }
             }
             stats.Sort((a, b) => a.value.CompareTo(b.value));
