@@ -139,7 +139,7 @@ namespace Scanalyzer {
 		}
 
 		/// <summary>
-		/// Only enables OK; it is disabled again only when the type selection is cleared.
+		/// Only enables OK; it is disabled again when the type selection is cleared or a type has no version.
 		/// </summary>
 		private void Version_Box_SelectedIndexChanged(object sender, EventArgs e) {
 			//We can enabled Ok if the type is selected.. and a version from the file name.
