@@ -47,16 +47,8 @@ namespace Scanalyzer
                         continue;
                     }
                     byte[] bytes;
-                    int sum = 0;
-                    if (line.Length >= 4 && line[0] == 'S' && SupportFunctions.TryHexStringToByteArray(line.Substring(2), out bytes))
-                    {
-                        foreach (byte b in bytes)
-                        {
-                            sum += b;
-                        }
-                        sum = bytes.Length == bytes[0] + 1 ? sum & 0xFF : 0;
-                    }
-                    if (sum != 0xFF)
+                    if (line.Length < 4 || line[0] != 'S' || !SupportFunctions.TryHexStringToByteArray(line.Substring(2), out bytes)
+                        || bytes.Length != bytes[0] + 1 || ByteSum(bytes) != 0xFF)
                     {
                         Log.Error("Not an S-record in {0}: {1}", filename, line);
                         return false;
@@ -71,6 +63,16 @@ namespace Scanalyzer
             }
             Records = records;
             return records.Count > 0;
+        }
+
+        private static byte ByteSum(byte[] bytes)
+        {
+            byte sum = 0;
+            foreach (byte b in bytes)
+            {
+                sum += b;
+            }
+            return sum;
         }
 
         /// <summary>
