@@ -22,7 +22,7 @@ namespace Scanalyzer
             using (DataSaver ds = new DataSaver("FileBase"))
             {                
                 string p = ds.GetString("CEZ", "");
-                if (p.CompareTo("") == 0)
+                if (!File.Exists(p))
                 {
                     //Get CEZ and load it.
                     using (OpenFileDialog f = new OpenFileDialog())
@@ -289,14 +289,14 @@ namespace Scanalyzer
         private void Load_File(String f)
         {
             MemoryStream ms = null;            
-            if (f.ToUpper().EndsWith(".CEZ"))
+            if (f.ToUpper().EndsWith(".CEZ") && File.Exists(f))
             {
                 ms = new MemoryStream(EncryptDecrypter.DecryptFile(File.ReadAllBytes(f)));
             }
             else
             {
                 MessageBox.Show("INVALID CEZ FILE.",f);
-                Application.Exit();
+                Environment.Exit(0);
             }
             try
             {
@@ -311,7 +311,7 @@ namespace Scanalyzer
             catch(SystemException)
             {
                 MessageBox.Show("CEZ File is invalid.");
-                Application.Exit();
+                Environment.Exit(0);
             }
         }
 

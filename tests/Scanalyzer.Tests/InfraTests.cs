@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -135,6 +136,48 @@ namespace Scanalyzer.Tests
             List<string> messages = register.GetMessages();
             Assert.DoesNotContain(messages, l => l.Contains("before clear"));
             Assert.Contains(messages, l => l.Contains("after clear"));
+        }
+
+        [Fact]
+        public void StartAsksAgainForAMovedDatabaseAndEndsWhenThereIsNone()
+        {
+            TestSupport.ResetSettings();
+            string moved = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".CEZ");
+            using (DataSaver d = new DataSaver("FileBase"))
+            {
+                d.SetString("CEZ", moved);
+            }
+            MasterMDI m = null;
+            TestSupport.Answering(f =>
+            {
+                TestSupport.AllControls(f).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = TestSupport.SampleCez;
+                return "Open";
+            }, () => m = new MasterMDI());
+            using (m)
+            using (DataSaver d = new DataSaver("FileBase"))
+            {
+                Assert.Equal(TestSupport.SampleCez, d.GetString("CEZ", ""));
+                Assert.NotEmpty(m.FileManager.GetFilesByType("8300", ".xml"));
+                d.SetString("CEZ", moved);
+            }
+
+            // Asked again and cancelled: the message, then the program ends before its window opens.
+            string script = Path.GetTempFileName();
+            File.WriteAllText(script, "Scanalyzer.Tests.TestSupport.Answering(f => { System.Console.WriteLine(f.Text); return \"OK\"; }, () => new Scanalyzer.MasterMDI());\nSystem.Console.Write(\"went on\");\n");
+            string bin = Path.GetDirectoryName(TestSupport.SampleCez);
+            ProcessStartInfo start = new ProcessStartInfo("csharp", string.Format("-r:{0}/Scanalyzer.exe -r:{0}/Scanalyzer.Tests.dll {1}", bin, script));
+            start.EnvironmentVariables["MONO_PATH"] = bin;
+            start.UseShellExecute = false;
+            start.RedirectStandardInput = true;
+            start.RedirectStandardOutput = true;
+            using (Process p = Process.Start(start))
+            {
+                p.StandardInput.Close();
+                string output = p.StandardOutput.ReadToEnd();
+                Assert.True(p.WaitForExit(60000));
+                Assert.Equal(new[] { "Open", moved }, output.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries));
+                Assert.Equal(0, p.ExitCode);
+            }
         }
 
         [Fact]
