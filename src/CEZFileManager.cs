@@ -99,10 +99,9 @@ namespace Scanalyzer
                         break;
                     }
 
-                    if (ze.Name.ToUpper().Contains(file_name.ToUpper()))
+                    if (z == null && ze.Name.ToUpper().Contains(file_name.ToUpper()))
                     {
                         z = ze;
-                        break;
                     }
                 }
             }
@@ -205,7 +204,7 @@ namespace Scanalyzer
                 string Prefix = _dir_ + "/DR";
                 foreach (string s in files)
                 {
-                    if (s.StartsWith(Prefix) || s.StartsWith("6"))
+                    if (s.StartsWith(Prefix) || s.StartsWith(_dir_ + "/6"))
                     {
                         evt_starts_with_DR.Add(s);
                     }
@@ -247,7 +246,11 @@ namespace Scanalyzer
             }
             scans.ScannerConfiguration = new ConfigurationItemManager(xmlData,xml_file_to_load,ssc);
             scans.EVTFile = new INIClass(event_data);
-            scans.Picture = new Bitmap(pfData);
+            // A copy, so that the picture does not need pfData, which is closed below.
+            using (Bitmap picture = new Bitmap(pfData))
+            {
+                scans.Picture = new Bitmap(picture);
+            }
             xmlData.Close();
             event_data.Close();
             pfData.Close();
