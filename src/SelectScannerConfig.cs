@@ -71,7 +71,7 @@ namespace Scanalyzer {
 			return Version_Box_Items;
 		}
 		private void Types_Box_SelectedIndexChanged(object sender, EventArgs e) {
-			Log.Log("Type: {0}", Type_String);
+			Log.Log("Type: {0}", Types_Box.SelectedItem);
 			//Call function to figure out what XML files there are for a given "type"
 			if(Types_Box.SelectedItem != null) {
 				Version_Box.Items.Clear();

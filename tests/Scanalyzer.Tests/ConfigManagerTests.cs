@@ -26,8 +26,11 @@ namespace Scanalyzer.Tests
         {
             if (f is SelectScannerConfig)
             {
-                // A type the database has no file for leaves OK disabled.
+                // A type the database has no file for, or no type, leaves OK disabled.
                 Find<ComboBox>(f, "Types_Box").SelectedItem = "1400i2D";
+                Assert.False(Find<Button>(f, "OK_B").Enabled);
+                Find<ComboBox>(f, "Types_Box").SelectedItem = "8300";
+                Find<ComboBox>(f, "Types_Box").SelectedIndex = -1;
                 Assert.False(Find<Button>(f, "OK_B").Enabled);
                 Find<ComboBox>(f, "Types_Box").SelectedItem = "8300";
             }
