@@ -6,7 +6,7 @@ namespace Scanalyzer
 {
 	/// <summary>
 	/// Sections map names to key/value pairs; a line with one token opens a section, two or more
-	/// add a pair to the current section.
+	/// add a pair to the current section. Pairs before the first section are skipped.
 	/// </summary>
 	public class INIClass : Dictionary<string, Dictionary<string, string>>
 	{
@@ -39,7 +39,7 @@ namespace Scanalyzer
 							this.Add(current_section_name, new Dictionary<string, string>());
 						}
 					}
-					else if (parts.Length >= 2)
+					else if (parts.Length >= 2 && current_section_name != null)
 					{
 						// Only the first two tokens are used, so a value containing spaces, tabs
 						// or "=" is cut short.

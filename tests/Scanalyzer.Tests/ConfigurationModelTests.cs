@@ -36,6 +36,8 @@ namespace Scanalyzer.Tests
         {
             ScannerFiles plain = Open("8300", false);
             Assert.Equal("Scale", plain.EVTFile["Modules"]["0A"]);
+            // A line before the first section belongs to no section.
+            Assert.Equal("Scale", new INIClass(new MemoryStream(System.Text.Encoding.ASCII.GetBytes("Event texts\n[Modules]\n0A=Scale\n")))["Modules"]["0A"]);
             Assert.NotNull(plain.Picture);
             Assert.Contains("QX7F-2MPL-9RZC-T4VB-K8WD", RevokedSecurityKeysReader.RevokedKeys);
             ConfigurationItemManager cim = plain.ScannerConfiguration;
