@@ -17,6 +17,7 @@ namespace Scanalyzer
         /// Required designer variable.
         /// </summary>
         private System.ComponentModel.IContainer components = null;
+        private System.Windows.Forms.ToolTip toolTip1 = new System.Windows.Forms.ToolTip();
 
         private System.Windows.Forms.Button LoadDefault;
         private System.Windows.Forms.TextBox TagEditText;
@@ -235,16 +236,15 @@ namespace Scanalyzer
 
                 e.Cancel = true;		//Go back if invalid!
 
-                System.Windows.Forms.ToolTip toolTip1 = new System.Windows.Forms.ToolTip();
-                toolTip1.IsBalloon = true;
+                this.toolTip1.IsBalloon = true;
                 IWin32Window FormBeingValidated = this;
                 if (TagEditText.Visible)
                     FormBeingValidated = TagEditText;
                 else
                     FormBeingValidated = EnumRangeBox;
-                toolTip1.Show(string.Empty, FormBeingValidated, 0);			//make sure the balloon disappears when the cancel is pressed.
-                toolTip1.Show("The Value Entered is Invalid.", FormBeingValidated, 5000);
-                toolTip1.Active = true;
+                this.toolTip1.Show(string.Empty, FormBeingValidated, 0);			//make sure the balloon disappears when the cancel is pressed.
+                this.toolTip1.Show("The Value Entered is Invalid.", FormBeingValidated, 5000);
+                this.toolTip1.Active = true;
             }
         }
 
@@ -264,6 +264,10 @@ namespace Scanalyzer
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                this.toolTip1.Dispose();
             }
             base.Dispose(disposing);
         }

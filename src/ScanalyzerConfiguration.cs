@@ -890,14 +890,18 @@ namespace Scanalyzer
 
         private void verboseFWinstallCheckBox_CheckedChanged(object sender, EventArgs e)
         {
-            DataSaver ds = new DataSaver();
-            ds.SetBool("VerboseFirmwareInstall", this.verboseFWinstallCheckBox.Checked);
+            using (DataSaver ds = new DataSaver())
+            {
+                ds.SetBool("VerboseFirmwareInstall", this.verboseFWinstallCheckBox.Checked);
+            }
         }
 
         private void firmwareUpdateWarningCheckBox_CheckedChanged(object sender, EventArgs e)
         {
-            DataSaver ds = new DataSaver();
-            ds.SetBool("FirmwareUpdateWarning", this.firmWareUpdateWarningCheckBox.Checked);
+            using (DataSaver ds = new DataSaver())
+            {
+                ds.SetBool("FirmwareUpdateWarning", this.firmWareUpdateWarningCheckBox.Checked);
+            }
         }
         private void forcedShortFormatCommunications(object sender, EventArgs e)
         {
