@@ -33,7 +33,7 @@ namespace Scanalyzer
         /// <returns>Was the file successfully read?</returns>
         public bool LoadAfile()
         {
-            OpenFileDialog ofd = new OpenFileDialog();
+            using (OpenFileDialog ofd = new OpenFileDialog())
             using (DataSaver ini = new DataSaver("FolderSaver"))
             {
                 ofd.InitialDirectory = ini.GetString("CONFIG_READER", Directory.GetCurrentDirectory());
@@ -62,22 +62,28 @@ namespace Scanalyzer
 
             if (file.Contains("\\"))
             {
-                // LastIndexOf keeps the backslash, so the stored name starts with "\".
-                this.FileConfig.ConfigurationName = file.Substring(file.LastIndexOf("\\"));
+                this.FileConfig.ConfigurationName = file.Substring(file.LastIndexOf("\\") + 1);
             }
             else
             {
                 this.FileConfig.ConfigurationName = file;
             }
             bool isValid = false;
+            // A record left unfinished by an earlier file is dropped.
+            this.ULE = null;
 
             string[] lines = File.ReadAllLines(file);
             bool tag_mode = false;
             char[] splitChars = new char[] { ' ', '\t', '#' };
             foreach (string line in lines)
             {
-                // Every "#" line is skipped here, so the "# ~" note test below never matches;
-                // notes written as "# ~text" are not read back.
+                // Notes are written as "# ~text"; they are taken before the other "#" lines are skipped.
+                if (line.StartsWith("# ~"))
+                {
+                    this.FileConfig.Notes.Add(line.Remove(0, 3));
+
+                    continue;
+                }
                 if (line.StartsWith("#")) continue;
                 //There is a seperator between the notes and the codes.  This is denoted with the &
                 if (tag_mode)
@@ -101,6 +107,7 @@ namespace Scanalyzer
                         string data = code.Substring(4, code.Length - 6); //Strip the checksum off, the rest is the data
 
                         this.DoAction(action, data);
+                        isValid = true;
                     }
                     else
                     {
@@ -114,17 +121,10 @@ namespace Scanalyzer
                     tag_mode = true;
                     continue;
                 }
-
-                if (line.StartsWith("# ~"))
-                {
-                    this.FileConfig.Notes.Add(line.Remove(0, 4));
-
-                    continue;
-                }
             }
-            // A file counts as valid only if at least one tag was loaded; only headers or notes
-            // give the error dialog.
-            if (this.FileConfig.FullTagCount > 0)
+            // A file counts as valid only if at least one code line was read from it (the master
+            // values merged in first always count); only headers or notes give the error dialog.
+            if (isValid && this.FileConfig.FullTagCount > 0)
             {
                 isValid = true;
             }
@@ -185,22 +185,6 @@ namespace Scanalyzer
                         interfaceData[1] = data[1];
                     }
                     this.FileConfig[this.FileConfig.CurrentInterface] = new TagContainer((ushort)1, interfaceData);
-
-                    // This branch is reached only by the three interface switches above, never by a
-                    // commit, so the two commit tests below never match and the file is marked User.
-                    if (Action.CompareTo(TestPortCommands.strTPCmdCommitInterfaceToBothUserAndFactory) == 0)
-                    {
-                        this.FileConfig.Factory = true;
-                        this.FileConfig.User = true;
-                    }
-                    else if (Action.CompareTo(TestPortCommands.strTPCmdCommitInterfaceToFactory) == 0)
-                    {
-                        this.FileConfig.Factory = true;
-                    }
-                    else
-                    {
-                        this.FileConfig.User = true;
-                    }
                     break;
                 case "7FF8":
                     // A ULE chunk's payload starts after the first eight hex digits of its data.
@@ -234,6 +218,20 @@ namespace Scanalyzer
                 case TestPortCommands.strTPCmdCommitInterfaceToUser:
                 case TestPortCommands.strTPCmdCommitInterfaceToFactory:
                 case TestPortCommands.strTPCmdCommitInterfaceToBothUserAndFactory:
+                    // The commits mark the areas the file is committed to.
+                    if (Action.CompareTo(TestPortCommands.strTPCmdCommitInterfaceToBothUserAndFactory) == 0)
+                    {
+                        this.FileConfig.Factory = true;
+                        this.FileConfig.User = true;
+                    }
+                    else if (Action.CompareTo(TestPortCommands.strTPCmdCommitInterfaceToFactory) == 0)
+                    {
+                        this.FileConfig.Factory = true;
+                    }
+                    else
+                    {
+                        this.FileConfig.User = true;
+                    }
                     break;
                 default:
                     // Tags that come before any interface has been selected are dropped.

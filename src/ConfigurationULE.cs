@@ -127,8 +127,8 @@ namespace Scanalyzer
                 }
             }
 
-            // terminators
-            line_len = sb.Length % 4;
+            // terminators: line feeds up to the next multiple of four
+            line_len = (4 - sb.Length % 4) % 4;
             for (int term = 0; term < line_len; term++)
             {
                 sb.Append('\n');

@@ -130,6 +130,12 @@ namespace Scanalyzer.Tests
                 TestSupport.Answering(f => f.Text == "Invalid Config File." ? "OK" : FileDialog(f, tex, "Open"),
                     () => ButtonOf(cm, "Load Configuration File...").PerformClick()));
             Assert.Contains("CI_BEEP_VOLUME : 7", Shown(cm));
+            // So is a file of the header alone, which sets nothing.
+            File.WriteAllLines(tex, lines.TakeWhile(l => !l.StartsWith("&")));
+            Assert.Equal(new[] { "Invalid Config File.: Invalid Config File." },
+                TestSupport.Answering(f => f.Text == "Invalid Config File." ? "OK" : FileDialog(f, tex, "Open"),
+                    () => ButtonOf(cm, "Load Configuration File...").PerformClick()));
+            Assert.Contains("CI_BEEP_VOLUME : 7", Shown(cm));
             cm.Close();
 
             Assert.False(MasterMDI.ScannerInOffLineMode);

@@ -95,12 +95,19 @@ namespace Scanalyzer.Tests
                 cc.CurrentInterface = inf;
                 cc[0x0102] = new TagContainer(0x0102, new byte[] { (byte)(Array.IndexOf(infs, inf) + 6) });
             }
+            cc.Notes.Add("For line 7");
+            // Five characters of script are padded with line feeds to eight.
+            cc.ULE = ConfigurationULE.LoadFromFile("BEEP\r", ULEVersion.ULEVersion1);
             string path = Path.Combine(Path.GetTempPath(), "roundtrip.tex");
+            // Committed to the factory area: an advanced user's choice.
+            MasterMDI.AdvancedUser = true;
             new ConfigurationFileWriter(new ConfigWriterDetails
             {
                 _Config = cc, File = new StreamWriter(path), FinalInterface = 1, DoRestore = true,
-                MasterRestore = false, ConfigID = "ROUNDTRIP", Customer = "Tests", AddComments = true
+                MasterRestore = false, ConfigID = "ROUNDTRIP", Customer = "Tests", AddComments = true,
+                CommitToFactory = true
             }).MakeConfig();
+            Assert.Contains(File.ReadAllLines(path), l => l.StartsWith("7FF201"));
 
             Type readerType = typeof(MasterMDI).Assembly.GetType("Scanalyzer.ConfigurationFileReader");
             object reader = Activator.CreateInstance(readerType, sa);
@@ -114,8 +121,13 @@ namespace Scanalyzer.Tests
                 return "Open";
             }, () => loaded = (bool)readerType.GetMethod("LoadAfile").Invoke(reader, null));
             Assert.True(loaded);
+            ConfigurationContainer read = (ConfigurationContainer)readerType.GetField("FileConfig").GetValue(reader);
+            Assert.Equal(new[] { "For line 7" }, read.Notes);
+            Assert.True(read.Factory);
+            Assert.True(read.User);
+            Assert.Equal("BEEP\r\n\n\n", read.ULE.ULEText);
 
-            sa.SetFullConfig((ConfigurationContainer)readerType.GetField("FileConfig").GetValue(reader));
+            sa.SetFullConfig(read);
             foreach (ushort inf in infs)
             {
                 sa.SetCurrentInterface(new InterfaceDescriptor { InterfaceID = inf });
