@@ -489,6 +489,7 @@ namespace Scanalyzer
                 }
             }
 
+            regaccess.Dispose();
             cc.User = true;
             cc.Factory = true;
 
@@ -564,10 +565,11 @@ namespace Scanalyzer
 
             var blk_to_infs = new Dictionary<byte, ushort>();
 
-            // Create the blocks to interfaces map from USB only
+            // Create the blocks to interfaces map from USB only; the first interface on a block
+            // stands for it.
             foreach (ushort ui in this.BlockInterfaces())
             {
-                if (known_interface.Contains(ui) && known_protocol.Contains(ui))
+                if (known_interface.Contains(ui) && known_protocol.Contains(ui) && !blk_to_infs.ContainsKey(block_defaults[ui]))
                 {
                     blk_to_infs.Add(block_defaults[ui], ui);
                 }

@@ -136,6 +136,21 @@ namespace Scanalyzer.Tests
         }
 
         [Fact]
+        public void InterfacesReportedOnOneBlockShareIt()
+        {
+            ConfigurationItemManager cim = Open("8300", false).ScannerConfiguration;
+            // All four valid; the two RS232 interfaces on block 1, the two USB interfaces on block 2.
+            byte[] valid = { 0x02, 13, 0, 0x01, 1, 0, 0x03, 1, 0, 0x12, 1, 0, 0x13, 1, 0 };
+            byte[] blocks = { 0x02, 9, 0x01, 1, 0x03, 1, 0x12, 2, 0x13, 2, 0 };
+            cim.SetBlockOverlay(new TestPortCommandsNameSpace.ReadInterfaceAndBlockInformationResponse(new ByteMessage(valid)),
+                new TestPortCommandsNameSpace.ReadValidIFTypesAndConfigBlocksResponse(new ByteMessage(blocks)));
+            Assert.True(cim.IsBlockOverlayComplete);
+            Assert.Equal(2, cim.BlockInterfaces().Count);
+            Assert.Equal(cim.TranslateInterface(0x01), cim.TranslateInterface(0x03));
+            Assert.Equal(cim.TranslateInterface(0x12), cim.TranslateInterface(0x13));
+        }
+
+        [Fact]
         public void BlockReadGivesOneTagPerRecord()
         {
             List<TagContainer> tags = TagItemDetails.MakeTagsFromBlockRead(new List<byte> { 0x01, 0x02, 1, 0x05, 0x00, 0x01, 2, 0x00, 0x13, 0xFF, 0xFF, 0xFF });
