@@ -286,19 +286,18 @@ namespace Scanalyzer
                         {
                             if (tag_strings.Values[key].CompareTo(ret) == 0)
                             {
-                                ret = key;
-                                break;
+                                return key;
                             }
                         }
                         break;
                     case "Range":
-                        ret = SupportFunctions.ByteArrayToIntString(tc.Value);
-                        break;
+                        return SupportFunctions.ByteArrayToIntString(tc.Value);
                     default:
                         ret = SupportFunctions.ByteArraytoHexString(tc.Value);
                         break;
                 }
-                //Does the return value begine with 00?
+                //Does the return value begine with 00? Only hex text gets here; names and decimal
+                // values keep their zeros.
                 while (ret.StartsWith("00"))
                 {
                     ret = ret.Substring(2);
