@@ -123,9 +123,11 @@ namespace Scanalyzer
             System.Threading.Thread.Sleep(RestartScannerTimeout);
 
             // With this flag set, _connectToScanner creates a new scanner even when Scanner is
-            // still non-null, instead of asking whether to reset.
+            // still non-null, instead of asking whether to reset. It is cleared afterwards, so a
+            // later Disconnect disconnects.
             reconnectCalled = true;
             _connectToScanner();
+            reconnectCalled = false;
         }
 
         public void disconnectAndResetScanner()
@@ -515,6 +517,11 @@ namespace Scanalyzer
             if ((Scanner == null) || reconnectCalled)
             {
                 Log.Log("Attempting to attach to scanner...");
+                // A scanner still held on reconnect is released first, so its port can open again.
+                if (Scanner != null)
+                {
+                    Scanner = null;
+                }
                 Scanner = StaticFactory.CreateScanner(ConnectToScannerimeout, false);
 
                 if (Scanner != null)
@@ -628,7 +635,11 @@ namespace Scanalyzer
             {
                 if (c.ShowDialog() == DialogResult.OK)
                 {
-                    Scanner.SetCurrentInterface(c.ChangeToInterface);
+                    if (!Scanner.SetCurrentInterface(c.ChangeToInterface))
+                    {
+                        MessageBox.Show("The scanner did not change its interface.", "Interface Not Changed.",
+                            MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, MessageBoxOptions.RightAlign);
+                    }
                 }
                 
             }
@@ -639,11 +650,12 @@ namespace Scanalyzer
         public void commandConsoleToolStripMenuItem_Click(object sender, EventArgs e)
         {
             Log.Log("Open the Command Console Window.");
-            ccHandle = new CommandConsole();
-            bool state = ccHandle.getCCWindow_State;
+            CommandConsole cc = new CommandConsole();
+            bool state = cc.getCCWindow_State;
 
             if (state == false)
             {
+                ccHandle = cc;
                 ccHandle.Show();
                 ccHandle.Activate();
                 ccHandle.Location = DefaultPoint;
@@ -989,8 +1001,7 @@ namespace Scanalyzer
                 MessageBox.Show("Scanner not communicating!  Could not continue. The feature key window was closed.",
                      "Can not continue with current action.", MessageBoxButtons.OK, MessageBoxIcon.None,
                         MessageBoxDefaultButton.Button1, MessageBoxOptions.RightAlign);
-                _Scanner.IsConnected = false;
-                _Scanner = null;
+                Scanner = null;
                 UpdateConnectionStatus();
             }
         }
@@ -1071,6 +1082,7 @@ namespace Scanalyzer
             FileVersionInfo ver = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
             DataSaver settings = new DataSaver("FileBase");
             string CEZ_File = settings.GetString("CEZ", "");
+            settings.Dispose();
 
             StringBuilder data = new StringBuilder();
             // The value shown as the database version is the length in bytes of the CEZ file named

@@ -75,6 +75,17 @@ namespace Scanalyzer.Tests
         }
 
         [Fact]
+        public void OpeningWithTheScannerFlaggedNotCommunicatingDisconnectsIt()
+        {
+            mdi.CurrentScannerNotCommunicating = true;
+            List<string> seen = TestSupport.Answering(f => "OK", Item.PerformClick);
+            Assert.StartsWith("Can not continue with current action.: ", seen.Single());
+            Assert.Null(mdi.Scanner);
+            Assert.False(Item.Available);
+            Assert.Equal("Connect To &Scanner", TestSupport.MenuItem(mdi, "connectToScannerToolStripMenuItem").Text);
+        }
+
+        [Fact]
         public void AScannerThatStopsAnsweringWhileTheSetIsReadClosesTheWindow()
         {
             scanner.Pause();

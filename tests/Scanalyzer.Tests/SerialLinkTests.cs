@@ -215,6 +215,21 @@ namespace Scanalyzer.Tests
         }
 
         [Fact]
+        public void ReconnectReleasesTheOldScannerAndDisconnectStillAsks()
+        {
+            Connected("", (scanner, mdi) =>
+            {
+                ScannerAbstraction old = mdi.Scanner;
+                Assert.Empty(TestSupport.Answering(f => "OK", mdi.reConnetToScanner));
+                Assert.False(old.IsConnected);
+                Assert.True(mdi.Scanner.IsConnected);
+
+                Assert.Equal(new[] { "Would you like to reset the Scanner?: Would you like to reset the Scanner?" }, Click(mdi, Connect, f => "No"));
+                Assert.Null(mdi.Scanner);
+            });
+        }
+
+        [Fact]
         public void ClosingTheMainWindowWhileConnected()
         {
             Connected("", (scanner, mdi) =>
