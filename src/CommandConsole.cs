@@ -362,8 +362,14 @@ namespace Scanalyzer
                 }
                 catch (Exception exc)
                 {
-                    // Exceptions here are only logged; the console shows nothing for them.
+                    // Exceptions here are only logged; the console shows nothing for them. The
+                    // reset sentinel is still queued to a console that remains, so the UI locked at
+                    // send time is unlocked.
                     Log.Error("Caught Exception in SendInvokeMessage: {0}", exc.Message);
+                    if ("001A" == hs && !this.IsDisposed)
+                    {
+                        CommandConsoleAppendLine("DO_CLOSE_RESET");
+                    }
                 }
             }
         }
@@ -429,6 +435,7 @@ namespace Scanalyzer
             {
                 Form f = new Form(); f.TopMost = true;
                 MessageBox.Show(f, "Scanner Has Reset.", "Scanner Reset Detected.", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, TopMostMessageBox);
+                f.Dispose();
 
                 MasterMDI.GetMasterMDI.Scanner = null;
                 ConfigManager gcm = MasterMDI.GetMasterMDI.GetConfigManager;
@@ -656,6 +663,7 @@ namespace Scanalyzer
             foreach (Control c in RemoveButtons)
             {
                 commandConsoleButtonContainer.Controls.Remove(c);
+                c.Dispose();
             }
         }
 
@@ -830,13 +838,15 @@ namespace Scanalyzer
                 HostThread.Name = "Host_Thread";
                 HostThread.IsBackground = true;
                 // The flag must be set before Start, or the thread's loop would exit at once. If
-                // Open throws, the flag stays false and the failure is only logged.
+                // Open throws, the flag stays false, which the caller takes as the failure.
                 hostPortMode = true;
                 HostThread.Start();
             }
             catch
             {
                 Log.Log("Experienced error attempting to open host port!  Is the scanner still connected?");
+                currentHostPort.Dispose();
+                currentHostPort = null;
             }
         }
 
@@ -960,6 +970,7 @@ namespace Scanalyzer
                             break;
                         }
                     }
+                    CommKey.Close();
 
                     Thread.Sleep(10);
                     tim += 10;
@@ -970,6 +981,15 @@ namespace Scanalyzer
                 }
 
 
+                MakeHostPort();
+                // A host port that did not open, busy or absent, leaves the console on the service
+                // port: the scanner is reconnected and the failure reported.
+                if (!hostPortMode)
+                {
+                    MasterMDI.GetMasterMDI.connectToScannerToolStripMenuItem_Click(sender, e);
+                    CommandConsoleAppendLine("UNABLE TO CONNECT TO HOST COM PORT!");
+                    return;
+                }
                 GetVersion.Enabled = false;
                 GetEventLog.Enabled = false;
                 GetRawEventLog.Enabled = false;
@@ -977,7 +997,6 @@ namespace Scanalyzer
                 GetStatistics.Enabled = false;
                 GetEnhancedStatistics.Enabled = false;
                 GetEnhancedEventLog.Enabled = false;
-                MakeHostPort();
                 CommandConsoleAppendLine("Now Connected to Host Port.");
                 enterHostPortModeToolStripMenuItem.Text = "&Exit Host Port Mode";
                 enterHostPortModeToolStripMenuItem.Checked = true;

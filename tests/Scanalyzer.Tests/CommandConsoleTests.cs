@@ -379,5 +379,24 @@ namespace Scanalyzer.Tests
                 Assert.True(ButtonOf(cc, "Get Version").Enabled);
             });
         }
+
+        [Fact]
+        public void AHostPortThatCannotOpenLeavesTheConsoleOnTheScanner()
+        {
+            Console((scanner, mdi, cc) =>
+            {
+                ToolStripMenuItem hostMode = MenuItem(cc, "enterHostPortModeToolStripMenuItem");
+                TestSupport.Answering(f =>
+                {
+                    TestSupport.AllControls(f).OfType<ComboBox>().First().Text = HostPort + "0";
+                    return "OK";
+                }, hostMode.PerformClick);
+                Assert.Contains("UNABLE TO CONNECT TO HOST COM PORT!", Text(cc));
+                Assert.DoesNotContain("Now Connected to Host Port.", Text(cc));
+                Assert.Equal("&Enter Host Port Mode", hostMode.Text);
+                Assert.True(ButtonOf(cc, "Get Version").Enabled);
+                Assert.True(mdi.Scanner.IsConnected);
+            });
+        }
     }
 }
