@@ -120,8 +120,9 @@ namespace Scanalyzer
                 CC.CurrentInterface = currInterface.InterfaceID;
 
             }
-            catch
+            catch (Exception ex)
             {
+                Log.Error(ex);
                 return null;
             }
             return CC;
@@ -134,6 +135,10 @@ namespace Scanalyzer
         {
             ConfigurationContainer CC;
             InterfaceDescriptor currInterface = GetCurrentInterface();
+            if (currInterface == null)
+            {
+                return null;
+            }
 
             CC = _ScannerDetails.ScannerConfiguration.GetMasterConfiguration();
             CC.CurrentInterface = currInterface.InterfaceID;
@@ -346,6 +351,10 @@ namespace Scanalyzer
 					ReadVersionResponse RVResponse = new ReadVersionResponse(BM);	
 
 					InterfaceDescriptor id = GetCurrentInterface();					
+                    if (id == null)
+                    {
+                        return;
+                    }
 
                     ScannerInformation lastSI = ScannerIdentifier.LastScannerInformation;
                     ScannerInfo.Add("Scanner", lastSI.ScannerType);
@@ -655,6 +664,10 @@ namespace Scanalyzer
         {
 
             InterfaceDescriptor currInterface = GetCurrentInterface();
+            if (currInterface == null)
+            {
+                return;
+            }
 
             string interfaceName = cc.ConfigMaster.InterfaceToNames[cc.CurrentInterface];
 
@@ -718,6 +731,10 @@ namespace Scanalyzer
 
 
             InterfaceDescriptor ID = GetCurrentInterface();
+            if (ID == null)
+            {
+                return null;
+            }
 
             string rt = "ReadConfig : " + ID.InterfaceName;
             ConfigurationContainer retValue = ConfigManager.GetBlankConfiguration("Active "+ConfigManager.Product+" "+ID.InterfaceName);
@@ -744,7 +761,7 @@ namespace Scanalyzer
             }
 
             // Reads blocks until a reply that is not a data message arrives. A reply without data
-            // bytes aborts and returns null.
+            // bytes, or a read that failed, aborts and returns null.
             do
             {
                 if (BM.DataBytes == null)
@@ -768,6 +785,7 @@ namespace Scanalyzer
                     else
                     {
                         Log.Error("FAILED TO READ Successive CONFIG BLOCK.");
+                        BM.DataBytes = null;
                     }
                 }
                 else
@@ -1409,11 +1427,13 @@ namespace Scanalyzer
             ret.Add(string.Format(stringFormat, "Type", "Module", "Code", "Event", "ExEvent", "Hours", "Count"));
             do
             {
-                // record is a byte, so after 255 it wraps to 0. The loop ends only when the
-                // scanner reports its last record.
+                // record is a byte, so after 255 it wraps to 0. The loop ends when the scanner
+                // reports its last record or stops answering.
                 GetEventLog entry = new GetEventLog(record++);
-                SendCommandResponse(entry, resp);
-                // The send result is not checked. The reply is parsed from whatever resp holds.
+                if (!SendCommandResponse(entry, resp))
+                {
+                    break;
+                }
                 GetEventLogResponse response = new GetEventLogResponse(resp);
                 if (response.LastRecord)
                 {
@@ -1685,6 +1705,10 @@ namespace Scanalyzer
         {
             InterfaceDescriptor currInterface = GetCurrentInterface();
             ConfigurationContainer cc = GetDefaultConfig();
+            if (currInterface == null || cc == null)
+            {
+                return;
+            }
             cc.CurrentInterface = currInterface.InterfaceID;
 
             // The progress total is the full tag count plus two reads of the current tags: the
@@ -1699,7 +1723,11 @@ namespace Scanalyzer
             {
                 ActiveConfigValue.User = true;
             }
-            catch { Log.Log("The ActiveConfigValue for user returned null. "); }
+            catch
+            {
+                Log.Log("The ActiveConfigValue for user returned null. ");
+                return;
+            }
 
                 ConfigurationContainer baselineConfig = null;
 
@@ -1729,6 +1757,10 @@ namespace Scanalyzer
                     LoadingScreen.SetInformationText("Reading Configuration...");
                     SetCurrentInterface(interfaceOnScanner);
                     cc = ReadConfig();
+                    if (cc == null)
+                    {
+                        return;
+                    }
                     baselineConfig.MergeOverwriteConfig(cc);
 
                 }
@@ -1737,6 +1769,10 @@ namespace Scanalyzer
                 SetCurrentInterface(currInterface.InterfaceID);
 
                 ConfigurationContainer reset = ReadConfig();
+                if (reset == null)
+                {
+                    return;
+                }
                 baselineConfig.MergeOverwriteConfig(reset);
 
 
@@ -1899,7 +1935,7 @@ namespace Scanalyzer
         /// <summary>
         /// Writes ActiveConfigValue to every other block interface first and to the original
         /// interface last, so the scanner ends up on its original interface. The reset then forces
-        /// the valid tags to be read again.
+        /// the valid tags to be read again. A scanner that stops answering ends the writes.
         /// </summary>
         private void SetAllConfig()
         {
@@ -1914,7 +1950,7 @@ namespace Scanalyzer
 
             foreach (ushort currConfiguredOnScanner in ActiveConfigValue.ConfigMaster.BlockInterfaces())
             {
-                if (currConfiguredOnScanner != tranNVM_Interface)
+                if (currConfiguredOnScanner != tranNVM_Interface && IsConnected)
                 {
                     SetCurrentInterface(currConfiguredOnScanner);
                     // WriteConfig refuses to write unless the container's interface equals the
@@ -1925,11 +1961,18 @@ namespace Scanalyzer
             }
 
             ActiveConfigValue.CurrentInterface = origInterface;
+            if (!IsConnected)
+            {
+                return;
+            }
             SetCurrentInterface(ActiveConfigValue.CurrentInterface);
             WriteConfig(ActiveConfigValue);
 
             // need scanner to reset now to force Valid Tags to be read..
-            ResetAndReconnect(false);
+            if (IsConnected)
+            {
+                ResetAndReconnect(false);
+            }
         }
 
 		public void ResetScanner(bool BootLoaderMode)

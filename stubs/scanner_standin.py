@@ -38,12 +38,13 @@ in HKLM\HARDWARE\DEVICEMAP\SERIALCOMM of Mono's registry ($MONO_REGISTRY_PATH or
 as a serial driver lists its ports on Windows.
 
 Start:  python3 stubs/scanner_standin.py [--link /dev/ttyUSB9] [--state FILE] [--silent] [--set TAG=HEX]
-        [--featureset HEX] [--type-code 42 --xml src/Database/MglFxdLaser/830001.xml] [--bootloader]
+        [--featureset HEX] [--type-code 42 --xml src/Database/MglFxdLaser/830001.xml] [--bootloader] [--mute-after OP:N]
 It prints "ready <link>" when the port can be opened and runs until SIGTERM or Ctrl-C, which remove the
 link. --state names a file rewritten after every change, one "key=value" per line (interface, resets,
 featureset, active.<interface>.<tag>, user..., factory...). --silent reads but never answers. --set
 0103=0BB8 holds that value for tag 0103 in every block in place of the default (repeatable). --featureset 0005
-is the feature set the scanner starts with (else none).
+is the feature set the scanner starts with (else none). --mute-after 002C:1 answers one command 002C (hex) and
+then stops answering anything, as a scanner that stops answering halfway through a job.
 Mono cannot open a pty without stubs/ptyshim.c: run the program with LD_PRELOAD=stubs/libptyshim.so
 (the stand-in builds that library with gcc when it is missing).
 """
@@ -498,7 +499,10 @@ def main():
     parser.add_argument('--set', action='append', default=[], metavar='TAG=HEX',
                         help='hold this value (hex) for the tag (hex) in every block instead of its default')
     parser.add_argument('--featureset', type=lambda v: int(v, 16), default=0, help='feature set (hex) the scanner starts with')
+    parser.add_argument('--mute-after', metavar='OP:N',
+                        help='answer N commands of this op code (hex), then stop answering, as --silent')
     args = parser.parse_args()
+    mute = args.mute_after.split(':') if args.mute_after else None
     args.host_link = args.host_link or (args.link.replace('USB', 'ACM') if 'USB' in args.link else args.link + 'H')
 
     build_shim()
@@ -559,6 +563,9 @@ def main():
                 os.write(master, NAK)
                 scanner.note(None, NAK)
                 continue
+            if mute and command[0] == int(mute[0], 16) and scanner.commands.get(command[0], 0) >= int(mute[1]):
+                args.silent = True
+                break
             boot = scanner.boot
             answer = scanner.handle(*command)
             os.write(master, answer)

@@ -285,5 +285,53 @@ namespace Scanalyzer.Tests
                 Close(mdi);
             }
         }
+
+        /// <summary>
+        /// Runs the read on the scanner of a stand-in started with the options, or paused when there
+        /// are none: it must end with the one message of a scanner that stopped answering.
+        /// </summary>
+        private static T Lost<T>(string options, Func<ScannerAbstraction, T> read)
+        {
+            T result = default(T);
+            Connected(options, (scanner, mdi) =>
+            {
+                if (options == "")
+                {
+                    scanner.Pause();
+                }
+                Assert.StartsWith("Non-responsive scanner!: ", TestSupport.Answering(f => "OK", () => result = read(mdi.Scanner)).Single());
+                Assert.Null(mdi.Scanner);
+            });
+            return result;
+        }
+
+        [Fact]
+        public void AScannerThatStopsAnsweringHalfwayThroughAReadIsReportedAndTheReadEnds()
+        {
+            // The event log after its one record, and the scanner information as its interface is read.
+            Assert.Equal(4, Lost("--mute-after 002C:1", s => { s.GetStat(9); return s.GetEventLog(false); }).Count);
+            Lost("--mute-after 0011:0", s => s.GetScannerInformation());
+            // The configuration before its interface is read, before its first block, after a block
+            // and as the next interface is chosen; the master configuration.
+            foreach (string options in new[] { "", "--mute-after 0146:0", "--mute-after 0246:1", "--mute-after 0010:0" })
+            {
+                Assert.Null(Lost(options, s => s.GetFullConfig()).Factory);
+            }
+            Assert.Null(Lost("", s => s.GetMasterConfig()));
+        }
+
+        [Fact]
+        public void PushingToAScannerThatStoppedAnsweringSaysSoAndClosesTheConfigurationManager()
+        {
+            Connected("", (scanner, mdi) =>
+            {
+                Click(mdi, "ConfigurationManagerToolStripMenuItem", f => "OK");
+                ConfigManager cm = mdi.GetConfigManager;
+                scanner.Pause();
+                Assert.StartsWith("Non-responsive scanner!: ", TestSupport.Answering(f => "OK", ButtonOf(cm, "Push Active to Scanner").PerformClick).Single());
+                Assert.True(cm.IsDisposed);
+                Assert.Null(mdi.Scanner);
+            });
+        }
     }
 }
