@@ -297,27 +297,34 @@ namespace Scanalyzer.TestPortCommandsNameSpace
     public class WriteMemory : TestPortCommands
     {
         /// <summary>
-        /// These constructors size the payload as 4 address bytes plus the data but never write
-        /// address or data; callers must set Address and the matching Data property.
+        /// These constructors size the payload as 4 address bytes plus the data and write both.
         /// </summary>
         public WriteMemory(uint address, byte data)
             : base((ushort)0x138, 5)
         {
+            this.Address = address;
+            this.DataByte = data;
         }
 
         public WriteMemory(uint address, short data)
             : base((ushort)0x138, 6)
         {
+            this.Address = address;
+            this.DataShort = (ushort)data;
         }
 
         public WriteMemory(uint address, int data)
             : base((ushort)0x138, 8)
         {
+            this.Address = address;
+            this.DataInt = data;
         }
 
         public WriteMemory(uint address, byte[] data)
             : base((ushort)0x138, 4 + data.Length)
         {
+            this.Address = address;
+            this.DataArray = data;
         }
 
         public uint Address
@@ -377,7 +384,7 @@ namespace Scanalyzer.TestPortCommandsNameSpace
             get
             {
                 List<byte> data = new List<byte>();
-                for (int i = 8; i < this.DataBytes.Length - 1; ++i)
+                for (int i = 8 + TestPortCommands.ExtraBytes; i < this.DataBytes.Length - 1; ++i)
                 {
                     data.Add(this.DataBytes[i]);
                 }
@@ -387,7 +394,7 @@ namespace Scanalyzer.TestPortCommandsNameSpace
 
             set
             {
-                value.CopyTo(this.DataBytes, 8);
+                value.CopyTo(this.DataBytes, 8 + TestPortCommands.ExtraBytes);
                 CalculateAndStoreChecksum();
             }
         }
