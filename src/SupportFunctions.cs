@@ -270,12 +270,12 @@ namespace Scanalyzer
             byte[] temp = null;
             if (TryHexStringToByteArray(response, out temp))
             {
-                // Validates first with the lenient "0x"-stripping parser, then decodes with
-                // HEXAsciiToString. That decoder does not strip "0x" and throws on bad pairs.
-                string s = SupportFunctions.HEXAsciiToString(response);
+                // Decodes the bytes the lenient "0x"-stripping parser read, so a NUL stays a NUL
+                // here rather than HEXAsciiToString's '0'.
                 StringBuilder sb = new StringBuilder();
-                foreach (char c in s)
+                foreach (byte b in temp)
                 {
+                    char c = (char)b;
                     switch (c)
                     {
                         // Embedded NULs are dropped, tab, CR and LF are kept, and any other
