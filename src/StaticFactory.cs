@@ -101,7 +101,7 @@ namespace Scanalyzer {
 
 			rs = cwdialog.ComPort;
 
-			if(rs == null && !MasterMDI.GetMasterMDI.GetSetToggleStatusofConnectDisconnectButton)
+			if(rs == null)
 				return null; //if we don't connect to a port we created in the dialog we're not going to connect anywhere.
 
 			nulled = rs;

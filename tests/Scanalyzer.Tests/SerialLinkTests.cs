@@ -248,6 +248,17 @@ namespace Scanalyzer.Tests
                     Assert.Equal(new[] { "Unable To Communicate With The Scanner.: Sorry, Scanner type is not recognized.  Can not connect!" }, Click(mdi, Connect, f => "OK"));
                 }
                 Assert.Null(mdi.Scanner);
+                // A port that is listed but will not open, after that failed connect.
+                Process.Start("ln", "-s /nonexistent " + StandIn.Port).WaitForExit();
+                try
+                {
+                    Assert.StartsWith("Scanner Communications Error!: ", Click(mdi, "recoverBootloaderScannerToolStripMenuItem", f => "OK").Last());
+                }
+                finally
+                {
+                    File.Delete(StandIn.Port);
+                }
+                Assert.Null(mdi.Scanner);
                 Assert.Equal("Connect To &Scanner", MenuItem(mdi, Connect).Text);
                 using (new StandIn())
                 {
