@@ -995,7 +995,11 @@ namespace Scanalyzer
                             // MasterMDI.Scanner is cleared, and the toolbars unlock.
                             if (MasterMDI.GetMasterMDI.disconnectAndResetClicked)
                             {
-                                MessageBox.Show(new Form() { TopMost = true }, "Scanner Has Reset.", "Scanner Reset Detected.", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, (MessageBoxOptions)0x00040000);
+                                using (Form owner = new Form())
+                                {
+                                    owner.TopMost = true;
+                                    MessageBox.Show(owner, "Scanner Has Reset.", "Scanner Reset Detected.", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, (MessageBoxOptions)0x00040000);
+                                }
                             }
                             else if (cc != null && cc.wasResetCommandSent() == true)
                             {
@@ -1003,7 +1007,11 @@ namespace Scanalyzer
                             }
                             else if (nonResponseiveErrorMessageDeliveredCount < 1)
                             {
-                                MessageBox.Show(new Form() { TopMost = true }, "Non response from the scanner indicates the scanner is no longer communicating! The connection will be deactivated and open windows closed as appropriate.", "Non-responsive scanner!", MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1, (MessageBoxOptions)0x00040000);
+                                using (Form owner = new Form())
+                                {
+                                    owner.TopMost = true;
+                                    MessageBox.Show(owner, "Non response from the scanner indicates the scanner is no longer communicating! The connection will be deactivated and open windows closed as appropriate.", "Non-responsive scanner!", MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1, (MessageBoxOptions)0x00040000);
+                                }
                                 // Marks the config manager as being in an error state, so unsaved
                                 // configuration changes cannot be pushed after a lockup.
                                 SupportFunctions.ConfigManagerErrorState = true; // a lockup occurred irrespective of if it was due to resets.  desire is to prevent user from saving unsaved config changes
@@ -2123,9 +2131,9 @@ namespace Scanalyzer
 					_RS232Port.RTS = false;
 					_RS232Port.DTR = false;
                     TestPortCommands.InExtendedFormatMode = false;
-                    // Disposes whatever MasterMDI currently holds as the scanner. Exceptions here
-                    // are swallowed, so a disconnect always completes.
-                    MasterMDI.GetMasterMDI.Scanner.Dispose();
+                    // Disposes this scanner's ports. Exceptions here are swallowed, so a disconnect
+                    // always completes.
+                    Dispose();
                     BootloadMode = false;
                     
 				}
