@@ -120,8 +120,9 @@ namespace Scanalyzer
                 CC.CurrentInterface = currInterface.InterfaceID;
 
             }
-            catch
+            catch (Exception ex)
             {
+                Log.Error(ex);
                 return null;
             }
             return CC;
@@ -134,6 +135,10 @@ namespace Scanalyzer
         {
             ConfigurationContainer CC;
             InterfaceDescriptor currInterface = GetCurrentInterface();
+            if (currInterface == null)
+            {
+                return null;
+            }
 
             CC = _ScannerDetails.ScannerConfiguration.GetMasterConfiguration();
             CC.CurrentInterface = currInterface.InterfaceID;
@@ -346,6 +351,10 @@ namespace Scanalyzer
 					ReadVersionResponse RVResponse = new ReadVersionResponse(BM);	
 
 					InterfaceDescriptor id = GetCurrentInterface();					
+                    if (id == null)
+                    {
+                        return;
+                    }
 
                     ScannerInformation lastSI = ScannerIdentifier.LastScannerInformation;
                     ScannerInfo.Add("Scanner", lastSI.ScannerType);
@@ -655,6 +664,10 @@ namespace Scanalyzer
         {
 
             InterfaceDescriptor currInterface = GetCurrentInterface();
+            if (currInterface == null)
+            {
+                return;
+            }
 
             string interfaceName = cc.ConfigMaster.InterfaceToNames[cc.CurrentInterface];
 
@@ -718,6 +731,10 @@ namespace Scanalyzer
 
 
             InterfaceDescriptor ID = GetCurrentInterface();
+            if (ID == null)
+            {
+                return null;
+            }
 
             string rt = "ReadConfig : " + ID.InterfaceName;
             ConfigurationContainer retValue = ConfigManager.GetBlankConfiguration("Active "+ConfigManager.Product+" "+ID.InterfaceName);
@@ -744,7 +761,7 @@ namespace Scanalyzer
             }
 
             // Reads blocks until a reply that is not a data message arrives. A reply without data
-            // bytes aborts and returns null.
+            // bytes, or a read that failed, aborts and returns null.
             do
             {
                 if (BM.DataBytes == null)
@@ -768,6 +785,7 @@ namespace Scanalyzer
                     else
                     {
                         Log.Error("FAILED TO READ Successive CONFIG BLOCK.");
+                        BM.DataBytes = null;
                     }
                 }
                 else
@@ -977,7 +995,11 @@ namespace Scanalyzer
                             // MasterMDI.Scanner is cleared, and the toolbars unlock.
                             if (MasterMDI.GetMasterMDI.disconnectAndResetClicked)
                             {
-                                MessageBox.Show(new Form() { TopMost = true }, "Scanner Has Reset.", "Scanner Reset Detected.", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, (MessageBoxOptions)0x00040000);
+                                using (Form owner = new Form())
+                                {
+                                    owner.TopMost = true;
+                                    MessageBox.Show(owner, "Scanner Has Reset.", "Scanner Reset Detected.", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, (MessageBoxOptions)0x00040000);
+                                }
                             }
                             else if (cc != null && cc.wasResetCommandSent() == true)
                             {
@@ -985,7 +1007,11 @@ namespace Scanalyzer
                             }
                             else if (nonResponseiveErrorMessageDeliveredCount < 1)
                             {
-                                MessageBox.Show(new Form() { TopMost = true }, "Non response from the scanner indicates the scanner is no longer communicating! The connection will be deactivated and open windows closed as appropriate.", "Non-responsive scanner!", MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1, (MessageBoxOptions)0x00040000);
+                                using (Form owner = new Form())
+                                {
+                                    owner.TopMost = true;
+                                    MessageBox.Show(owner, "Non response from the scanner indicates the scanner is no longer communicating! The connection will be deactivated and open windows closed as appropriate.", "Non-responsive scanner!", MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1, (MessageBoxOptions)0x00040000);
+                                }
                                 // Marks the config manager as being in an error state, so unsaved
                                 // configuration changes cannot be pushed after a lockup.
                                 SupportFunctions.ConfigManagerErrorState = true; // a lockup occurred irrespective of if it was due to resets.  desire is to prevent user from saving unsaved config changes
@@ -1409,11 +1435,13 @@ namespace Scanalyzer
             ret.Add(string.Format(stringFormat, "Type", "Module", "Code", "Event", "ExEvent", "Hours", "Count"));
             do
             {
-                // record is a byte, so after 255 it wraps to 0. The loop ends only when the
-                // scanner reports its last record.
+                // record is a byte, so after 255 it wraps to 0. The loop ends when the scanner
+                // reports its last record or stops answering.
                 GetEventLog entry = new GetEventLog(record++);
-                SendCommandResponse(entry, resp);
-                // The send result is not checked. The reply is parsed from whatever resp holds.
+                if (!SendCommandResponse(entry, resp))
+                {
+                    break;
+                }
                 GetEventLogResponse response = new GetEventLogResponse(resp);
                 if (response.LastRecord)
                 {
@@ -1685,6 +1713,10 @@ namespace Scanalyzer
         {
             InterfaceDescriptor currInterface = GetCurrentInterface();
             ConfigurationContainer cc = GetDefaultConfig();
+            if (currInterface == null || cc == null)
+            {
+                return;
+            }
             cc.CurrentInterface = currInterface.InterfaceID;
 
             // The progress total is the full tag count plus two reads of the current tags: the
@@ -1699,7 +1731,11 @@ namespace Scanalyzer
             {
                 ActiveConfigValue.User = true;
             }
-            catch { Log.Log("The ActiveConfigValue for user returned null. "); }
+            catch
+            {
+                Log.Log("The ActiveConfigValue for user returned null. ");
+                return;
+            }
 
                 ConfigurationContainer baselineConfig = null;
 
@@ -1729,6 +1765,10 @@ namespace Scanalyzer
                     LoadingScreen.SetInformationText("Reading Configuration...");
                     SetCurrentInterface(interfaceOnScanner);
                     cc = ReadConfig();
+                    if (cc == null)
+                    {
+                        return;
+                    }
                     baselineConfig.MergeOverwriteConfig(cc);
 
                 }
@@ -1737,6 +1777,10 @@ namespace Scanalyzer
                 SetCurrentInterface(currInterface.InterfaceID);
 
                 ConfigurationContainer reset = ReadConfig();
+                if (reset == null)
+                {
+                    return;
+                }
                 baselineConfig.MergeOverwriteConfig(reset);
 
 
@@ -1899,7 +1943,7 @@ namespace Scanalyzer
         /// <summary>
         /// Writes ActiveConfigValue to every other block interface first and to the original
         /// interface last, so the scanner ends up on its original interface. The reset then forces
-        /// the valid tags to be read again.
+        /// the valid tags to be read again. A scanner that stops answering ends the writes.
         /// </summary>
         private void SetAllConfig()
         {
@@ -1914,7 +1958,7 @@ namespace Scanalyzer
 
             foreach (ushort currConfiguredOnScanner in ActiveConfigValue.ConfigMaster.BlockInterfaces())
             {
-                if (currConfiguredOnScanner != tranNVM_Interface)
+                if (currConfiguredOnScanner != tranNVM_Interface && IsConnected)
                 {
                     SetCurrentInterface(currConfiguredOnScanner);
                     // WriteConfig refuses to write unless the container's interface equals the
@@ -1925,11 +1969,18 @@ namespace Scanalyzer
             }
 
             ActiveConfigValue.CurrentInterface = origInterface;
+            if (!IsConnected)
+            {
+                return;
+            }
             SetCurrentInterface(ActiveConfigValue.CurrentInterface);
             WriteConfig(ActiveConfigValue);
 
             // need scanner to reset now to force Valid Tags to be read..
-            ResetAndReconnect(false);
+            if (IsConnected)
+            {
+                ResetAndReconnect(false);
+            }
         }
 
 		public void ResetScanner(bool BootLoaderMode)
@@ -2080,9 +2131,9 @@ namespace Scanalyzer
 					_RS232Port.RTS = false;
 					_RS232Port.DTR = false;
                     TestPortCommands.InExtendedFormatMode = false;
-                    // Disposes whatever MasterMDI currently holds as the scanner. Exceptions here
-                    // are swallowed, so a disconnect always completes.
-                    MasterMDI.GetMasterMDI.Scanner.Dispose();
+                    // Disposes this scanner's ports. Exceptions here are swallowed, so a disconnect
+                    // always completes.
+                    Dispose();
                     BootloadMode = false;
                     
 				}
