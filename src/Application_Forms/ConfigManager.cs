@@ -100,6 +100,11 @@ namespace Scanalyzer.Application_Forms
             // and the areas it is committed to.
             ComplexConfigContainer full = Scanner.GetFullConfig();
             Active = full.Factory ?? full.User;
+            // A scanner lost while it was read has closed this window already.
+            if (Active == null)
+            {
+                return;
+            }
             Active.CurrentInterface = full.Active.CurrentInterface;
             Active.MergeOverwriteConfig(full.Active);
             Active.ConfigurationName = full.Active.ConfigurationName;
@@ -205,13 +210,25 @@ namespace Scanalyzer.Application_Forms
 
         private void LoadDefault_Click(object sender, EventArgs e)
         {
-            Active = Scanner.GetDefaultConfig();
+            ConfigurationContainer read = Scanner.GetDefaultConfig();
+            // A scanner lost while it was read has closed this window already.
+            if (read == null)
+            {
+                return;
+            }
+            Active = read;
             ShowValues();
         }
 
         private void LoadMaster_Click(object sender, EventArgs e)
         {
-            Active = Scanner.GetMasterConfig();
+            ConfigurationContainer read = Scanner.GetMasterConfig();
+            // A scanner lost while it was read has closed this window already.
+            if (read == null)
+            {
+                return;
+            }
+            Active = read;
             ShowValues();
         }
 

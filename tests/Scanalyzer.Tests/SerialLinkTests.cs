@@ -347,17 +347,20 @@ namespace Scanalyzer.Tests
         }
 
         [Fact]
-        public void PushingToAScannerThatStoppedAnsweringSaysSoAndClosesTheConfigurationManager()
+        public void ConfigurationManagerOnAScannerThatStoppedAnsweringSaysSoAndCloses()
         {
-            Connected("", (scanner, mdi) =>
+            foreach (string button in new[] { "Load Default Configuration", "Push Active to Scanner" })
             {
-                Click(mdi, "ConfigurationManagerToolStripMenuItem", f => "OK");
-                ConfigManager cm = mdi.GetConfigManager;
-                scanner.Pause();
-                Assert.StartsWith("Non-responsive scanner!: ", TestSupport.Answering(f => "OK", ButtonOf(cm, "Push Active to Scanner").PerformClick).Single());
-                Assert.True(cm.IsDisposed);
-                Assert.Null(mdi.Scanner);
-            });
+                Connected("", (scanner, mdi) =>
+                {
+                    Click(mdi, "ConfigurationManagerToolStripMenuItem", f => "OK");
+                    ConfigManager cm = mdi.GetConfigManager;
+                    scanner.Pause();
+                    Assert.StartsWith("Non-responsive scanner!: ", TestSupport.Answering(f => "OK", ButtonOf(cm, button).PerformClick).Single());
+                    Assert.True(cm.IsDisposed);
+                    Assert.Null(mdi.Scanner);
+                });
+            }
         }
     }
 }
