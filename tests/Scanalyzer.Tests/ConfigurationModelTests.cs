@@ -109,6 +109,7 @@ namespace Scanalyzer.Tests
                 MasterRestore = false, ConfigID = "ROUNDTRIP", Customer = "Tests", AddComments = true,
                 CommitToFactory = true
             }).MakeConfig();
+            MasterMDI.AdvancedUser = false;
             Assert.Contains(File.ReadAllLines(path), l => l.StartsWith("7FF201"));
 
             Type readerType = typeof(MasterMDI).Assembly.GetType("Scanalyzer.ConfigurationFileReader");
