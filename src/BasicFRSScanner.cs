@@ -63,7 +63,7 @@ namespace Scanalyzer
                 catch 
                 {
                     Log.Log("Error: BasicFRSScanner.cs: Scanner info did not return correctly.");
-                    MessageBox.Show("Sorry: An unknown problem has occurred. Please restart Scanalyzer and try again.  ", "Scanner Information Problem!", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, (MessageBoxOptions)0x00040000);
+                    MessageBox.Show("Sorry: An unknown problem has occurred. Please restart Scanalyzer and try again.  ", "Scanner Information Problem!", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, (MessageBoxOptions)DefinedValues.MB_TOPMOST);
                 }
                 return null;
             }
@@ -434,7 +434,7 @@ namespace Scanalyzer
                 {
                     warningMsg.Append("\t\t value: " + value + "\n");
                 }
-                DialogResult restartRSResult = MessageBox.Show(warningMsg.ToString(), "Warning", MessageBoxButtons.OKCancel, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, (MessageBoxOptions)0x00040000);
+                DialogResult restartRSResult = MessageBox.Show(warningMsg.ToString(), "Warning", MessageBoxButtons.OKCancel, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, (MessageBoxOptions)DefinedValues.MB_TOPMOST);
                 string scannerName = ScannerInfo["Scanner"];
                 DataSaver ds = new DataSaver();
                 if (restartRSResult == DialogResult.OK)
@@ -961,7 +961,7 @@ namespace Scanalyzer
 
                                     if(ScannerInformation.DoesNotHaveBootLoaderMode(MasterMDI.GetMasterMDI.Scanner.ConfigManager.Product))
                                     {
-                                        MessageBox.Show("The scanner has indicated a restart happened.  ", "Received SYN response!", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, (MessageBoxOptions)0x00040000);
+                                        MessageBox.Show("The scanner has indicated a restart happened.  ", "Received SYN response!", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, (MessageBoxOptions)DefinedValues.MB_TOPMOST);
                                         Log.Log("Received SYN, SYN response received from the scanner.");
                                         finish = false;
                                         // report out SYN response message that the scanner reset.
@@ -998,7 +998,7 @@ namespace Scanalyzer
                                 using (Form owner = new Form())
                                 {
                                     owner.TopMost = true;
-                                    MessageBox.Show(owner, "Scanner Has Reset.", "Scanner Reset Detected.", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, (MessageBoxOptions)0x00040000);
+                                    MessageBox.Show(owner, "Scanner Has Reset.", "Scanner Reset Detected.", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, (MessageBoxOptions)DefinedValues.MB_TOPMOST);
                                 }
                             }
                             else if (cc != null && cc.wasResetCommandSent() == true)
@@ -1010,7 +1010,7 @@ namespace Scanalyzer
                                 using (Form owner = new Form())
                                 {
                                     owner.TopMost = true;
-                                    MessageBox.Show(owner, "Non response from the scanner indicates the scanner is no longer communicating! The connection will be deactivated and open windows closed as appropriate.", "Non-responsive scanner!", MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1, (MessageBoxOptions)0x00040000);
+                                    MessageBox.Show(owner, "Non response from the scanner indicates the scanner is no longer communicating! The connection will be deactivated and open windows closed as appropriate.", "Non-responsive scanner!", MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1, (MessageBoxOptions)DefinedValues.MB_TOPMOST);
                                 }
                                 // Marks the config manager as being in an error state, so unsaved
                                 // configuration changes cannot be pushed after a lockup.

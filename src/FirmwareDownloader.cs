@@ -13,7 +13,7 @@ namespace Scanalyzer
     /// </summary>
     public class FirmwareDownloader
     {
-        private const MessageBoxOptions TopMost = (MessageBoxOptions)0x40000;
+        private const MessageBoxOptions TopMost = (MessageBoxOptions)DefinedValues.MB_TOPMOST;
         private Logger Log = new Logger("FirmwareDownloader");
         public UpdateAttachedScanner s37_updater;
         public BootloaderUpdate bootloader_updater;

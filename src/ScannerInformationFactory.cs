@@ -109,7 +109,7 @@ namespace Scanalyzer {
 							}
 						}
 						MessageBox.Show("Not a known scanner type: " + rvr.ScannerType, "Scanner Type Unknown", MessageBoxButtons.OK,
-							MessageBoxIcon.None, MessageBoxDefaultButton.Button1, (MessageBoxOptions)0x40000);
+							MessageBoxIcon.None, MessageBoxDefaultButton.Button1, (MessageBoxOptions)DefinedValues.MB_TOPMOST);
 					}
 					break;
 			}

@@ -52,7 +52,7 @@ namespace Scanalyzer {
 				if(!ScannerIdentifier.IdentifyScanner(soph, ref sa, rs, timeout, bootloader)) {
 					MessageBox.Show("Sorry, Scanner type is not recognized.  Can not connect!",
 						"Unable To Communicate With The Scanner.", MessageBoxButtons.OK,
-						MessageBoxIcon.None, MessageBoxDefaultButton.Button1, (MessageBoxOptions)0x40000);
+						MessageBoxIcon.None, MessageBoxDefaultButton.Button1, (MessageBoxOptions)DefinedValues.MB_TOPMOST);
 					// On failure both the handler and the port are released and null is returned,
 					// so the port can be opened again.
 					soph.Dispose(); //re-release the com port in this case.
@@ -67,7 +67,7 @@ namespace Scanalyzer {
 				if(!connectComsCableMessageGiven) {
 					MessageBox.Show("It seems another tool is connected or the scanner is not in service port mode or is no longer connected to the host computer.  Try again after correcting the problem!",
 						"Scanner Communications Error!", MessageBoxButtons.OK,
-						 MessageBoxIcon.None, MessageBoxDefaultButton.Button1, (MessageBoxOptions)0x40000);
+						 MessageBoxIcon.None, MessageBoxDefaultButton.Button1, (MessageBoxOptions)DefinedValues.MB_TOPMOST);
 				}
 				if(sa != null)
 					sa = null;
@@ -93,7 +93,7 @@ namespace Scanalyzer {
 			if(!ComPortDialog.ValidComPorts.Contains(cwdialog.ComNumber)) {//the scanner was not where they said it was.
 				MessageBox.Show("Nothing found on " + cwdialog.ComNumber + ". Try Connecting The Communications Cable, or disconnecting another tool that may be connected, or activate the Service Port.", "Could Not Find The Specified Com Port On The System: " + cwdialog.ComNumber,
 					MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1,
-					(MessageBoxOptions)0x40000);
+					(MessageBoxOptions)DefinedValues.MB_TOPMOST);
 				MasterMDI.GetMasterMDI.GetSetToggleStatusofConnectDisconnectButton = false;
 				connectComsCableMessageGiven = true; //we here want to avoid another message to the user.
 				return null;
