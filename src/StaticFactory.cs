@@ -17,7 +17,7 @@ namespace Scanalyzer {
 				MasterMDI.GetMasterMDI.UseBoteroTagAccessMapping = true;
 			}
 			ConfigOnlyScanner singular = new ConfigOnlyScanner(MasterMDI.GetMasterMDI.FileManager.BuildScannerFiles(ssc, null));
-			((ScannerAbstraction)singular).LoadScanner();
+			singular.LoadScanner();
 			return singular;
 		}
 		public static ScannerAbstraction CreateBasicFRSScanner(int timeout, bool bootloader) {
