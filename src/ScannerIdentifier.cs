@@ -145,8 +145,7 @@ namespace Scanalyzer
                 
                 if (si != null)
                 {
-                    BasicFRSScanner bfs = new BasicFRSScanner(ph, GetScannerFiles(si),rsport, false);
-                    scanner = bfs;
+                    scanner = new BasicFRSScanner(ph, GetScannerFiles(si),rsport, false);
                     // This sets the scanner to have the correct commands and MCFs
                     ret = true;
                 }
@@ -162,8 +161,7 @@ namespace Scanalyzer
                         //Does the response contain the interface parameters?
                         new BootCommandsNameSpace.InterfaceParameters(
                             new BootCommandsNameSpace.BootCMDResponses(new MglMessage(response)));
-                        BasicFRSScanner bfs = new BasicFRSScanner(ph, GetScannerFiles(null), rsport, true);
-                        scanner = bfs;
+                        scanner = new BasicFRSScanner(ph, GetScannerFiles(null), rsport, true);
                         TestPortCommandsNameSpace.TestPortCommands.InExtendedFormatMode = false;
                         ret = true;
                     }
