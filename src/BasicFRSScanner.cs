@@ -1291,7 +1291,6 @@ namespace Scanalyzer
                     StringBuilder ret2 = new StringBuilder();
                     ret2.Append(SupportFunctions.HEXAsciiToString(gv));
 
-                    int ll = ret2.Length;
              
                     #region REMOVE_LEADING_ZERO_ON_CONFIG_ID
                     bool hasWhiteSpace = false;
