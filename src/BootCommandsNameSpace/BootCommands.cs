@@ -188,7 +188,7 @@ namespace Scanalyzer.BootCommandsNameSpace
             }
             set
             {
-                SetInt(6, (UInt32)value);
+                SetInt(6, value);
                 CalcAndStoreCheckSum();
             }
         }
@@ -234,7 +234,7 @@ namespace Scanalyzer.BootCommandsNameSpace
             }
             set
             {
-                SetInt(6, (UInt32)value);
+                SetInt(6, value);
                 CalcAndStoreCheckSum();
             }
         }
@@ -292,7 +292,7 @@ namespace Scanalyzer.BootCommandsNameSpace
             }
             set
             {
-                SetInt(6, (UInt32)value);
+                SetInt(6, value);
                 CalcAndStoreCheckSum();
             }
         }
