@@ -130,8 +130,7 @@ namespace Scanalyzer
 		{
 			Byte[]	b = new Byte[DataBytes.Length];
 			DataBytes.CopyTo(b, 0);
-			ByteMessage	  bm	= new ByteMessage(b);
-			return bm;
+			return new ByteMessage(b);
 		}
 
 		protected virtual Byte GetByte(Int32 offset)

@@ -311,7 +311,7 @@ namespace Scanalyzer
         /// </summary>
         static public List<Data_From_To> InitializeSaveAndRestoreDataBlocks()
         {
-            List<Data_From_To> d = new List<Data_From_To>() {
+            return new List<Data_From_To>() {
                 new Data_From_To(0x07C000, 0x040000, 2), 
                 new Data_From_To(0x07C012, 0x04008E, 140), 
                 new Data_From_To(0x07C100, 0x04011A, 28), 
@@ -319,7 +319,6 @@ namespace Scanalyzer
                 new Data_From_To(0x07C280, 0x0401B8, 128), 
                 new Data_From_To(0x07C002, 0x07C002, 15)
                 };
-            return d;
         }
 
         private Data_From_To(uint SourceAddress, uint DestinationAddress, uint length)
