@@ -10,7 +10,7 @@ namespace Scanalyzer
 	/// </summary>
 	public class ByteMessage: IDisposable
 	{
-		private const MessageBoxOptions MessageBoxTopMost = (MessageBoxOptions)0x40000;
+		private const MessageBoxOptions MessageBoxTopMost = (MessageBoxOptions)DefinedValues.MB_TOPMOST;
 
 		public Byte[]		DataBytes;
 

@@ -20,7 +20,7 @@ namespace Scanalyzer.Scripts
         /// <summary>
         /// Win32 MB_TOPMOST flag, keeps the message box above other windows
         /// </summary>
-        private const MessageBoxOptions TopMostOption = (MessageBoxOptions)0x40000;
+        private const MessageBoxOptions TopMostOption = (MessageBoxOptions)DefinedValues.MB_TOPMOST;
 
         private ScannerAbstraction Scanner
         {
