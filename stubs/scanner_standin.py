@@ -3,7 +3,7 @@
 
 There is no scanner on a test machine, so this program takes its place. It makes a pseudo-terminal
 pair, links the program's end where SerialPort.GetPortNames() lists it (default /dev/ttyUSB9, so it
-needs root), and answers the service-port protocol (design/PROTOCOL.md section 5) from state it keeps:
+needs root), and answers the service-port protocol from state it keeps:
 the version reply of the model it plays (--type-code, --xml; an 8300 by default), the current interface,
 the configuration of every interface (active, user and factory copies, read and written tag by tag or in
 blocks), feature set, event logs, statistics, serial, model and board serial, and resets.
@@ -17,12 +17,12 @@ Configuration blocks (ReadFirstConfigBlock / ReadSuccessiveConfigBlock) carry th
 interface as records [tag16][length8][value], split into parts of at most 64 bytes; a single ACK
 follows the last part.
 The boot loader (entered by EnterBoatLoaderMode 0047, or held in from the start with --bootloader, as DTR
-holds a scanner there for a recovery) answers boot frames 01 SIZE16 CMD payload CS (PROTOCOL.md 1.5):
+holds a scanner there for a recovery) answers boot frames 01 SIZE16 CMD payload CS:
 interface parameters, baud rate, erase block, program device and reset system; the state file shows its
 flash program blocks as "flash" (trailing 0xFF left out) and "boot" = 1 while it runs.
 A model without a boot loader (e.g. --type-code 55 --xml src/Database/Mgl9800i/980001.xml, a 9800i) is updated
-by MosaicS37Record (0600 00 record text in ASCII, as src/UpdateAttachedScanner.cs sends it). Project decisions:
-the stand-in takes both frame formats, so its ReadVersion reports extended mode supported (flags bit 0) and
+by MosaicS37Record (0600 00 record text in ASCII, as src/UpdateAttachedScanner.cs sends it).
+The stand-in takes both frame formats, so its ReadVersion reports extended mode supported (flags bit 0) and
 src/ScannerInformation.cs decides whether the program switches to it (the fixed lasers never, the 9800i does);
 data replies then come in extended frames. A record is answered by a bare ACK, or NAK when it fails its check,
 in either format, as the updater compares the reply with a bare 06. The check: S, a type digit other than 4
@@ -317,7 +317,7 @@ class Scanner:
         self.active = {i: dict(b) for i, b in self.user.items()}
         self.log_event('Motor_stalled', self.resets)
 
-    # Boot loader (design/PROTOCOL.md sections 1.5, 3.9 and 5.5). Flash of 64 KB in four blocks:
+    # Boot loader. Flash of 64 KB in four blocks:
     # block 0 holds the boot loader itself, blocks 1-3 (type 0x50) the program, at first an old
     # firmware. Program blocks are erased to 0xFF; a program record is refused unless every byte
     # it writes lies in a program block and is erased.
