@@ -149,9 +149,9 @@ namespace Scanalyzer
         }
 
         /// <summary>
-        /// Splits the bytes of the configuration blocks read from a scanner into tags. Project
-        /// decision (PROTOCOL.md §3.4): the blocks hold records [tag hi][tag lo][n][n value bytes]
-        /// one after the other; the bytes end, or tag FFFF (erased memory) ends them.
+        /// Splits the bytes of the configuration blocks read from a scanner into tags. The blocks
+        /// hold records [tag hi][tag lo][n][n value bytes] one after the other; the bytes end, or
+        /// tag FFFF (erased memory) ends them.
         /// </summary>
         public static List<TagContainer> MakeTagsFromBlockRead(List<byte> bytes)
         {
