@@ -14,7 +14,7 @@ namespace Scanalyzer
         public ConfigurationULE Clone()
         {
             ConfigurationULE c = new ConfigurationULE();
-            c.ULEText = (string)String.Copy(this.ULEText);
+            c.ULEText = String.Copy(this.ULEText);
             c.Version = this.Version;
             return c;
         }
@@ -93,7 +93,7 @@ namespace Scanalyzer
             ret_val.Append(length.ToString("X4"));
 
             // Text Data
-            string ascii = this.ULEText.Substring((int)(address - 8), length);
+            string ascii = this.ULEText.Substring(address - 8, length);
             ret_val.Append(SupportFunctions.StringToHEXAscii(ascii));
 
             return SupportFunctions.HexStringAddChecksum(ret_val.ToString());
