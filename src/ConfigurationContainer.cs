@@ -248,8 +248,7 @@ namespace Scanalyzer
                 // shares no TagContainer with the source.
                 foreach (UInt16 tagid in this.GetTags())
                 {
-                    TagContainer clonetag = this[tagid];
-                    new_config[tagid] = clonetag;
+                    new_config[tagid] = this[tagid];
                 }
             }
             this.CurrentInterface = old_key;

@@ -118,8 +118,7 @@ namespace Scanalyzer
         {
             List<string> ret = new List<string>();
             ret.Add("#-------< BEGIN ULE SCRIPT >-------------------------------");
-            ConfigurationULE ule = this.Config.ULE;
-            ret.AddRange(ule.GetRecords());
+            ret.AddRange(this.Config.ULE.GetRecords());
             ret.Add("#-------< END ULE SCRIPT >-------------------------------");
             return ret;
 

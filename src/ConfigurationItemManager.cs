@@ -358,10 +358,8 @@ namespace Scanalyzer
         /// </summary>
         public ConfigurationContainer GetBlankConfiguration(string configName)
         {
-            ConfigurationContainer cc = new ConfigurationContainer(this, configName);
-
             // Return the ConfigurationContainer
-            return cc;
+            return new ConfigurationContainer(this, configName);
         }
 
         /// <summary>
