@@ -140,7 +140,7 @@ namespace Scanalyzer
                                 MessageBoxButtons.OK,
                                 MessageBoxIcon.None,
                                 MessageBoxDefaultButton.Button1,
-                                (MessageBoxOptions)0x40000); // MB_TOPMOST
+                                (MessageBoxOptions)DefinedValues.MB_TOPMOST);
             }
             return isValid;
         }//End readfile

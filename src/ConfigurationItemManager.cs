@@ -478,7 +478,7 @@ namespace Scanalyzer
                     String.Format("The registry contains {0} interface value(s) not recognized by the scanner app code.", err) +
                     " Scanalyzer must be restarted to fix it.\nWe apologize for any inconvenience. Click OK to restart now.",
                     "Warning", MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation,
-                    MessageBoxDefaultButton.Button1, (MessageBoxOptions)0x40000) == DialogResult.OK)
+                    MessageBoxDefaultButton.Button1, (MessageBoxOptions)DefinedValues.MB_TOPMOST) == DialogResult.OK)
                 {
                     Application.Restart();
                     // Restart only starts a new instance. Exit then stops this one at once so it
