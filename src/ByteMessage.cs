@@ -10,7 +10,7 @@ namespace Scanalyzer
 	/// </summary>
 	public class ByteMessage: IDisposable
 	{
-		private const MessageBoxOptions MessageBoxTopMost = (MessageBoxOptions)0x40000;
+		private const MessageBoxOptions MessageBoxTopMost = (MessageBoxOptions)DefinedValues.MB_TOPMOST;
 
 		public Byte[]		DataBytes;
 
@@ -130,8 +130,7 @@ namespace Scanalyzer
 		{
 			Byte[]	b = new Byte[DataBytes.Length];
 			DataBytes.CopyTo(b, 0);
-			ByteMessage	  bm	= new ByteMessage(b);
-			return bm;
+			return new ByteMessage(b);
 		}
 
 		protected virtual Byte GetByte(Int32 offset)
