@@ -251,7 +251,7 @@ namespace Scanalyzer
                 return;
             }
 
-            string returnHexString = ConvertString(CommandDropDown.Text) as string;
+            string returnHexString = ConvertString(CommandDropDown.Text);
 
             if (null != returnHexString)
             {
@@ -826,7 +826,7 @@ namespace Scanalyzer
                     break;
             }
 
-            currentHostPort = new SerialPort(host.ComNumber, host.Baud, parity, (int)host.DataBits, stopBits);
+            currentHostPort = new SerialPort(host.ComNumber, host.Baud, parity, host.DataBits, stopBits);
 
             currentHostPort.RtsEnable = true;
 

@@ -44,7 +44,7 @@ namespace Scanalyzer
             this.TagEditorControl = Editor;                                     //Link the control's master so it can access it's variables.
             CIM=cim;
                 
-            LocalDetails = cim.TagItems[(ushort)tag_id];                        //Set pointer to the structure that holds this tag's details
+            LocalDetails = cim.TagItems[tag_id];                        //Set pointer to the structure that holds this tag's details
             InterfaceID = inf;
 
             if (tc == null || tc.Valid == false)                                //something is wrong with the tag validity, so hide the editing controls for this tag.
@@ -190,7 +190,7 @@ namespace Scanalyzer
 
         private void LoadDefault_Click(object sender, EventArgs e)
         {
-            ushort type = CIM.TranslateInterface((ushort)InterfaceID);
+            ushort type = CIM.TranslateInterface(InterfaceID);
             this.PublicTagContainer = this.LocalDetails.DefaultInterfaceValues[type].Clone();
         }
 
