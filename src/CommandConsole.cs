@@ -909,8 +909,7 @@ namespace Scanalyzer
                         // continuous stream is held until it pauses.
                         if (100 <= cntSleep)
                         {
-                            string anotherString = sb.ToString();
-                            FormatKeyValue("From Scanner :", anotherString);
+                            FormatKeyValue("From Scanner :", sb.ToString());
                             CommandConsoleAppendLine("\n");
                             sb.Remove(0, sb.Length);
                             cntSleep = 0;

@@ -526,8 +526,6 @@ namespace Scanalyzer
 
                 if (Scanner != null)
                     CurrentScannerNotCommunicating = false;
-
-				ConfigManager cm = MasterMDI.GetMasterMDI.GetConfigManager;
 			}
             else
             {
@@ -590,9 +588,7 @@ namespace Scanalyzer
             }
             this.Focus();
             this.Activate();
-            bool tof = GetSetToggleStatusofConnectDisconnectButton;
-
-            if (tof == true)
+            if (GetSetToggleStatusofConnectDisconnectButton == true)
             {
                 IncreaseTimeout();
             }
@@ -1021,9 +1017,7 @@ namespace Scanalyzer
                 ComPortDialog data = new ComPortDialog();
                 // The port number is read from a fresh ComPortDialog on each message, so the label
                 // always shows the port currently stored.
-                string temp = String.Format("Using Com Port: {0}  ->  {1}", data.ComNumber, message);
-                
-                toolStripStatusLabel1.Text = temp;
+                toolStripStatusLabel1.Text = String.Format("Using Com Port: {0}  ->  {1}", data.ComNumber, message);
             }
         }
 
