@@ -216,7 +216,7 @@ namespace Scanalyzer
                     sb.Append(errorString);
                 }
 
-                else if(!SupportFunctions.TryHexStringToByteArray(s, out byte[] deadly))
+                else if(!SupportFunctions.TryHexStringToByteArray(s, out byte[] _))
                 {
                     string errorstring = "String contains invalid hex characters: \n";
                     sb.Append(errorstring);
