@@ -216,7 +216,7 @@ namespace Scanalyzer
                     sb.Append(errorString);
                 }
 
-                else if(!SupportFunctions.TryHexStringToByteArray(s, out byte[] deadly))
+                else if(!SupportFunctions.TryHexStringToByteArray(s, out byte[] _))
                 {
                     string errorstring = "String contains invalid hex characters: \n";
                     sb.Append(errorstring);
@@ -251,7 +251,7 @@ namespace Scanalyzer
                 return;
             }
 
-            string returnHexString = ConvertString(CommandDropDown.Text) as string;
+            string returnHexString = ConvertString(CommandDropDown.Text);
 
             if (null != returnHexString)
             {
@@ -826,7 +826,7 @@ namespace Scanalyzer
                     break;
             }
 
-            currentHostPort = new SerialPort(host.ComNumber, host.Baud, parity, (int)host.DataBits, stopBits);
+            currentHostPort = new SerialPort(host.ComNumber, host.Baud, parity, host.DataBits, stopBits);
 
             currentHostPort.RtsEnable = true;
 
@@ -909,8 +909,7 @@ namespace Scanalyzer
                         // continuous stream is held until it pauses.
                         if (100 <= cntSleep)
                         {
-                            string anotherString = sb.ToString();
-                            FormatKeyValue("From Scanner :", anotherString);
+                            FormatKeyValue("From Scanner :", sb.ToString());
                             CommandConsoleAppendLine("\n");
                             sb.Remove(0, sb.Length);
                             cntSleep = 0;
