@@ -414,7 +414,7 @@ namespace Scanalyzer
         }
 
         // Win32 MB_TOPMOST, which has no named member in MessageBoxOptions.
-        const MessageBoxOptions TopMostMessageBox = (MessageBoxOptions)0x40000;
+        const MessageBoxOptions TopMostMessageBox = (MessageBoxOptions)DefinedValues.MB_TOPMOST;
 
         void CommandConsoleAppendLine(string s)
         {

@@ -15,7 +15,7 @@ namespace Scanalyzer
     public class ScanalyzerConfiguration : System.Windows.Forms.Form
     {
         //Keeps the message box on top of all other windows.
-        private const MessageBoxOptions TopMostMessageBox = (MessageBoxOptions)0x40000;
+        private const MessageBoxOptions TopMostMessageBox = (MessageBoxOptions)DefinedValues.MB_TOPMOST;
 
         private System.Windows.Forms.Button OK_Button;
         private System.Windows.Forms.Label CEZ_Label;
